@@ -1,0 +1,882 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using System.Collections.Generic;
+
+namespace SODA
+{
+    /// <summary>
+    /// The board controller on "LevelDataScene". Awake builds the level that RamData.level names
+    /// (layers, tiles, drop chains, a fill without a ready match); Start hands the targets and the
+    /// moves to the HUD. Each frame a press and drag on a tile swaps it with a neighbour, and the
+    /// step update removes marked tiles, drops and refills, and looks for new matches until the
+    /// board settles; a settled board then checks whether the level is won or out of moves.
+    /// </summary>
+    public class TileMap : MonoBehaviour
+    {
+        /// <summary>
+        /// Every layer the rules ask for by name. All of them are made for every level, because
+        /// much of SodaUtil and Tile reads them without a null check.
+        /// </summary>
+        public static readonly string[] LAYER_NAMES = { "meta", "dir", "elem", "elemBear", "coc", "cookie",
+            "net", "netTerrain", "trans", "soda", "wheel", "bear", "ice", "nutInfo", "gingerPos" };
+        // Layers that only mark cells for the rules; their tiles are not drawn.
+        private static readonly string[] MARK_LAYER_NAMES = { "meta", "dir", "nutInfo", "gingerPos" };
+        /// <summary>
+        /// Seconds with no removal, drop or swap before the board counts as settled.
+        /// </summary>
+        public const float STABLE_TIME = 0.3f;
+
+        public Vector2 MapSize;
+        public Vector2 TileSize = new Vector2(1f, 1f);
+        public List<TileLayer> TileLayers = new List<TileLayer>();
+        public Dictionary<string, TileLayer> m_dictTileLayers = new Dictionary<string, TileLayer>();
+        public TileSetManager m_tileSetManager;
+        /// <summary>
+        /// The drop chains: the dir tiles of each dir tag ordered by fall index, [0] the feed head.
+        /// </summary>
+        public Dictionary<string, List<Tile>> m_dictTilesDir = new Dictionary<string, List<Tile>>();
+        public List<Across> m_acrossVector = new List<Across>();
+        public List<BEAR> m_bears = new List<BEAR>();
+        public List<WHEEL> m_wheels = new List<WHEEL>();
+        public int m_nLevelID;
+        public int m_nCurMoves;
+        public int m_nAutoMatchNum;
+        public int m_nScore;
+        public enumGameStatus m_enumGameStatus = enumGameStatus.STATUS_RUNNING;
+        public Material m_customSpriteMaterial;
+        public Material m_spriteDefaultMaterial;
+        public GameObject m_objEffectDir;
+        public GameSceneUIScript m_GameSceneUI;
+
+        public bool m_bGridStableFlag = false;
+        public float m_fStableTime = 0f;
+        public bool m_bUseFishPropTime = false;
+        public bool m_bCheckUseProp5 = false;
+        public bool m_bTwoProp5Time = false;
+        public bool m_bSwapTwoProp6Flag = false;
+        public bool m_bRemoveNetTerrainFlag = false;
+        public bool m_bDelBlackCocFlag = false;
+        public bool m_bDelWhiteCocFlag = false;
+        public bool m_bPlayLandedSound = false;
+        public bool m_bAutoRowProp = false;
+        public bool m_bUseAutoPropFinished = false;
+        public bool m_bGuidTime = false;
+
+        private TARGETPARAMS m_targetParams = new TARGETPARAMS();
+        private List<TargetInfo> m_listTargetInfos = new List<TargetInfo>();
+        private LevelParam m_levelParam;
+        private bool m_bMoveInProgress = false;
+        private bool m_bOutOfMoves = false;
+        private bool m_bLevelEnd = false;
+        private Tile m_pressedTile = null;
+        private Vector3 m_vPressPos;
+        private Tile m_swapBackTile1 = null;
+        private Tile m_swapBackTile2 = null;
+
+        public static TileMap GetInstance()
+        {
+            return SodaUtil.m_tileMapInstance;
+        }
+
+        void Awake()
+        {
+            SodaUtil.InitTileMapInstance(this);
+
+            m_objEffectDir = new GameObject("effectDir");
+            m_objEffectDir.transform.parent = transform;
+
+            m_nLevelID = RamData.level;
+            m_levelParam = LevelDropParamLoader.getInstance().getLevelParam(m_nLevelID);
+            m_nCurMoves = m_levelParam.nMoves;
+            m_bGuidTime = Util.isNeedGuideInfo(m_nLevelID);
+            initTargets();
+
+            m_tileSetManager = TileSetManager.Load();
+            TextAsset levelText = Resources.Load<TextAsset>(string.Format("levels/level{0}", m_nLevelID));
+            LevelData levelData = JsonUtility.FromJson<LevelData>(levelText.text);
+            buildLevel(levelData);
+        }
+
+        void Start()
+        {
+            m_GameSceneUI = FindObjectOfType<GameSceneUIScript>();
+
+            // The pool is made once for the whole run (EffectCache keeps it in statics), so its
+            // holder outlives the scene.
+            EffectCache.createEffectCache(null);
+            if (EffectCache.m_objEffectCacheDir != null)
+            {
+                DontDestroyOnLoad(EffectCache.m_objEffectCacheDir);
+            }
+
+            m_GameSceneUI.initTargetInfo(ref m_listTargetInfos);
+            m_GameSceneUI.moveCount = m_nCurMoves;
+        }
+
+        void Update()
+        {
+            m_fStableTime += Time.deltaTime;
+            updateInput();
+            updateSwapBack();
+            updateStep();
+        }
+
+        #region build
+        private void initTargets()
+        {
+            m_listTargetInfos = LevelTargetInfoLoader.getInstance().getTargetInfos(m_nLevelID);
+            foreach (TargetInfo info in m_listTargetInfos)
+            {
+                setTargetMax(info.key, info.targetCount);
+            }
+        }
+
+        private void setTargetMax(string strKey, int nMax)
+        {
+            switch (strKey)
+            {
+                case "net": m_targetParams.nMaxNet = nMax; break;
+                case "netTerrain": m_targetParams.nMaxNetTerrain = nMax; break;
+                case "bear": m_targetParams.nMaxBear = nMax; break;
+                case "elemBear": m_targetParams.nMaxElemBear = nMax; break;
+                case "blackcoc": m_targetParams.nMaxCocBlack = nMax; break;
+                case "coc": m_targetParams.nMaxCocWhite = nMax; break;
+                case "ice": m_targetParams.nMaxIce = nMax; break;
+                case "cookie": m_targetParams.nMaxCookie = nMax; break;
+                case "nut1": m_targetParams.nMaxNut1 = nMax; break;
+                case "nut2": m_targetParams.nMaxNut2 = nMax; break;
+                case "elemBird": m_targetParams.nMaxElemBird = nMax; break;
+                case "elemMan": m_targetParams.nMaxElemMan = nMax; break;
+                default: Debug.LogWarning("unknown target key: " + strKey); break;
+            }
+        }
+
+        /// <summary>
+        /// Makes every layer, places the level's tiles (the dir layer first, so the other tiles
+        /// learn their drop chain), orders the drop chains and fills the empty playable cells.
+        /// </summary>
+        private void buildLevel(LevelData levelData)
+        {
+            MapSize = new Vector2(levelData.nMapSizex, levelData.nMapSizey);
+            for (int i = 0; i < LAYER_NAMES.Length; i++)
+            {
+                TileLayer layer = SodaUtil.CreateLayer(this);
+                layer.gameObject.name = LAYER_NAMES[i];
+                layer.SortingLayer = LAYER_NAMES[i];
+                layer.Alpha = 255;
+                layer.PhysicsLayer = 0;
+                TileLayers.Add(layer);
+                m_dictTileLayers[LAYER_NAMES[i]] = layer;
+            }
+
+            foreach (LayerData layerData in levelData.listLayerData)
+            {
+                if (layerData.strLayerName == "dir")
+                {
+                    placeLayerTiles(layerData);
+                }
+            }
+            foreach (List<Tile> chain in m_dictTilesDir.Values)
+            {
+                chain.Sort(delegate(Tile p1, Tile p2) { return p1.m_nFallIndex.CompareTo(p2.m_nFallIndex); });
+            }
+            foreach (LayerData layerData in levelData.listLayerData)
+            {
+                if (layerData.strLayerName != "dir")
+                {
+                    placeLayerTiles(layerData);
+                }
+            }
+
+            for (int nRow = 0; nRow < MapSize.y; nRow++)
+            {
+                for (int nCol = 0; nCol < MapSize.x; nCol++)
+                {
+                    if (SodaUtil.isNeedFillGrid(nRow, nCol))
+                    {
+                        fillGrid(nRow, nCol);
+                    }
+                }
+            }
+            TileLayer elemLayer = m_dictTileLayers["elem"];
+            for (int i = 0; i < elemLayer.Tiles.Length; i++)
+            {
+                if (elemLayer.Tiles[i] != null)
+                {
+                    elemLayer.Tiles[i].m_dirTag = SodaUtil.getDirTagByGrid(elemLayer.Tiles[i].m_nRow, elemLayer.Tiles[i].m_nCol);
+                }
+            }
+
+            foreach (string strName in MARK_LAYER_NAMES)
+            {
+                m_dictTileLayers[strName].gameObject.SetActive(false);
+            }
+        }
+
+        private void placeLayerTiles(LayerData layerData)
+        {
+            TileLayer layer;
+            if (!m_dictTileLayers.TryGetValue(layerData.strLayerName, out layer))
+            {
+                Debug.LogWarning("unknown layer: " + layerData.strLayerName);
+                return;
+            }
+            foreach (TileParam param in layerData.listTileParam)
+            {
+                Tile tile = SodaUtil.getTileByTag(param.strTag);
+                if (tile == null)
+                {
+                    Debug.LogWarning("no tile data for tag: " + param.strTag);
+                    continue;
+                }
+                int nKey = (int)(MapSize.x * param.nRow + param.nCol);
+                tile.transform.parent = layer.transform;
+                tile.m_nRow = param.nRow;
+                tile.m_nCol = param.nCol;
+                tile.m_nFallIndex = param.nFallIndex;
+                tile.m_enumPropType = getPropTypeByTag(param.strTag);
+                tile.gameObject.name = "Tile_" + param.nCol + "_" + param.nRow;
+                tile.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(param.nCol, param.nRow));
+                tile.GetComponent<SpriteRenderer>().material = m_customSpriteMaterial;
+                layer.Tiles[nKey] = tile;
+
+                if (layerData.strLayerName == "dir")
+                {
+                    tile.m_dirTag = param.strTag;
+                    if (!m_dictTilesDir.ContainsKey(param.strTag))
+                    {
+                        m_dictTilesDir[param.strTag] = new List<Tile>();
+                    }
+                    m_dictTilesDir[param.strTag].Add(tile);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A random base element for the cell, drawn again while it would stand in a line of three
+        /// or a square with the tiles already placed.
+        /// </summary>
+        private void fillGrid(int nRow, int nCol)
+        {
+            TileLayer elemLayer = m_dictTileLayers["elem"];
+            int nKey = (int)(MapSize.x * nRow + nCol);
+            for (int i = 0; i < 20; i++)
+            {
+                SodaUtil.randomElemFillGrid(nRow, nCol);
+                Tile tile = elemLayer.Tiles[nKey];
+                List<Tile> square = new List<Tile>();
+                if (!SodaUtil.checkSelfMatch(tile) && !SodaUtil.getSquareChain(ref tile, ref square))
+                {
+                    return;
+                }
+                elemLayer.Tiles[nKey] = null;
+                DestroyImmediate(tile.gameObject);
+            }
+            SodaUtil.randomElemFillGrid(nRow, nCol);
+        }
+
+        /// <summary>
+        /// The special piece a placed tag stands for, by the tag suffixes the rules use.
+        /// </summary>
+        public static enumPROPTYPE getPropTypeByTag(string strTag)
+        {
+            if (strTag == "elem_5")
+                return enumPROPTYPE.PropType_5;
+            if (strTag.EndsWith("_4H"))
+                return enumPROPTYPE.PropType_4H;
+            if (strTag.EndsWith("_4V"))
+                return enumPROPTYPE.PropType_4V;
+            if (strTag.EndsWith("_T"))
+                return enumPROPTYPE.PropType_T;
+            if (strTag.EndsWith("_fish"))
+                return enumPROPTYPE.PropType_FISH;
+            return enumPROPTYPE.PropType_NULL;
+        }
+        #endregion
+
+        #region input
+        /// <summary>
+        /// A press on a tile picks it; dragging half a cell away swaps it with the neighbour on
+        /// that side. Presses on UI (the HUD, a panel, the loading cover) do not reach the board.
+        /// </summary>
+        private void updateInput()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                m_pressedTile = null;
+                if (!isInputEnabled() || isPointerOnUI(Input.mousePosition))
+                {
+                    return;
+                }
+                Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                if (!SodaUtil.IsInTileMap(worldPos))
+                {
+                    return;
+                }
+                Vector2 grid = SodaUtil.ClampGridIndex(SodaUtil.TransformPositionToGridIndex(worldPos));
+                int nKey = (int)(MapSize.x * grid.y + grid.x);
+                if (m_GameSceneUI.getCurGameItemKey() != string.Empty)
+                {
+                    useGameItemInKey(nKey);
+                    return;
+                }
+                m_pressedTile = m_dictTileLayers["elem"].Tiles[nKey];
+                m_vPressPos = worldPos;
+                return;
+            }
+
+            if (m_pressedTile == null || !Input.GetMouseButton(0))
+            {
+                m_pressedTile = null;
+                return;
+            }
+
+            Vector3 curPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            float fDx = curPos.x - m_vPressPos.x;
+            float fDy = curPos.y - m_vPressPos.y;
+            if (Mathf.Abs(fDx) < 0.5f * TileSize.x && Mathf.Abs(fDy) < 0.5f * TileSize.y)
+            {
+                return;
+            }
+            int nRow = m_pressedTile.m_nRow;
+            int nCol = m_pressedTile.m_nCol;
+            if (Mathf.Abs(fDx) >= Mathf.Abs(fDy))
+            {
+                nCol += fDx > 0 ? 1 : -1;
+            }
+            else
+            {
+                nRow += fDy > 0 ? 1 : -1;
+            }
+            Tile tile = m_pressedTile;
+            m_pressedTile = null;
+            if (nRow < 0 || nRow >= MapSize.y || nCol < 0 || nCol >= MapSize.x || !isInputEnabled())
+            {
+                return;
+            }
+            Tile other = m_dictTileLayers["elem"].Tiles[(int)(MapSize.x * nRow + nCol)];
+            swapTiles(tile, other);
+        }
+
+        private bool isInputEnabled()
+        {
+            return m_bGridStableFlag && !m_bGuidTime && !m_bLevelEnd && !m_bOutOfMoves && m_nCurMoves > 0
+                && m_enumGameStatus == enumGameStatus.STATUS_RUNNING;
+        }
+
+        private bool isPointerOnUI(Vector3 screenPos)
+        {
+            if (EventSystem.current == null)
+            {
+                return false;
+            }
+            PointerEventData eventData = new PointerEventData(EventSystem.current);
+            eventData.position = screenPos;
+            List<RaycastResult> results = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(eventData, results);
+            return results.Count > 0;
+        }
+
+        /// <summary>
+        /// A booster chosen on the HUD applied to the pressed cell (the boosters' work; nothing
+        /// yet).
+        /// </summary>
+        private void useGameItemInKey(int nKey)
+        {
+        }
+
+        /// <summary>
+        /// Swaps two neighbouring tiles. A swap that makes a line of three costs a move and the
+        /// step update clears it; any other swap is undone once it has landed and costs nothing.
+        /// </summary>
+        private void swapTiles(Tile tile1, Tile tile2)
+        {
+            if (tile1 == null || tile2 == null)
+                return;
+            if (!tile1.isCanMove() || !tile2.isCanMove())
+                return;
+            if (tile1.m_bIsNeedRemove || tile2.m_bIsNeedRemove)
+                return;
+
+            m_bGridStableFlag = false;
+            m_fStableTime = 0f;
+            if (swapSpecialTiles(ref tile1, ref tile2))
+            {
+                countMove();
+                return;
+            }
+            SodaUtil.swapTwoTile(ref tile1, ref tile2);
+            if (SodaUtil.checkSelfMatch(tile1) || SodaUtil.checkSelfMatch(tile2))
+            {
+                countMove();
+            }
+            else
+            {
+                m_swapBackTile1 = tile1;
+                m_swapBackTile2 = tile2;
+            }
+        }
+
+        /// <summary>
+        /// The swaps of special pieces (two specials, or a colour bomb with a plain piece) with
+        /// their own rules; false leaves the swap to the plain rule. The special pieces' work.
+        /// </summary>
+        private bool swapSpecialTiles(ref Tile tile1, ref Tile tile2)
+        {
+            return false;
+        }
+
+        private void countMove()
+        {
+            m_nCurMoves--;
+            m_GameSceneUI.moveCount = m_nCurMoves;
+            m_bMoveInProgress = true;
+            m_nAutoMatchNum = 0;
+            m_bRemoveNetTerrainFlag = false;
+            m_bDelBlackCocFlag = false;
+            m_bDelWhiteCocFlag = false;
+        }
+
+        private void updateSwapBack()
+        {
+            if (m_swapBackTile1 == null)
+                return;
+            if (!m_swapBackTile1.m_bStableFlag || !m_swapBackTile2.m_bStableFlag)
+                return;
+            Tile tile1 = m_swapBackTile1;
+            Tile tile2 = m_swapBackTile2;
+            m_swapBackTile1 = null;
+            m_swapBackTile2 = null;
+            m_fStableTime = 0f;
+            SodaUtil.swapTwoTile(ref tile1, ref tile2);
+        }
+        #endregion
+
+        #region step update
+        /// <summary>
+        /// One step: marked tiles are removed; once nothing moves, the board drops and refills;
+        /// once the drops have landed, new matches are marked. Any of this restarts the stable
+        /// time, and the board settles when the stable time has passed with nothing to do.
+        /// </summary>
+        private void updateStep()
+        {
+            bool bBusy = removeMarkedTiles();
+            if (m_swapBackTile1 == null && !isTilesMoving())
+            {
+                SodaUtil.dropOldElement_newFunc();
+                SodaUtil.dropNewElement();
+                SodaUtil.sodaNewElement();
+                if (!isTilesMoving())
+                {
+                    SodaUtil.CheckAutoMatch();
+                }
+            }
+            if (bBusy || m_swapBackTile1 != null || isTilesMoving() || hasMarkedTiles())
+            {
+                m_fStableTime = 0f;
+                m_bGridStableFlag = false;
+                return;
+            }
+            if (m_bGridStableFlag || m_fStableTime < STABLE_TIME || m_bUseFishPropTime)
+            {
+                return;
+            }
+            m_bGridStableFlag = true;
+            onGridStable();
+        }
+
+        /// <summary>
+        /// Removes the elem tiles marked for removal. Returns whether any was removed.
+        /// </summary>
+        private bool removeMarkedTiles()
+        {
+            bool bRemoved = false;
+            TileLayer elemLayer = m_dictTileLayers["elem"];
+            for (int i = 0; i < elemLayer.Tiles.Length; i++)
+            {
+                Tile tile = elemLayer.Tiles[i];
+                if (tile == null || !tile.m_bIsNeedRemove || tile.m_dropPath.Count > 0)
+                {
+                    continue;
+                }
+                if (tile.m_enumPropType != enumPROPTYPE.PropType_NULL && useMarkedProp(tile))
+                {
+                    continue;
+                }
+                removeTile(tile.gameObject);
+                bRemoved = true;
+            }
+            if (bRemoved)
+            {
+                m_bPlayLandedSound = false;
+            }
+            return bRemoved;
+        }
+
+        /// <summary>
+        /// A marked special piece fires its rule instead of going at once (the special pieces'
+        /// work); false removes it like a plain piece.
+        /// </summary>
+        private bool useMarkedProp(Tile tile)
+        {
+            return false;
+        }
+
+        private bool isTilesMoving()
+        {
+            TileLayer elemLayer = m_dictTileLayers["elem"];
+            for (int i = 0; i < elemLayer.Tiles.Length; i++)
+            {
+                Tile tile = elemLayer.Tiles[i];
+                if (tile != null && (!tile.m_bStableFlag || tile.m_dropPath.Count > 0))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private bool hasMarkedTiles()
+        {
+            TileLayer elemLayer = m_dictTileLayers["elem"];
+            for (int i = 0; i < elemLayer.Tiles.Length; i++)
+            {
+                Tile tile = elemLayer.Tiles[i];
+                if (tile != null && tile.m_bIsNeedRemove)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The board has settled: after a move the end-of-move rules run, then the level's end is
+        /// checked: every target met wins, no move left opens the out-of-moves panel.
+        /// </summary>
+        private void onGridStable()
+        {
+            if (m_bLevelEnd)
+                return;
+            if (m_bMoveInProgress)
+            {
+                m_bMoveInProgress = false;
+                onMoveSettled();
+            }
+            if (isAllTargetsDone())
+            {
+                m_bLevelEnd = true;
+                onLevelWon();
+                return;
+            }
+            if (m_nCurMoves <= 0 && !m_bOutOfMoves)
+            {
+                m_bOutOfMoves = true;
+                m_GameSceneUI.ShowOutMove(ref m_listTargetInfos, false);
+            }
+        }
+
+        /// <summary>
+        /// The rules that follow each settled move (growth, creatures, wheels, bears): the
+        /// blockers' work.
+        /// </summary>
+        private void onMoveSettled()
+        {
+        }
+
+        private void onLevelWon()
+        {
+            showLevelComplete();
+        }
+
+        private void showLevelComplete()
+        {
+            int nStars = 0;
+            for (int i = 1; i <= 3; i++)
+            {
+                float fPercent = LevelDropParamLoader.getInstance().getCurLevelStarsPercent(m_nLevelID, i);
+                if (m_nScore >= fPercent * m_levelParam.nFullScore)
+                {
+                    nStars = i;
+                }
+            }
+            m_GameSceneUI.ShowLevelComplete(nStars, m_nScore);
+        }
+
+        private bool isAllTargetsDone()
+        {
+            foreach (TargetInfo info in m_listTargetInfos)
+            {
+                if (info.collectCount < info.targetCount)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+        #endregion
+
+        #region removal, score and targets
+        /// <summary>
+        /// Takes a tile off the board at once: its layer slot is cleared, its score added, its
+        /// goal counted, and it shrinks away.
+        /// </summary>
+        public void removeTile(GameObject go)
+        {
+            Tile tile = go.GetComponent<Tile>();
+            if (tile == null || tile.m_bHasRemoved)
+                return;
+            tile.m_bHasRemoved = true;
+            int nKey = (int)(MapSize.x * tile.m_nRow + tile.m_nCol);
+            foreach (TileLayer layer in TileLayers)
+            {
+                if (nKey >= 0 && nKey < layer.Tiles.Length && layer.Tiles[nKey] == tile)
+                {
+                    layer.Tiles[nKey] = null;
+                }
+            }
+
+            addScore(SodaUtil.getScore(go.tag));
+            collectTarget(go.tag);
+
+            if (tile.m_bPlayDelElemEffect)
+            {
+                ParticleEffectObj effect = ParticleEffectObj.CreateAndShow(tile, enumParticleEffectType.EnumPSEffectType_DelElem);
+                if (effect != null)
+                {
+                    effect.delayRemoveEffect(1f);
+                }
+            }
+            if (tile.m_bEnableDelScale)
+            {
+                LeanTween.scale(go, new Vector3(0.1f, 0.1f, 1f), 0.15f);
+                Destroy(go, 0.15f);
+            }
+            else
+            {
+                Destroy(go);
+            }
+        }
+
+        public void scaleTileAnimation(GameObject go)
+        {
+            LeanTween.scale(go, new Vector3(1.15f, 1.15f, 1f), 0.1f).setRepeat(2).setLoopPingPong();
+        }
+
+        public void addScore(int nScore)
+        {
+            m_nScore += nScore;
+            m_GameSceneUI.SetProgress((float)m_nScore / m_levelParam.nFullScore);
+        }
+
+        public void add5MovesPlayOn()
+        {
+            m_nCurMoves += 5;
+            m_GameSceneUI.moveCount = m_nCurMoves;
+            m_bOutOfMoves = false;
+        }
+
+        /// <summary>
+        /// The target key (TargetInfo.key, TARGETPARAMS) a tile tag counts toward, or null.
+        /// </summary>
+        public static string getTargetKey(string strTag)
+        {
+            if (strTag == null)
+                return null;
+            if (strTag.Contains("nut1"))
+                return "nut1";
+            if (strTag.Contains("nut2"))
+                return "nut2";
+            if (strTag.Contains("netTerrain"))
+                return "netTerrain";
+            if (strTag.Contains("net"))
+                return "net";
+            if (strTag.Contains("blackcoc"))
+                return "blackcoc";
+            if (strTag.Contains("coc"))
+                return "coc";
+            if (strTag.Contains("cookie"))
+                return "cookie";
+            if (strTag.Contains("ice"))
+                return "ice";
+            if (strTag.Contains("elemBear"))
+                return "elemBear";
+            if (strTag.Contains("bear"))
+                return "bear";
+            if (strTag.Contains("bird"))
+                return "elemBird";
+            if (strTag.Contains("elem") && strTag.Contains("man"))
+                return "elemMan";
+            return null;
+        }
+
+        /// <summary>
+        /// Counts one collected piece of the tag's goal through TARGETPARAMS, which refreshes the
+        /// target list and the HUD.
+        /// </summary>
+        private void collectTarget(string strTag)
+        {
+            addTargetNum(getTargetKey(strTag), 1);
+        }
+
+        /// <summary>
+        /// A positive offset counts collected pieces; a negative one raises the goal (only the
+        /// goals that can grow: netTerrain, coc, blackcoc).
+        /// </summary>
+        private void addTargetNum(string strKey, int nOffset)
+        {
+            switch (strKey)
+            {
+                case "netTerrain": m_targetParams.addNetTerrain(nOffset); return;
+                case "coc": m_targetParams.addCocWhite(nOffset); return;
+                case "blackcoc": m_targetParams.addCocBlack(nOffset); return;
+            }
+            for (int i = 0; i < nOffset; i++)
+            {
+                switch (strKey)
+                {
+                    case "net": m_targetParams.addNet(); break;
+                    case "bear": m_targetParams.addBear(); break;
+                    case "elemBear": m_targetParams.addElemBear(); break;
+                    case "ice": m_targetParams.addIce(); break;
+                    case "cookie": m_targetParams.addCookie(); break;
+                    case "nut1": m_targetParams.addNut1(); break;
+                    case "nut2": m_targetParams.addNut2(); break;
+                    case "elemBird": m_targetParams.addElemBird(); break;
+                    case "elemMan": m_targetParams.addElemMan(); break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called with (tag, 0, 1) when an obstacle grows: its goal rises by one.
+        /// </summary>
+        public void addCollectTargetNum(string strTag, int nAddCur, int nAddMax)
+        {
+            string strKey = getTargetKey(strTag);
+            if (nAddCur > 0)
+            {
+                addTargetNum(strKey, nAddCur);
+            }
+            if (nAddMax > 0)
+            {
+                addTargetNum(strKey, -nAddMax);
+            }
+        }
+
+        public void setCurCollectTargetNum(string strKey, int nCur, int nMax)
+        {
+            foreach (TargetInfo info in m_listTargetInfos)
+            {
+                if (info.key == strKey)
+                {
+                    info.collectCount = nCur;
+                    info.targetCount = nMax;
+                }
+            }
+        }
+
+        public int getRestTargetNum(string strKey)
+        {
+            foreach (TargetInfo info in m_listTargetInfos)
+            {
+                if (info.key == strKey)
+                {
+                    return System.Math.Max(0, info.targetCount - info.collectCount);
+                }
+            }
+            return 0;
+        }
+
+        public bool isTargetType(string strTag)
+        {
+            string strKey = getTargetKey(strTag);
+            foreach (TargetInfo info in m_listTargetInfos)
+            {
+                if (info.key == strKey)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+        #endregion
+
+        #region special pieces (their rules fill these in)
+        public void rewardPropElems(ref List<Tile> chain, bool bFlag)
+        {
+            // Until the special pieces exist, a rewarded chain clears like a line of three.
+            for (int i = 0; i < chain.Count; i++)
+            {
+                Tile tile = chain[i];
+                tile.m_bMatch3RemoveFlag = true;
+                if (tile.m_dropPath.Count > 0)
+                {
+                    continue;
+                }
+                SodaUtil.markTileNeedRemove(ref tile);
+            }
+        }
+
+        public void removeProp5(object obj)
+        {
+        }
+
+        public void delayRemoveProp5Target(Tile tile, float fDelay)
+        {
+        }
+
+        public void delaySetElemStableFlag(float fDelay, Tile tile)
+        {
+        }
+
+        public void addBombBlastEffect(Tile tile)
+        {
+        }
+
+        public void handleProp55Timer(float fDelay, int nRadius, int nCol, int nRow)
+        {
+        }
+        #endregion
+
+        #region blockers, creatures, shuffle and bonus (their rules fill these in)
+        public int getCurLevelNuts(string strTag)
+        {
+            return 0;
+        }
+
+        public void addCurLevelNuts(string strTag)
+        {
+        }
+
+        public void delayResetScale(object obj)
+        {
+        }
+
+        public void handleGrowNetTerrain(int nKey)
+        {
+        }
+
+        public void handleGrowCOC(int nKey, string strTag)
+        {
+        }
+
+        public void delayShuffle(object obj, float fDelay)
+        {
+        }
+
+        public bool isBaseElem(int nKey)
+        {
+            return false;
+        }
+
+        public void getAllBasicTiles(ref List<Tile> tiles)
+        {
+        }
+
+        public void handleMovesToPropTimer(float fDelay, List<Tile> allBasicTiles, List<int> randomIndexs, int nIndex)
+        {
+        }
+        #endregion
+    }
+}
