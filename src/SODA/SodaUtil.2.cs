@@ -943,7 +943,7 @@ namespace SODA
             // then goes on to be removed.
             bool bRet = SodaUtil.handleNetTile(key);
             //net tile
-            if (bRet && tile.m_enumRewardPropType == enumRewardPropType.None) {
+            if (bRet && tile.m_enumRewardPropType == enumPROPTYPE.None) {
                 tile.m_bMatch3RemoveFlag = false;
                 return;
             }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Parse;
 
 namespace SODA
 {	
@@ -557,14 +556,14 @@ namespace SODA
 					for(int c = 0; c < m_tileMapInstance.MapSize.x; c++) //从左往右
 					{
 						int idx = (int)(m_tileMapInstance.MapSize.x*r+c);
-						Tile tile = layer_elem.Tiles[idx];
+						Tile tileNut = layer_elem.Tiles[idx];
 						
-						if(tile == null)
+						if(tileNut == null)
 						{
 							continue;
 						}
 						
-						if(!tile.m_strTag.Contains("nut"))
+						if(!tileNut.m_strTag.Contains("nut"))
 						{
 							continue;
 						}
@@ -610,10 +609,10 @@ namespace SODA
 							continue;
 						}
 						
-						Tile tile = layer_elem.Tiles[idx];
-						if(tile != null && isTileFishTargetEnable(tile) )
+						Tile tile_elem = layer_elem.Tiles[idx];
+						if(tile_elem != null && isTileFishTargetEnable(tile_elem) )
 						{
-							list_elem.Add(tile);
+							list_elem.Add(tile_elem);
 							continue;
 						}
 					}

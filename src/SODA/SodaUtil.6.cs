@@ -806,7 +806,7 @@ namespace SODA
         /// it, and counts only when the cell holds a plain element. The list is appended to, not
         /// cleared, so it must be empty on entry for index == key to hold during counting.
         /// </summary>
-        public static void getJointInfos(string strLayerName, ref List<JOINTINFO> listJointInfos, bool bBlackCocFlag)
+        public static void getJointInfos(string strLayerName, ref List<JOINTINFO> listJointInfos, bool bBlackCocFlag = false)
         {
             for (int r = 0; r < m_tileMapInstance.MapSize.y; r++)
             {

@@ -6,7 +6,6 @@ namespace SODA
 {
 	public partial class SodaUtil
 	{
-		public static TileMap m_tileMapInstance;
 		
 		
 		/// <summary>
