@@ -1,0 +1,9 @@
+/// <summary>
+/// What NoticePanelScript tells the player.
+/// </summary>
+public enum NoticeType {
+	FbNeedLogin,
+	HeartFull,
+	MaxLevel,
+	QuitGame
+}
