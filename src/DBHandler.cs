@@ -31,6 +31,8 @@ public class DBHandler : MonoBehaviour {
 
 	void Awake () {
 		instance = this;
+		// The managers' object lives through every scene load.
+		DontDestroyOnLoad(gameObject);
 	}
 
 	public bool musicOn {
