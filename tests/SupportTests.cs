@@ -1,46 +1,14 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 [Collection("engine")]
 public class SupportTests
 {
-	/// <summary>
-	/// A fresh player with an empty save folder, and the managers object as LoginScene holds it.
-	/// </summary>
-	static GameObject NewPlayer()
-	{
-		StandInPlayer.Reset();
-		StandInPlayer.PersistentDataPath = Path.Combine(Path.GetTempPath(), "support-" + Path.GetRandomFileName());
-		return Managers();
-	}
-
-	static GameObject Managers()
-	{
-		GameObject managers = new GameObject("Managers");
-		managers.AddComponent<DBHandler>();
-		managers.AddComponent<AudioManager>();
-		Object.DontDestroyOnLoad(managers);
-		StandInPlayer.Frame();
-		return managers;
-	}
-
-	/// <summary>
-	/// A restart keeps the player's path, so only what was saved comes back.
-	/// </summary>
-	static void Restart()
-	{
-		string path = StandInPlayer.PersistentDataPath;
-		StandInPlayer.Reset();
-		StandInPlayer.PersistentDataPath = path;
-		Managers();
-	}
-
 	[Fact]
 	public void SavedStateSurvivesARestart()
 	{
-		NewPlayer();
+		Play.Start();
 		DBHandler db = DBHandler.instance;
 		int gems = db.GetGemCount();
 		int hammers = db.GetGameItemCount("hammer");
@@ -51,7 +19,7 @@ public class SupportTests
 		db.ratePopSecond = 200;
 		db.iap = true;
 
-		Restart();
+		Play.Restart();
 
 		db = DBHandler.instance;
 		Assert.Equal(gems - Config.REFILL_HEART_GEM, db.GetGemCount());
@@ -76,7 +44,7 @@ public class SupportTests
 	[Fact]
 	public void NotificationReachesEachLiveObserverOnce()
 	{
-		NewPlayer();
+		Play.Start();
 		Listener twice = new GameObject().AddComponent<Listener>();
 		Listener gone = new GameObject().AddComponent<Listener>();
 		NotificationCenter.defaultCenter.AddObserver(twice, "OnPingNotification");
@@ -100,7 +68,7 @@ public class SupportTests
 	[Fact]
 	public void MutedSoundSilencesTheNextClick()
 	{
-		NewPlayer();
+		Play.Start();
 		AudioManager.instance.PlayButtonSound();
 		AudioManager.instance.PlayPopWindowSoundWithDelay(0.1f);
 		Assert.Equal(new[] { "button" }, StandInPlayer.SoundsPlayed);
@@ -114,7 +82,7 @@ public class SupportTests
 		Assert.Equal(2, StandInPlayer.SoundsPlayed.Count);
 
 		// The setting is kept, so after a restart sounds start muted.
-		Restart();
+		Play.Restart();
 		AudioManager.instance.PlayButtonSound();
 		Assert.Empty(StandInPlayer.SoundsPlayed);
 	}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Starts the player as the host does: a fresh engine with an empty save folder (under the test
+/// output), then LoginScene with the managers object.
+/// </summary>
+static class Play
+{
+	public static void Start()
+	{
+		StandInPlayer.Reset();
+		StandInPlayer.PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "saves", Guid.NewGuid().ToString("N"));
+		Boot();
+	}
+
+	/// <summary>A restart keeps the save folder, so only what was saved comes back.</summary>
+	public static void Restart()
+	{
+		string path = StandInPlayer.PersistentDataPath;
+		StandInPlayer.Reset();
+		StandInPlayer.PersistentDataPath = path;
+		Boot();
+	}
+
+	static void Boot()
+	{
+		StandInPlayer.LoadScene("LoginScene");
+		StandInPlayer.Frame();
+	}
+}
