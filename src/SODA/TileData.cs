@@ -2,20 +2,20 @@ using UnityEngine;
 
 namespace SODA
 {
-    /// <summary>
-    /// One kind of tile in a tile set. The tile-set file gives the tag (and, where not the
-    /// default, rotation, flips and order); every tile shares the one placeholder sprite, so a
-    /// tile is known by its tag.
-    /// </summary>
-    [System.Serializable]
-    public class TileData
-    {
-        public string Tag;
-        public float Rotation;
-        [System.NonSerialized]
-        public Sprite Sprite;
-        public bool FlipHorizontally;
-        public bool FlipVertically;
-        public int OrderInLayer;
-    }
+	/// <summary>
+	/// One entry of a tile set: what a new tile looks like and the tag it carries. A null Sprite
+	/// means no tile is created. The tile-set file gives the tag (and any rotation, flip or
+	/// order); the sprite is set after loading, every tile sharing the one placeholder.
+	/// </summary>
+	[System.Serializable]
+	public class TileData
+	{
+		public string Tag;
+		public float Rotation;
+		[System.NonSerialized]
+		public Sprite Sprite;
+		public bool FlipHorizontally;
+		public bool FlipVertically;
+		public int OrderInLayer;
+	}
 }

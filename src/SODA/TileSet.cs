@@ -2,9 +2,12 @@ using System.Collections.Generic;
 
 namespace SODA
 {
-    [System.Serializable]
-    public class TileSet
-    {
-        public List<TileData> TileList = new List<TileData>();
-    }
+	/// <summary>
+	/// A list of tile kinds. In set 0 the first six entries are the base elements.
+	/// </summary>
+	[System.Serializable]
+	public class TileSet
+	{
+		public List<TileData> TileList = new List<TileData>();
+	}
 }
