@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Resources folder and prefab/scene assets. Assets are read from
-// the Resources folder next to the assemblies (StandInPlayer.ResourcesPath): a GameObject from
-// <path>.json (the prefab format in the README), a Sprite, Texture2D or AudioClip when a file of
-// that name exists, a TextAsset from <path>.json or <path>.txt; anything else is null.
+// the Resources folder next to the assemblies (StandInPlayer.ResourcesPath): a GameObject (or a
+// component of its root) from <path>.json (the prefab format in the README), a Sprite, Texture2D
+// or AudioClip when a file of that name exists, a TextAsset from <path>.json or <path>.txt;
+// anything else is null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,6 +36,9 @@ namespace UnityEngine
 			if (file == null) return null;
 			bool json = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase);
 			if ((type == typeof(GameObject) || type == typeof(Object)) && json) return Prefab.Build(File.ReadAllText(file))[0];
+			// A prefab asked for as one of its components (a RectTransform or script field) is that
+			// component of the prefab's root, as in Unity.
+			if (typeof(Component).IsAssignableFrom(type) && json) return Prefab.Build(File.ReadAllText(file))[0].GetComponent(type);
 			if (type == typeof(TextAsset) || (type == typeof(Object) && file.EndsWith(".txt"))) return new TextAsset(File.ReadAllText(file));
 			if (json) return null;
 			if (type == typeof(Sprite)) return new Sprite { texture = new Texture2D(1, 1) };
