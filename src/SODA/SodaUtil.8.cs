@@ -167,7 +167,7 @@ namespace SODA
 						randomIndexs.Add(idx);
 					}
 				}
-				if(randomIndexs.Count == m_tileMapInstance.m_nCurMoves)
+				if(randomIndexs.Count == m_tileMapInstance.m_nCurMoves || randomIndexs.Count >= nMax)
 				{
 					break;
 				}
@@ -193,7 +193,7 @@ namespace SODA
 			// Keeps the on-screen move count in step; the chain stops once moves reach zero,
 			// otherwise the next tile follows after 0.2 seconds.
 			m_tileMapInstance.m_GameSceneUI.moveCount = m_tileMapInstance.m_nCurMoves;
-			if(m_tileMapInstance.m_nCurMoves <= 0)
+			if(m_tileMapInstance.m_nCurMoves <= 0 || nIndex >= randomIndexs.Count)
 			{
 				return;
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace SODA
@@ -94,7 +95,9 @@ namespace SODA
 			m_tileSetManager = TileSetManager.Load();
 			TextAsset levelText = Resources.Load<TextAsset>(string.Format("levels/level{0}", m_nLevelID));
 			LevelData levelData = JsonUtility.FromJson<LevelData>(levelText.text);
+			initSpriteMaterials();
 			buildLevel(levelData);
+			initLevelObjects();
 		}
 
 		void Start()
@@ -119,6 +122,7 @@ namespace SODA
 			updateInput();
 			updateSwapBack();
 			updateStep();
+			updateIdle();
 		}
 
 		#region build
@@ -461,6 +465,7 @@ namespace SODA
 		private void updateStep()
 		{
 			bool bBusy = removeMarkedTiles();
+			bBusy |= updateBlockers();
 			if (m_swapBackTile1 == null && !isTilesMoving())
 			{
 				SodaUtil.dropOldElement_newFunc();
@@ -557,16 +562,31 @@ namespace SODA
 		private void onGridStable()
 		{
 			if (m_bLevelEnd)
+			{
+				updateLevelEnd();
 				return;
+			}
 			if (m_bMoveInProgress)
 			{
 				m_bMoveInProgress = false;
 				onMoveSettled();
+				if (m_bLevelEnd)
+					return;
+				if (isTilesMoving())
+				{
+					// Wheels and gingermen are moving: the rest waits for the board to settle.
+					m_bGridStableFlag = false;
+					return;
+				}
 			}
 			if (isAllTargetsDone())
 			{
 				m_bLevelEnd = true;
 				onLevelWon();
+				return;
+			}
+			if (reshuffleIfStuck())
+			{
 				return;
 			}
 			if (m_nCurMoves <= 0 && !m_bOutOfMoves)
@@ -577,16 +597,52 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// The rules that follow each settled move (growth, creatures, wheels, bears): the
-		/// blockers' work.
+		/// The rules that follow each settled move, in order: the wheels turn; chocolate and
+		/// slime grow unless one of their kind was hit during the move; gingermen move (one that
+		/// escapes loses the level) and new ones appear. Bears are checked in every step.
 		/// </summary>
 		private void onMoveSettled()
 		{
+			SodaUtil.UpdateWheelElem();
+			if (!m_bRemoveNetTerrainFlag)
+			{
+				SodaUtil.growNetTerrain();
+			}
+			if (!m_bDelWhiteCocFlag)
+			{
+				SodaUtil.growWhiteCoc();
+			}
+			if (!m_bDelBlackCocFlag)
+			{
+				SodaUtil.growBlackCoc();
+			}
+			SodaUtil.resetGingermanFlag();
+			SodaUtil.updateGingerman();
+			if (m_enumGameStatus == enumGameStatus.STATUS_OVER_MICERUNAWAY)
+			{
+				m_bLevelEnd = true;
+				m_GameSceneUI.ShowOutMove(ref m_listTargetInfos, true);
+				return;
+			}
+			SodaUtil.updateGingerPos();
 		}
 
+		/// <summary>
+		/// Every target is met: the moves left turn into line pieces one by one (80 points
+		/// each), then the end of the level fires every special piece (updateLevelEnd) and only
+		/// then the level-complete panel opens.
+		/// </summary>
 		private void onLevelWon()
 		{
-			showLevelComplete();
+			m_bBonusTime = true;
+			List<Tile> tiles = new List<Tile>();
+			getAllBasicTiles(ref tiles);
+			if (m_nCurMoves > 0 && tiles.Count > 0)
+			{
+				SodaUtil.restMoveToProp();
+				return;
+			}
+			updateLevelEnd();
 		}
 
 		private void showLevelComplete()
@@ -618,8 +674,9 @@ namespace SODA
 
 		#region removal, score and targets
 		/// <summary>
-		/// Takes a tile off the board at once: its layer slot is cleared, its score added, its
-		/// goal counted, and it shrinks away.
+		/// Takes a tile of any layer off the board at once: its layer slot is cleared, its score
+		/// added, its goal counted, and it shrinks away. A nut leaves the count of nuts on the
+		/// board; a bottle piece raises the soda one row.
 		/// </summary>
 		public void removeTile(GameObject go)
 		{
@@ -634,6 +691,14 @@ namespace SODA
 				{
 					layer.Tiles[nKey] = null;
 				}
+			}
+			if (tile.m_strTag.Contains("nut"))
+			{
+				removeCurLevelNut(tile.m_strTag);
+			}
+			if (tile.isBottleElem())
+			{
+				SodaUtil.useSodaBottle(tile);
 			}
 
 			addScore(SodaUtil.getScore(go.tag));
@@ -839,43 +904,530 @@ namespace SODA
 		}
 		#endregion
 
-		#region blockers, creatures, shuffle and bonus (their rules fill these in)
+		#region blockers, creatures, shuffle and bonus
+		// Blockers whose tag ends in their level: a hit takes one level off (cookie3 to cookie2),
+		// the last level goes.
+		private static readonly string[] LAYERED_TAGS = { "ice", "cookie", "trans", "coc" };
+		// The layers whose tiles the rules mark for a hit (the elem layer has its own removal).
+		private static readonly string[] HIT_LAYER_NAMES = { "ice", "net", "netTerrain", "trans", "cookie", "coc" };
+		private const int SHUFFLE_TRIES = 50;
+
+		private Dictionary<string, int> m_dictCurNuts = new Dictionary<string, int>();
+		private int m_nMovesToPropTimers = 0;
+		private bool m_bBonusTime = false;
+		private bool m_bLevelCompleteShown = false;
+
+		private void initSpriteMaterials()
+		{
+			m_customSpriteMaterial = new Material(Shader.Find("Sprites/Custom"));
+			m_spriteDefaultMaterial = new Material(Shader.Find("Sprites/Default"));
+		}
+
+		/// <summary>
+		/// What the level places besides plain tiles: each wheel tile (the top-left cell of its
+		/// 2x2) becomes a WHEEL, each group of touching bear cells a BEAR; wheels and gingermen
+		/// put on their effect objects, and placed nuts count as nuts on the board.
+		/// </summary>
+		private void initLevelObjects()
+		{
+			TileLayer wheelLayer = m_dictTileLayers["wheel"];
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile wheelTile = wheelLayer.Tiles[i];
+				if (wheelTile != null)
+				{
+					WHEEL wheel = new WHEEL();
+					wheel.useGrids.Add(new Grid(wheelTile.m_nRow, wheelTile.m_nCol));
+					wheel.useGrids.Add(new Grid(wheelTile.m_nRow - 1, wheelTile.m_nCol));
+					wheel.useGrids.Add(new Grid(wheelTile.m_nRow, wheelTile.m_nCol + 1));
+					wheel.useGrids.Add(new Grid(wheelTile.m_nRow - 1, wheelTile.m_nCol + 1));
+					m_wheels.Add(wheel);
+					wheelTile.playWheelDefaultAction();
+				}
+				Tile tile = elemLayer.Tiles[i];
+				if (tile == null)
+				{
+					continue;
+				}
+				if (tile.m_strTag.Contains("nut"))
+				{
+					addCurLevelNuts(tile.m_strTag);
+				}
+				tile.playGingermanBreath();
+			}
+			initBears();
+		}
+
+		private void initBears()
+		{
+			TileLayer bearLayer = m_dictTileLayers["bear"];
+			int nWidth = (int)MapSize.x;
+			bool[] bSeen = new bool[bearLayer.Tiles.Length];
+			for (int i = 0; i < bearLayer.Tiles.Length; i++)
+			{
+				if (bearLayer.Tiles[i] == null || bSeen[i])
+				{
+					continue;
+				}
+				BEAR bear = new BEAR(false);
+				int nMinRow = int.MaxValue, nMinCol = int.MaxValue, nMaxRow = -1, nMaxCol = -1;
+				Stack<int> keys = new Stack<int>();
+				keys.Push(i);
+				bSeen[i] = true;
+				while (keys.Count > 0)
+				{
+					int nKey = keys.Pop();
+					int nRow = nKey / nWidth;
+					int nCol = nKey % nWidth;
+					bear.useGrids.Add(new Grid(nRow, nCol));
+					nMinRow = System.Math.Min(nMinRow, nRow);
+					nMaxRow = System.Math.Max(nMaxRow, nRow);
+					nMinCol = System.Math.Min(nMinCol, nCol);
+					nMaxCol = System.Math.Max(nMaxCol, nCol);
+					int[] sideKeys = { nCol > 0 ? nKey - 1 : -1, nCol < nWidth - 1 ? nKey + 1 : -1, nKey - nWidth, nKey + nWidth };
+					foreach (int nSide in sideKeys)
+					{
+						if (nSide >= 0 && nSide < bSeen.Length && !bSeen[nSide] && bearLayer.Tiles[nSide] != null)
+						{
+							bSeen[nSide] = true;
+							keys.Push(nSide);
+						}
+					}
+				}
+				bear.grid = new Grid(nMinRow, nMinCol);
+				bear.width = nMaxCol - nMinCol + 1;
+				bear.height = nMaxRow - nMinRow + 1;
+				bear.bHorizontalFlag = bear.width > bear.height;
+				bear.fCenterCol = (nMinCol + nMaxCol) / 2f;
+				bear.fCenterRow = (nMinRow + nMaxRow) / 2f;
+				m_bears.Add(bear);
+			}
+		}
+
+		/// <summary>
+		/// The step's work on the other layers: marked blockers take their hit, nuts that reached
+		/// the end of their drop chain are collected, bears whose cells are clear are found.
+		/// Returns whether anything changed.
+		/// </summary>
+		private bool updateBlockers()
+		{
+			bool bBusy = false;
+			foreach (string strName in HIT_LAYER_NAMES)
+			{
+				TileLayer layer = m_dictTileLayers[strName];
+				for (int i = 0; i < layer.Tiles.Length; i++)
+				{
+					Tile tile = layer.Tiles[i];
+					if (tile != null && tile.m_bIsNeedRemove)
+					{
+						hitLayerTile(layer, tile);
+						bBusy = true;
+					}
+				}
+			}
+
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile tile = elemLayer.Tiles[i];
+				if (tile != null && tile.m_strTag.Contains("nut") && tile.m_bStableFlag && tile.m_dropPath.Count == 0
+					&& SodaUtil.getNextDirKey(tile.m_nRow, tile.m_nCol) < 0)
+				{
+					removeTile(tile.gameObject);
+					bBusy = true;
+				}
+			}
+
+			SodaUtil.CheckBearFlag();
+			TileLayer bearLayer = m_dictTileLayers["bear"];
+			foreach (BEAR bear in m_bears)
+			{
+				Grid grid = bear.useGrids[0];
+				if (!bear.bFindFlag || bearLayer.Tiles[(int)(MapSize.x * grid.nRow + grid.nCol)] == null)
+				{
+					continue;
+				}
+				foreach (Grid bearGrid in bear.useGrids)
+				{
+					Tile tile = bearLayer.Tiles[(int)(MapSize.x * bearGrid.nRow + bearGrid.nCol)];
+					bearLayer.Tiles[(int)(MapSize.x * bearGrid.nRow + bearGrid.nCol)] = null;
+					LeanTween.scale(tile.gameObject, new Vector3(0.1f, 0.1f, 1f), 0.3f);
+					Destroy(tile.gameObject, 0.3f);
+				}
+				addScore(SodaUtil.getScore("bear"));
+				addTargetNum("bear", 1);
+				bBusy = true;
+			}
+			return bBusy;
+		}
+
+		/// <summary>
+		/// One hit on a marked blocker: a layered one (ice, cookie, trans, coc) loses a level,
+		/// the last level and the one-hit blockers (net, netTerrain, blackcoc) go and count. A hit
+		/// chocolate or slime stops its growth after this move.
+		/// </summary>
+		private void hitLayerTile(TileLayer layer, Tile tile)
+		{
+			string strTag = tile.gameObject.tag;
+			if (strTag == "blackcoc")
+			{
+				m_bDelBlackCocFlag = true;
+			}
+			else if (strTag.StartsWith("coc"))
+			{
+				m_bDelWhiteCocFlag = true;
+			}
+			else if (strTag == "netTerrain")
+			{
+				m_bRemoveNetTerrainFlag = true;
+			}
+			playBreakSound(strTag);
+
+			string strLowerTag = getLowerLevelTag(strTag);
+			if (strLowerTag == null)
+			{
+				removeTile(tile.gameObject);
+				return;
+			}
+			addScore(SodaUtil.getScore(strTag));
+			placeLayerTile(layer, (int)(MapSize.x * tile.m_nRow + tile.m_nCol), strLowerTag);
+		}
+
+		/// <summary>
+		/// The tag one level down (cookie3 gives cookie2), or null for a last level or a one-hit
+		/// blocker.
+		/// </summary>
+		public static string getLowerLevelTag(string strTag)
+		{
+			foreach (string strBase in LAYERED_TAGS)
+			{
+				int nLevel;
+				if (strTag.StartsWith(strBase) && int.TryParse(strTag.Substring(strBase.Length), out nLevel) && nLevel > 1)
+				{
+					return strBase + (nLevel - 1);
+				}
+			}
+			return null;
+		}
+
+		private void playBreakSound(string strTag)
+		{
+			if (strTag.StartsWith("net"))
+				AudioManager.instance.PlayNetBreakSound();
+			else if (strTag.StartsWith("trans"))
+				AudioManager.instance.PlayBeeGlueSound();
+			else if (strTag.StartsWith("cookie"))
+				AudioManager.instance.PlayBoxBreakSound();
+			else if (strTag.Contains("coc"))
+				AudioManager.instance.PlayChocolateBreakSound();
+			else if (strTag.StartsWith("ice"))
+				AudioManager.instance.PlayIceBreakSound(1);
+		}
+
+		/// <summary>
+		/// Puts a new tile of the tag on a layer's cell, in place of the one there.
+		/// </summary>
+		private Tile placeLayerTile(TileLayer layer, int nKey, string strTag)
+		{
+			int nRow = nKey / (int)MapSize.x;
+			int nCol = nKey % (int)MapSize.x;
+			Tile tile = SodaUtil.getTileByTag(strTag);
+			tile.transform.parent = layer.transform;
+			tile.m_nRow = nRow;
+			tile.m_nCol = nCol;
+			tile.gameObject.name = "Tile_" + nCol + "_" + nRow;
+			tile.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
+			tile.GetComponent<SpriteRenderer>().material = m_customSpriteMaterial;
+			Tile oldTile = layer.Tiles[nKey];
+			if (oldTile != null)
+			{
+				oldTile.m_bHasRemoved = true;
+				Destroy(oldTile.gameObject);
+			}
+			layer.Tiles[nKey] = tile;
+			return tile;
+		}
+
+		/// <summary>
+		/// Nuts of the tag on the board now: the spawn rule compares it with the level's limit
+		/// and with the goal still to collect.
+		/// </summary>
 		public int getCurLevelNuts(string strTag)
 		{
-			return 0;
+			int nCount;
+			m_dictCurNuts.TryGetValue(strTag, out nCount);
+			return nCount;
 		}
 
 		public void addCurLevelNuts(string strTag)
 		{
+			m_dictCurNuts[strTag] = getCurLevelNuts(strTag) + 1;
 		}
 
+		private void removeCurLevelNut(string strTag)
+		{
+			m_dictCurNuts[strTag] = System.Math.Max(0, getCurLevelNuts(strTag) - 1);
+		}
+
+		/// <summary>
+		/// A wheel piece has reached its new corner: object[2]{Tile, TILEPOINT corner}.
+		/// </summary>
 		public void delayResetScale(object obj)
 		{
+			object[] objs = obj as object[];
+			Tile tile = objs[0] as Tile;
+			TILEPOINT corner = objs[1] as TILEPOINT;
+			if (tile == null)
+			{
+				return;
+			}
+			tile.transform.localScale = new Vector3(1f, 1f, 1f);
+			tile.transform.position = corner.pos;
+			tile.m_bStableFlag = true;
 		}
 
+		/// <summary>
+		/// Slime covers the cell's element, which stays under it.
+		/// </summary>
 		public void handleGrowNetTerrain(int nKey)
 		{
+			placeLayerTile(m_dictTileLayers["netTerrain"], nKey, "netTerrain");
 		}
 
+		/// <summary>
+		/// coc2 thickens the coc1 on the cell; coc1 and blackcoc take the cell of its element.
+		/// </summary>
 		public void handleGrowCOC(int nKey, string strTag)
 		{
+			if (strTag != "coc2")
+			{
+				TileLayer elemLayer = m_dictTileLayers["elem"];
+				Tile tile = elemLayer.Tiles[nKey];
+				if (tile != null)
+				{
+					elemLayer.Tiles[nKey] = null;
+					tile.m_bHasRemoved = true;
+					if (tile.m_strTag.Contains("nut"))
+					{
+						removeCurLevelNut(tile.m_strTag);
+					}
+					Destroy(tile.gameObject);
+				}
+			}
+			placeLayerTile(m_dictTileLayers["coc"], nKey, strTag);
 		}
 
+		/// <summary>
+		/// The second half of a shuffle flight, object[]{Tile, TILEPOINT scatter, TILEPOINT
+		/// final}: after the delay the tile flies to its final place.
+		/// </summary>
 		public void delayShuffle(object obj, float fDelay)
 		{
+			StartCoroutine(shuffleToFinal(obj as object[], fDelay));
 		}
 
+		private IEnumerator shuffleToFinal(object[] objs, float fDelay)
+		{
+			yield return new WaitForSeconds(fDelay);
+			Tile tile = objs[0] as Tile;
+			TILEPOINT final = objs[2] as TILEPOINT;
+			if (tile == null)
+			{
+				yield break;
+			}
+			float fTime = SodaUtil.getShuffleTime1(Vector3.Distance(tile.transform.position, final.pos));
+			LeanTween.move(tile.gameObject, final.pos, fTime).setOnComplete(SodaUtil.resetSuffleTileFlag).setOnCompleteParam(tile.gameObject);
+		}
+
+		/// <summary>
+		/// A plain element (one of the six base tags, no special piece) that can move.
+		/// </summary>
 		public bool isBaseElem(int nKey)
 		{
+			Tile tile = m_dictTileLayers["elem"].Tiles[nKey];
+			if (tile == null || tile.m_bIsNeedRemove || tile.m_enumPropType != enumPROPTYPE.PropType_NULL || !tile.isCanMove())
+			{
+				return false;
+			}
+			List<TileData> baseList = m_tileSetManager.TileSets[0].TileList;
+			for (int i = 0; i < 6 && i < baseList.Count; i++)
+			{
+				if (baseList[i].Tag == tile.m_strTag)
+				{
+					return true;
+				}
+			}
 			return false;
 		}
 
 		public void getAllBasicTiles(ref List<Tile> tiles)
 		{
+			tiles.Clear();
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				if (isBaseElem(i))
+				{
+					tiles.Add(elemLayer.Tiles[i]);
+				}
+			}
 		}
 
+		/// <summary>
+		/// A settled board with no move reshuffles its plain elements. Returns whether it did.
+		/// </summary>
+		private bool reshuffleIfStuck()
+		{
+			Tile tile1, tile2;
+			if (m_enumGameStatus != enumGameStatus.STATUS_RUNNING || SodaUtil.isMatch3Enable(out tile1, out tile2, false))
+			{
+				return false;
+			}
+			return shuffleBoard();
+		}
+
+		/// <summary>
+		/// Pairs the plain elements at random and swaps each pair, until the board has a move and
+		/// no ready line or square; then the pairs fly to their new places (SuffleSwapTwoTile,
+		/// the odd one out SuffleSingleTile). Returns false when no such arrangement was found.
+		/// </summary>
+		private bool shuffleBoard()
+		{
+			List<Tile> tiles = new List<Tile>();
+			getAllBasicTiles(ref tiles);
+			if (tiles.Count < 2)
+			{
+				return false;
+			}
+			for (int nTry = 0; nTry < SHUFFLE_TRIES; nTry++)
+			{
+				for (int i = tiles.Count - 1; i > 0; i--)
+				{
+					int j = Random.Range(0, i + 1);
+					Tile tmp = tiles[i];
+					tiles[i] = tiles[j];
+					tiles[j] = tmp;
+				}
+				for (int i = 0; i + 1 < tiles.Count; i += 2)
+				{
+					Tile tile1 = tiles[i];
+					Tile tile2 = tiles[i + 1];
+					SodaUtil.swapTileInMemory(ref tile1, ref tile2);
+				}
+				Tile hint1, hint2;
+				if (isQuietBoard() && SodaUtil.isMatch3Enable(out hint1, out hint2, false))
+				{
+					for (int i = 0; i + 1 < tiles.Count; i += 2)
+					{
+						Tile tile1 = tiles[i];
+						Tile tile2 = tiles[i + 1];
+						SodaUtil.SuffleSwapTwoTile(ref tile1, ref tile2);
+					}
+					if (tiles.Count % 2 == 1)
+					{
+						Tile tile = tiles[tiles.Count - 1];
+						SodaUtil.SuffleSingleTile(ref tile);
+					}
+					m_bGridStableFlag = false;
+					m_fStableTime = 0f;
+					return true;
+				}
+				for (int i = 0; i + 1 < tiles.Count; i += 2)
+				{
+					Tile tile1 = tiles[i];
+					Tile tile2 = tiles[i + 1];
+					SodaUtil.swapTileInMemory(ref tile1, ref tile2);
+				}
+			}
+			return false;
+		}
+
+		private bool isQuietBoard()
+		{
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			List<Tile> square = new List<Tile>();
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile tile = elemLayer.Tiles[i];
+				if (tile != null && (SodaUtil.checkSelfMatch(tile) || SodaUtil.getSquareChain(ref tile, ref square)))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The leftover-move chain's timer: after the delay the next move becomes a line piece.
+		/// </summary>
 		public void handleMovesToPropTimer(float fDelay, List<Tile> allBasicTiles, List<int> randomIndexs, int nIndex)
 		{
+			m_nMovesToPropTimers++;
+			StartCoroutine(movesToPropTimer(fDelay, allBasicTiles, randomIndexs, nIndex));
+		}
+
+		private IEnumerator movesToPropTimer(float fDelay, List<Tile> allBasicTiles, List<int> randomIndexs, int nIndex)
+		{
+			yield return new WaitForSeconds(fDelay);
+			SodaUtil.handleMovesToProp(allBasicTiles, randomIndexs, nIndex);
+			m_nMovesToPropTimers--;
+			if (m_nMovesToPropTimers == 0)
+			{
+				// The chain is over: the next settle fires the pieces.
+				m_bGridStableFlag = false;
+				m_fStableTime = 0f;
+			}
+		}
+
+		/// <summary>
+		/// Each settle after a won level: once the leftover moves are converted, every special
+		/// piece that can fire is fired (useAutoProp), again after each settle while any is left;
+		/// then the level-complete panel opens.
+		/// </summary>
+		private void updateLevelEnd()
+		{
+			if (!m_bBonusTime || m_bLevelCompleteShown || m_nMovesToPropTimers > 0)
+			{
+				return;
+			}
+			if (!m_bUseAutoPropFinished || hasPropToFire())
+			{
+				m_bAutoRowProp = true;
+				SodaUtil.useAutoProp();
+				if (!m_bGridStableFlag)
+				{
+					return;
+				}
+			}
+			m_bLevelCompleteShown = true;
+			showLevelComplete();
+		}
+
+		private bool hasPropToFire()
+		{
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile tile = elemLayer.Tiles[i];
+				if (tile != null && tile.isCanMoveProp() && !tile.m_bIsNeedRemove)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// A settled board's idle animations: a nut wobbles, a gingerman blinks, now and then.
+		/// </summary>
+		private void updateIdle()
+		{
+			if (m_bGridStableFlag && !m_bLevelEnd)
+			{
+				SodaUtil.NutRandomAni();
+				SodaUtil.gingerManRandomBlink();
+			}
 		}
 		#endregion
 	}
