@@ -117,6 +117,13 @@ public class DBHandler : MonoBehaviour {
 		SetInt(KEY_LIFE, Mathf.Min(GetLife() + 1, MAX_LIFE));
 	}
 
+	/// <summary>
+	/// Spends the heart a level start costs; none is spent below zero.
+	/// </summary>
+	public void useOneLife () {
+		SetInt(KEY_LIFE, Mathf.Max(GetLife() - 1, 0));
+	}
+
 	public LifeInfo GetLifeInfo () {
 		LifeInfo lifeInfo = new LifeInfo();
 		lifeInfo.lifeCount = GetLife();

@@ -1,0 +1,175 @@
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The screens outside the board, driven by clicks as a player reaches them.
+/// </summary>
+[Collection("engine")]
+public class MenuTests
+{
+	static string Text(string path) { return StandInPlayer.Find(path).GetComponent<Text>().text; }
+
+	static void Click(string path) { StandInPlayer.Click(path); StandInPlayer.Step(0.1f); }
+
+	/// <summary>A new player who chose to play as a guest, on the level select.</summary>
+	static void Guest()
+	{
+		Play.Start();
+		Click("Canvas/GuestButton");
+	}
+
+	[Fact]
+	public void GuestLoadsTheLevelSelect()
+	{
+		Guest();
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		Assert.Equal("20", Text("Canvas/GemButton/Text"));
+		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
+		Assert.Equal("7", Text("Canvas/Levels/Level7/Text"));
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
+	[Fact]
+	public void ALevelCostsAHeartAndNeedsOne()
+	{
+		Guest();
+		Click("Canvas/Levels/Level" + (Config.LEVEL_COUNT + 1));
+		Assert.Equal("More levels will come soon!", Text("Canvas/NoticePanel(Clone)/Description"));
+
+		for (int i = 0; i < 5; i++) DBHandler.instance.useOneLife();
+		Click("Canvas/Levels/Level1");
+		Assert.NotNull(StandInPlayer.Find("Canvas/RefillHeartPanel(Clone)"));
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+
+		DBHandler.instance.addOneLife();
+		Click("Canvas/Levels/Level2");
+		Assert.Equal(0, DBHandler.instance.GetLifeInfo().lifeCount);
+		Assert.Equal(2, RamData.level);
+		Assert.Equal("GameScene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void InfoPanelTogglesNotificationsAndOpensMail()
+	{
+		Guest();
+		Click("Canvas/InfoButton");
+		Assert.NotNull(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
+		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+
+		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		Assert.False(DBHandler.instance.notification);
+		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
+		Assert.DoesNotContain("global", ParseInstallation.CurrentInstallation.Channels);
+		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		Assert.True(DBHandler.instance.notification);
+		Assert.Contains("global", ParseInstallation.CurrentInstallation.Channels);
+
+		Click("Canvas/InfoPanel(Clone)/MailButton");
+		Assert.StartsWith("mailto:support@", StandInPlayer.OpenedUrls[0]);
+	}
+
+	[Fact]
+	public void RatingPaysItsBonusOnce()
+	{
+		Guest();
+		string[] texts = { "Like this game? Rate now?", "Rate the game five stars now?", "Rate five stars now and you will get " + Config.RATE_BONUS_GEM + " gems!" };
+		foreach (string text in texts)
+		{
+			Click("Canvas/RateButton");
+			Assert.Equal(text, Text("Canvas/RatePanel(Clone)/Description"));
+			Click("Canvas/RatePanel(Clone)/CloseButton");
+			StandInPlayer.Step(1f);
+		}
+		Click("Canvas/RateButton");
+		Click("Canvas/RatePanel(Clone)/RateButton");
+		Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
+		Assert.Equal((20 + Config.RATE_BONUS_GEM).ToString(), Text("Canvas/GemButton/Text"));
+		Assert.True(DBHandler.instance.rated);
+		Assert.Single(StandInPlayer.OpenedUrls);
+		StandInPlayer.Step(1f);
+
+		Click("Canvas/RateButton");
+		Click("Canvas/RatePanel(Clone)/RateButton");
+		Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
+		Assert.Single(StandInPlayer.OpenedUrls);
+	}
+
+	[Fact]
+	public void RefillingHeartsCostsGems()
+	{
+		Guest();
+		Click("Canvas/HeartButton");
+		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Assert.Equal("Your heart is full!", Text("Canvas/NoticePanel(Clone)/Description"));
+		Click("Canvas/NoticePanel(Clone)/CloseButton");
+
+		DBHandler.instance.useOneLife();
+		DBHandler.instance.AddGem(Config.REFILL_HEART_GEM - 21);
+		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Assert.NotNull(StandInPlayer.Find("Canvas/ShopPanel(Clone)"));
+		Assert.Equal(4, DBHandler.instance.GetLifeInfo().lifeCount);
+
+		DBHandler.instance.AddGem(1);
+		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Assert.Equal(0, DBHandler.instance.GetGemCount());
+		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
+		StandInPlayer.Step(1f);
+		Assert.Null(StandInPlayer.Find("Canvas/RefillHeartPanel(Clone)"));
+		Assert.Contains("heart_full", StandInPlayer.SoundsPlayed);
+
+		Click("Canvas/HeartButton");
+		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Assert.Equal("You must connect to Facebook first!", Text("Canvas/NoticePanel(Clone)/Description"));
+	}
+
+	[Fact]
+	public void NoticeOkQuitsOrLogsIn()
+	{
+		Guest();
+		Click("Canvas/BackButton");
+		Assert.Equal("Do you want to quit the game now?", Text("Canvas/NoticePanel(Clone)/Description"));
+		Assert.Equal("Quit", Text("Canvas/NoticePanel(Clone)/OkButton/Text"));
+		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Assert.True(StandInPlayer.QuitRequested);
+		StandInPlayer.Step(1f);
+
+		Click("Canvas/HeartButton");
+		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Assert.True(FB.IsLoggedIn);
+	}
+
+	[Fact]
+	public void UnpaidPurchaseShowsTheFailure()
+	{
+		Guest();
+		Click("Canvas/GemButton");
+		Assert.Equal("55 gems", Text("Canvas/ShopPanel(Clone)/Rows/Row1/Gems"));
+		Assert.Equal("$4.99", Text("Canvas/ShopPanel(Clone)/Rows/Row1/Price"));
+		Assert.NotNull(StandInPlayer.Find("Canvas/ShopPanel(Clone)/Rows/Row5"));
+
+		Click("Canvas/ShopPanel(Clone)/Rows/Row1");
+		Assert.Equal("Purchase failed", Text("Canvas/ShopPanel(Clone)/Message"));
+		Assert.Equal("20", Text("Canvas/ShopPanel(Clone)/GemCount"));
+		Assert.Equal(20, DBHandler.instance.GetGemCount());
+	}
+
+	[Fact]
+	public void SettingsAndGemsSurviveARestart()
+	{
+		Guest();
+		Click("Canvas/InfoButton");
+		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		DBHandler.instance.useOneLife();
+		Click("Canvas/HeartButton");
+		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+
+		Play.Restart();
+		Click("Canvas/GuestButton");
+		Assert.Equal((20 - Config.REFILL_HEART_GEM).ToString(), Text("Canvas/GemButton/Text"));
+		Click("Canvas/InfoButton");
+		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
+	}
+}
