@@ -354,6 +354,7 @@ public class GameSceneUIScript : MonoBehaviour {
     {
         // One life is added before the completion panel is built.
         DBHandler.instance.addOneLife();
+        ParseHandler.instance.SaveScore(RamData.level, score);
         LevelCompleteScript.CreateAndShow(transform, starCount, score);
     }
 

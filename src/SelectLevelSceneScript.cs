@@ -3,16 +3,21 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Level select: a button per shipped level (and one past them, for levels to come), the gem and
-/// heart counts, and the buttons that open the menu panels.
+/// heart counts, the buttons that open the menu panels, and the friends' heart requests and gifts
+/// (a click on one answers it).
 /// </summary>
 public class SelectLevelSceneScript : MonoBehaviour {
 	public Text gemText;
 	public Text heartText;
 	public GameObject levelButtonPrefab;
 	public RectTransform levelContainer;
+	public GameObject messageRowPrefab;
+	public RectTransform messageContainer;
 
 	private void Start () {
 		NotificationCenter.defaultCenter.AddObserver(this, "OnPurchaseDoneNotifycation");
+		NotificationCenter.defaultCenter.AddObserver(this, "OnMessageNotifictation");
+		NotificationCenter.defaultCenter.AddObserver(this, "OnFBLogoutNotifictation");
 		for (int i = 0; i <= Config.LEVEL_COUNT; i++) {
 			int level = i + 1;
 			RectTransform button = Instantiate<GameObject>(this.levelButtonPrefab).transform as RectTransform;
@@ -23,6 +28,10 @@ public class SelectLevelSceneScript : MonoBehaviour {
 			button.GetComponent<Button>().onClick.AddListener(() => OnLevelClicked(level));
 		}
 		OnPurchaseDoneNotifycation();
+		OnMessageNotifictation();
+		if (FB.IsLoggedIn) {
+			FBHandler.instance.CheckIncomingMessage();
+		}
 	}
 
 	private void OnDestroy () {
@@ -32,6 +41,57 @@ public class SelectLevelSceneScript : MonoBehaviour {
 	public void OnPurchaseDoneNotifycation () {
 		this.gemText.text = DBHandler.instance.GetGemCount().ToString();
 		this.heartText.text = DBHandler.instance.GetLifeInfo().lifeCount.ToString();
+	}
+
+	public void OnMessageNotifictation () {
+		foreach (Transform child in this.messageContainer) {
+			Destroy(child.gameObject);
+		}
+		int i = 0;
+		foreach (FBMessage message in FBHandler.instance.messages.Values) {
+			FBMessage answered = message;
+			RectTransform row = Instantiate<GameObject>(this.messageRowPrefab).transform as RectTransform;
+			row.name = "Message" + i;
+			row.SetParent(this.messageContainer, false);
+			row.gameObject.SetActive(true);
+			row.anchoredPosition = new Vector2(0, -i++ * 80);
+			row.GetComponentInChildren<Text>().text = message.fromName + (IsGift(message) ? " sent you a heart" : " asks for a heart");
+			row.GetComponent<Button>().onClick.AddListener(() => OnMessageClicked(answered));
+		}
+	}
+
+	/// <summary>
+	/// Logging out drops the messages without a message notification.
+	/// </summary>
+	public void OnFBLogoutNotifictation () {
+		OnMessageNotifictation();
+	}
+
+	/// <summary>
+	/// A gift adds a heart; a request is answered with a heart. Either way the message is deleted.
+	/// </summary>
+	public void OnMessageClicked (FBMessage message) {
+		AudioManager.instance.PlayButtonSound();
+		if (IsGift(message)) {
+			DBHandler.instance.addOneLife();
+			OnPurchaseDoneNotifycation();
+		} else {
+			FBHandler.instance.SendHeart(new string[] { message.from });
+		}
+		FBHandler.instance.DeleteMessage(message.messageId);
+	}
+
+	private bool IsGift (FBMessage message) {
+		return message.data.IndexOf(Config.FB_SENDHEART_KEY) >= 0;
+	}
+
+	public void OnInviteClicked () {
+		AudioManager.instance.PlayButtonSound();
+		if (!FB.IsLoggedIn) {
+			NoticePanelScript.CreateAndShow(transform, NoticeType.FbNeedLogin);
+		} else {
+			FBHandler.instance.InviteFriends();
+		}
 	}
 
 	public void OnLevelClicked (int level) {

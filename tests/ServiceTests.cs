@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using OnePF;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Facebook, scores, purchases and ads through their stand-ins, as the screens reach them.
+/// </summary>
+[Collection("engine")]
+public class ServiceTests
+{
+	static string Text(string path) { return StandInPlayer.Find(path).GetComponent<Text>().text; }
+
+	static void Click(string path) { StandInPlayer.Click(path); StandInPlayer.Step(0.1f); }
+
+	/// <summary>Signs in (or out and in again) as a user of the stand-in's graph, from the info panel.</summary>
+	static void LoginAs(string fbId)
+	{
+		Environment.SetEnvironmentVariable("FB_STANDIN_USER", fbId);
+		try
+		{
+			Click("Canvas/InfoButton");
+			if (FB.IsLoggedIn) Click("Canvas/InfoPanel(Clone)/FBButton");
+			Click("Canvas/InfoPanel(Clone)/FBButton");
+			StandInPlayer.Step(0.2f);
+			Click("Canvas/InfoPanel(Clone)/CloseButton");
+			StandInPlayer.Step(0.6f);
+		}
+		finally { Environment.SetEnvironmentVariable("FB_STANDIN_USER", null); }
+	}
+
+	[Fact]
+	public void FacebookLoginSyncsScoresThenOpensTheLevelSelect()
+	{
+		Play.Start();
+		Environment.SetEnvironmentVariable("FB_STANDIN_USER", "nobody");
+		try { StandInPlayer.Click("Canvas/FbButton"); }
+		finally { Environment.SetEnvironmentVariable("FB_STANDIN_USER", null); }
+		Assert.NotNull(StandInPlayer.Find("Canvas/LoadingUI"));
+		StandInPlayer.Step(0.2f);
+		Assert.Null(StandInPlayer.Find("Canvas/LoadingUI"));
+		Assert.Equal("LoginScene", Application.loadedLevelName);
+
+		Parse.ParseObject score = new Parse.ParseObject("Score");
+		score["fbId"] = "1002"; score["level"] = 3; score["score"] = 700;
+		score.SaveAsync();
+		StandInPlayer.Click("Canvas/FbButton");
+		Assert.NotNull(StandInPlayer.Find("Canvas/LoadingUI"));
+		StandInPlayer.Step(0.2f);
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		Assert.Equal("Ann Baker", FBHandler.instance.user.name);
+		Assert.Equal(new[] { "1002", "1003" }, FBHandler.instance.friends.Keys);
+		Assert.Equal(700, ParseHandler.instance.GetScores(3)["1002"]);
+	}
+
+	[Fact]
+	public void InfoPanelConnectsAndLogsOut()
+	{
+		Play.Start();
+		Click("Canvas/GuestButton");
+		Click("Canvas/InfoButton");
+		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Click("Canvas/InfoPanel(Clone)/FBButton");
+		StandInPlayer.Step(0.2f);
+		Assert.Equal("Logout", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Assert.Equal(2, FBHandler.instance.friends.Count);
+
+		Click("Canvas/InfoPanel(Clone)/FBButton");
+		Assert.False(FB.IsLoggedIn);
+		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Assert.Empty(FBHandler.instance.friends);
+		Assert.Empty(FBHandler.instance.messages);
+		Assert.Empty(FBHandler.instance.avatars);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
+	[Fact]
+	public void HeartsTravelBetweenFriends()
+	{
+		Play.Start();
+		Click("Canvas/GuestButton");
+		LoginAs("1002");
+		Click("Canvas/HeartButton");
+		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Click("Canvas/InviteButton");
+
+		// Ann, a friend of Ben's, answers his ask with a heart; his invite is no heart message.
+		LoginAs("1001");
+		Assert.Single(FBHandler.instance.messages);
+		Assert.Equal("Ben Carter asks for a heart", Text("Canvas/Messages/Message0/Text"));
+		string inbox = null;
+		FB.API("/me/apprequests", Facebook.HttpMethod.GET, r => inbox = r.Text);
+		StandInPlayer.Step(0.1f);
+		Assert.Contains("is smashing", inbox);
+		Click("Canvas/Messages/Message0");
+		Assert.Empty(FBHandler.instance.messages);
+		Assert.Null(StandInPlayer.Find("Canvas/Messages/Message0"));
+
+		// Ben accepts the heart; the request is gone from the graph.
+		LoginAs("1002");
+		DBHandler.instance.useOneLife();
+		Assert.Equal("Ann Baker sent you a heart", Text("Canvas/Messages/Message0/Text"));
+		Click("Canvas/Messages/Message0");
+		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
+		FB.API("/me/apprequests", Facebook.HttpMethod.GET, r => inbox = r.Text);
+		StandInPlayer.Step(0.1f);
+		Assert.DoesNotContain("heart", inbox);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
+	[Fact]
+	public void PaidGemsAreCreditedOnceConsumed()
+	{
+		Play.Start();
+		Click("Canvas/GuestButton");
+		OpenIAB.StandInPaying = true;
+		Click("Canvas/GemButton");
+		Click("Canvas/ShopPanel(Clone)/Rows/Row2");
+		// The gems, and the first purchase's reward once.
+		Assert.Equal(20 + IabScript.GEMS[2] + 20, DBHandler.instance.GetGemCount());
+		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Text("Canvas/ShopPanel(Clone)/GemCount"));
+		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Text("Canvas/GemButton/Text"));
+		Click("Canvas/ShopPanel(Clone)/Rows/Row0");
+		int gems = 20 + IabScript.GEMS[2] + 20 + IabScript.GEMS[0];
+		Assert.Equal(gems, DBHandler.instance.GetGemCount());
+
+		// The game ends after the store took the payment but before it answered; the next start
+		// consumes the purchase and credits it.
+		IabScript.instance.Purchase(1);
+		UnityEngine.Object.DestroyImmediate(DBHandler.instance.gameObject);
+		StandInPlayer.Step(0.1f);
+		Assert.Equal(gems, PlayerPrefs.GetInt("gem"));
+		StandInPlayer.LoadScene("LoginScene");
+		StandInPlayer.Step(0.2f);
+		Assert.Equal(gems + IabScript.GEMS[1], DBHandler.instance.GetGemCount());
+	}
+}
