@@ -1,19 +1,43 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace SODA
 {
 	/// <summary>
-	/// Per-level drop and score parameters.
+	/// Per-level drop and score parameters, read once from Resources "levels/levelparams" (a
+	/// JSON object whose listLevels holds one LevelParam per shipped level).
 	/// </summary>
+	[System.Serializable]
 	public class LevelDropParamLoader
 	{
+		public const string PARAMS_PATH = "levels/levelparams";
 		private static LevelDropParamLoader m_instance;
+
+		public List<LevelParam> listLevels = new List<LevelParam>();
 
 		public static LevelDropParamLoader getInstance()
 		{
 			if (m_instance == null)
 			{
-				m_instance = new LevelDropParamLoader();
+				TextAsset text = Resources.Load<TextAsset>(PARAMS_PATH);
+				m_instance = JsonUtility.FromJson<LevelDropParamLoader>(text.text);
 			}
 			return m_instance;
+		}
+
+		/// <summary>
+		/// Throws for a level that is not shipped.
+		/// </summary>
+		public LevelParam getLevelParam(int nLevelID)
+		{
+			foreach (LevelParam param in listLevels)
+			{
+				if (param.nLevelID == nLevelID)
+				{
+					return param;
+				}
+			}
+			throw new KeyNotFoundException("no parameters for level " + nLevelID);
 		}
 
 		/// <summary>
@@ -21,7 +45,7 @@ namespace SODA
 		/// </summary>
 		public float getCurLevelStarsPercent(int nLevelID, int nStar)
 		{
-			return nStar / 3f;
+			return getLevelParam(nLevelID).listStars[nStar - 1];
 		}
 
 		/// <summary>
@@ -29,7 +53,8 @@ namespace SODA
 		/// </summary>
 		public int getRefreshNutValue(int nLevelID, string strNutTag)
 		{
-			return 0;
+			LevelParam param = getLevelParam(nLevelID);
+			return strNutTag == "nut1" ? param.nNut1 : param.nNut2;
 		}
 
 		/// <summary>
@@ -37,7 +62,7 @@ namespace SODA
 		/// </summary>
 		public int getRefreshGingerManValue(int nLevelID)
 		{
-			return 0;
+			return getLevelParam(nLevelID).nGingerMan;
 		}
 	}
 }
