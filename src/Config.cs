@@ -21,12 +21,6 @@ public static class Config {
 		{ "hammer", new GameItem { name = "Hammer", description = "Smash any one piece or blocker.", cost = 6, iconPath = "sprites/items/hammer" } },
 	};
 
-	/// <summary>
-	/// Levels shipped in Resources/levels; the level select shows one more, which announces more
-	/// levels to come.
-	/// </summary>
-	public const int LEVEL_COUNT = 6;
-
 	public const int RATE_BONUS_GEM = 10;
 	public const int REFILL_HEART_GEM = 10;
 	public const int ADD5MOVES_GEM = 9;

@@ -14,11 +14,17 @@ public class SelectLevelSceneScript : MonoBehaviour {
 	public GameObject messageRowPrefab;
 	public RectTransform messageContainer;
 
+	/// <summary>
+	/// The levels shipped in the board's level data.
+	/// </summary>
+	private int mLevelCount;
+
 	private void Start () {
 		NotificationCenter.defaultCenter.AddObserver(this, "OnPurchaseDoneNotifycation");
 		NotificationCenter.defaultCenter.AddObserver(this, "OnMessageNotifictation");
 		NotificationCenter.defaultCenter.AddObserver(this, "OnFBLogoutNotifictation");
-		for (int i = 0; i <= Config.LEVEL_COUNT; i++) {
+		mLevelCount = SODA.LevelDropParamLoader.getInstance().listLevels.Count;
+		for (int i = 0; i <= mLevelCount; i++) {
 			int level = i + 1;
 			RectTransform button = Instantiate<GameObject>(this.levelButtonPrefab).transform as RectTransform;
 			button.name = "Level" + level;
@@ -96,7 +102,7 @@ public class SelectLevelSceneScript : MonoBehaviour {
 
 	public void OnLevelClicked (int level) {
 		AudioManager.instance.PlayButtonSound();
-		if (level > Config.LEVEL_COUNT) {
+		if (level > mLevelCount) {
 			NoticePanelScript.CreateAndShow(transform, NoticeType.MaxLevel);
 		} else if (DBHandler.instance.GetLifeInfo().lifeCount == 0) {
 			RefillHeartScript.CreateAndShow(transform);

@@ -35,7 +35,7 @@ public class MenuTests
 	public void ALevelCostsAHeartAndNeedsOne()
 	{
 		Guest();
-		Click("Canvas/Levels/Level" + (Config.LEVEL_COUNT + 1));
+		Click("Canvas/Levels/Level" + (SODA.LevelDropParamLoader.getInstance().listLevels.Count + 1));
 		Assert.Equal("More levels will come soon!", Text("Canvas/NoticePanel(Clone)/Description"));
 
 		for (int i = 0; i < 5; i++) DBHandler.instance.useOneLife();
