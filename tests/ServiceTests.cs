@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OnePF;
+using SODA;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -135,5 +136,56 @@ public class ServiceTests
 		StandInPlayer.LoadScene("LoginScene");
 		StandInPlayer.Step(0.2f);
 		Assert.Equal(gems + IabScript.GEMS[1], DBHandler.instance.GetGemCount());
+	}
+
+	/// <summary>Wins level 5 as the board tests do (seeded board, one winning swap).</summary>
+	static TileMap WinLevel5(TileMap map)
+	{
+		Board.WaitReady(map);
+		Board.Swap(6, 2, 5, 2);
+		StandInPlayer.Step(2f);
+		Assert.NotNull(StandInPlayer.Find("Canvas/LevelCompletePanel(Clone)"));
+		return map;
+	}
+
+	[Fact]
+	public void ShareNeedsALoginThenPosts()
+	{
+		WinLevel5(Board.Start(5));
+		Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
+		Assert.Equal("You must connect to Facebook first!", Text("Canvas/NoticePanel(Clone)/Description"));
+		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Assert.True(FB.IsLoggedIn);
+
+		Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
+		Assert.Single(FB.Posts);
+		Assert.Equal("I just completed level 5, got 3 stars.", FB.Posts[0]["description"]);
+	}
+
+	[Fact]
+	public void NextShowsAnAdAfterTheFriendsScores()
+	{
+		TileMap map = Board.Start(5);
+		foreach (string[] row in new[] { new[] { "1002", "90" }, new[] { "1003", "5000" }, new[] { "1001", "10" } })
+		{
+			Parse.ParseObject score = new Parse.ParseObject("Score");
+			score["fbId"] = row[0]; score["level"] = 5; score["score"] = int.Parse(row[1]);
+			score.SaveAsync();
+		}
+		FBHandler.instance.Login();
+		WinLevel5(map);
+		string list = "Canvas/LevelCompletePanel(Clone)/FBTopList/";
+		Assert.Equal("1. Cleo Diaz 5000", Text(list + "Row0"));
+		Assert.Equal("2. Ann Baker " + map.m_nScore, Text(list + "Row1"));
+		Assert.Equal("3. Ben Carter 90", Text(list + "Row2"));
+
+		Click("Canvas/LevelCompletePanel(Clone)/NextButton");
+		StandInPlayer.Step(0.5f);
+		Assert.Single(Ads.AdNetwork.Shown);
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		// The best score reached the server: a new sign-in fetches it.
+		FBHandler.instance.Login();
+		StandInPlayer.Step(0.2f);
+		Assert.Equal(map.m_nScore, ParseHandler.instance.GetScores(5)["1001"]);
 	}
 }
