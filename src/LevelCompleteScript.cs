@@ -95,8 +95,8 @@ public class LevelCompleteScript : MonoBehaviour {
             NoticePanelScript.CreateAndShow(transform.parent, NoticeType.FbNeedLogin);
             return;
         }
-        // The shared message always states 3 stars, whatever mStarCount holds.
-        string message = string.Format("I just completed level {0}, got {1} stars.", RamData.level, 3);
+        // The shared message states the stars earned.
+        string message = string.Format("I just completed level {0}, got {1} stars.", RamData.level, mStarCount);
         FBHandler.instance.Share(Config.APP_NAME, message);
     }
 

@@ -172,4 +172,30 @@ public class MenuTests
 		Click("Canvas/InfoButton");
 		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
 	}
+
+	[Fact]
+	public void AnEmptyBoosterIsBoughtWithGems()
+	{
+		Board.WaitReady(Board.Start(5));
+		for (int i = 0; i < 3; i++) DBHandler.instance.useGameItem("hammer");
+		Click("Canvas/GameItems/Item1");
+		Assert.Equal("Hammer", Text("Canvas/PurchaseItemPanel(Clone)/ItemName"));
+		Assert.Equal("Buy for 6", Text("Canvas/PurchaseItemPanel(Clone)/BuyButton/Text"));
+		Click("Canvas/PurchaseItemPanel(Clone)/BuyButton");
+		Assert.Equal(20 - Config.GAMEITEMS["hammer"].cost, DBHandler.instance.GetGemCount());
+		Assert.Equal("3", Text("Canvas/GameItems/Item1/CountText"));
+	}
+
+	[Fact]
+	public void AFailedLevelShowsTheUnmetTargetsThenTheMap()
+	{
+		Board.WaitReady(Board.Start(5));
+		Board.Swap(6, 4, 5, 4);
+		StandInPlayer.Step(2f);
+		Click("Canvas/OutMovePanel(Clone)/CloseButton");
+		Assert.Equal("0/1", Text("Canvas/FailedPanel(Clone)/Targets/SingleTarget(Clone)/Count"));
+		Click("Canvas/FailedPanel(Clone)/BackButton");
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
 }

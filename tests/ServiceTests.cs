@@ -159,7 +159,11 @@ public class ServiceTests
 
 		Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
 		Assert.Single(FB.Posts);
-		Assert.Equal("I just completed level 5, got 3 stars.", FB.Posts[0]["description"]);
+		// The stars earned (the first commit always claimed 3).
+		int stars = 0;
+		foreach (Transform star in UnityEngine.Object.FindObjectOfType<LevelCompleteScript>().starsContainer) if (star.gameObject.activeSelf) stars++;
+		Assert.Equal(2, stars);
+		Assert.Equal("I just completed level 5, got 2 stars.", FB.Posts[0]["description"]);
 	}
 
 	[Fact]
