@@ -25,7 +25,7 @@ static class Program
 			{
 				switch (w[0])
 				{
-					case "click": StandInPlayer.Click(w[1]); StandInPlayer.Frame(); break;
+					case "click": StandInPlayer.Click(w[1]); StandInPlayer.Step(0.1f); break;
 					case "drag": StandInPlayer.Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
 					case "tap": StandInPlayer.Tap(new Vector2(F(w[1]), F(w[2]))); break;
 					case "wait": StandInPlayer.Step(F(w[1])); break;
