@@ -13,7 +13,7 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		internal static bool s_down, s_wasDown, s_pressedThisFrame, s_releasedThisFrame;
+		internal static bool s_down, s_pressedThisFrame, s_releasedThisFrame;
 		internal static Vector3 s_position;
 		public static Vector3 mousePosition { get { return s_position; } }
 		public static bool GetMouseButton(int button) { return button == 0 && s_down; }
