@@ -124,9 +124,7 @@ public class BoardTests
 
 		StandInPlayer.Click("Canvas/LevelCompletePanel(Clone)/NextButton");
 		StandInPlayer.Step(1f);
-		// Next leads to the level select (its scene may not ship yet).
-		Assert.True(Application.loadedLevelName == "SelectLevelScene"
-			|| StandInPlayer.Exceptions.Exists(e => e.Message.Contains("SelectLevelScene")));
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
 	}
 
 	[Fact]
