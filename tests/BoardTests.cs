@@ -152,7 +152,8 @@ public class BoardTests
 		Assert.True(SodaUtil.isMatch3Enable(out tile1, out tile2, false));
 		Board.Swap(tile1.m_nRow, tile1.m_nCol, tile2.m_nRow, tile2.m_nCol);
 		StandInPlayer.Step(2f);
-		Assert.Equal(4, map.m_nCurMoves);
+		// The move counts; a move that wins spends the rest on the end-of-level bonus.
+		Assert.Equal(map.getRestTargetNum("elemBird") == 0 ? 0 : 4, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
