@@ -180,12 +180,18 @@ public class BlockerTests
 		Assert.Equal(enumGameStatus.STATUS_OVER_MICERUNAWAY, map.m_enumGameStatus);
 		Assert.NotNull(StandInPlayer.Find("Canvas/MiceRanawayPanel(Clone)"));
 		Assert.Equal("2", Hud(map, "elemMan"));
-		// The level is over: the board takes no more moves.
+		// The level is over: the board takes no more moves, unless five more are bought.
 		Tile hint1, hint2;
 		Assert.True(SodaUtil.isMatch3Enable(out hint1, out hint2, false));
 		Board.Swap(hint1.m_nRow, hint1.m_nCol, hint2.m_nRow, hint2.m_nCol);
 		StandInPlayer.Step(1f);
 		Assert.Equal(18, map.m_nCurMoves);
+		DBHandler.instance.AddGem(Config.ADD5MOVES_GEM);
+		StandInPlayer.Click("Canvas/MiceRanawayPanel(Clone)/BuyButton");
+		StandInPlayer.Step(Config.PANEL_DESTROY_DELAY + 0.1f);
+		Assert.Equal(enumGameStatus.STATUS_RUNNING, map.m_enumGameStatus);
+		Move(map, hint1.m_nRow, hint1.m_nCol, hint2.m_nRow, hint2.m_nCol);
+		Assert.Equal(22, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 

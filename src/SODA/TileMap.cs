@@ -739,6 +739,12 @@ namespace SODA
 			m_nCurMoves += 5;
 			m_GameSceneUI.moveCount = m_nCurMoves;
 			m_bOutOfMoves = false;
+			if (m_enumGameStatus == enumGameStatus.STATUS_OVER_MICERUNAWAY)
+			{
+				// The runaway has left the board; the level goes on.
+				m_enumGameStatus = enumGameStatus.STATUS_RUNNING;
+				m_bLevelEnd = false;
+			}
 		}
 
 		/// <summary>
