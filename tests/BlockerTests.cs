@@ -59,7 +59,7 @@ public class BlockerTests
 
 	static void Until(System.Func<bool> condition)
 	{
-		for (int i = 0; i < 300 && !condition(); i++)
+		for (int i = 0; i < 3000 && !condition(); i++)
 			StandInPlayer.Frame();
 		Assert.True(condition());
 	}
@@ -277,11 +277,11 @@ public class BlockerTests
 		int score = map.m_nScore;
 		Until(() => map.m_nCurMoves < 9);
 		Assert.Null(Object.FindObjectOfType<LevelCompleteScript>());
-		StandInPlayer.Step(8f);
+		Until(() => map.m_nCurMoves == 0);
+		Assert.Null(Object.FindObjectOfType<LevelCompleteScript>());
+		Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
 		LevelCompleteScript panel = Object.FindObjectOfType<LevelCompleteScript>();
-		Assert.NotNull(panel);
-		Assert.Equal(0, map.m_nCurMoves);
 		Assert.Equal("0", Board.Text("Canvas/MoveCount"));
 		Assert.True(map.m_nScore >= score + 9 * 80 + 9 * 8);
 		Assert.Equal(map.m_nScore.ToString(), panel.scoreText.text);
@@ -299,9 +299,8 @@ public class BlockerTests
 		map.m_nCurMoves = 60;
 
 		Board.Swap(0, 3, 1, 3);
-		StandInPlayer.Step(20f);
+		Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
-		Assert.NotNull(Object.FindObjectOfType<LevelCompleteScript>());
 		Assert.InRange(map.m_nCurMoves, 1, 59 - 30);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}

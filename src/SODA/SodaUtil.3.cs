@@ -1133,11 +1133,13 @@ namespace SODA
             m_tileMapInstance.m_bGridStableFlag = false;
 
             Tile fishTarget;
-            // When no target is found, the fish time flag stays set and the prop tile is kept.
+            // When no target is found, the prop tile is kept (stable, to fire again) and the fish time ends.
             enumTILETYPE eType = fishSelectRandomTile(ref proptile, out fishTarget);
             if (eType == enumTILETYPE.TileType_NULL)
             {
                 Debug.Log("---- useFish --fishTarget==null?--error!----");
+                m_tileMapInstance.m_bUseFishPropTime = false;
+                proptile.m_bStableFlag = true;
                 return;
             }
             // The target is flagged so that it is not picked or changed while the fish is in
