@@ -1,41 +1,112 @@
 using UnityEngine;
+using System.Collections;
 using SODA;
 
 /// <summary>
-/// One shown effect (also the unit of EffectCache's pool). For now an empty object at the spot,
-/// removed after its delay.
+/// One shown effect, also the unit of EffectCache's pool. CreateAndShow takes a free instance of
+/// the effect type's prefab from the pool (or makes one when the pool has none free) and shows it
+/// at the spot; delayRemoveEffect hands it back to the pool (or destroys it) after the delay.
+/// "bomb_02" and "5_swap" (m_bNoNeedUpdateEffect false) end themselves in Update.
 /// </summary>
 public class ParticleEffectObj : MonoBehaviour {
 	public bool m_bUsed;
 	public GameObject m_effectGo;
 	public bool m_bNoNeedUpdateEffect;
 
+	// Tile colours elem1..elem6 as the colour names of the effect prefabs.
+	private static readonly string[] ELEM_COLOURS = { "red", "orange", "yel", "gre", "blue", "pur" };
+
+	private bool m_bPooled = false;
+	private float m_fShowTime = 0f;
+	private float m_fShowLife = 1f;
+
+	/// <summary>
+	/// The pool name (prefabs/effects/<name>) of an effect type; the colour of the tile, if any,
+	/// picks among the coloured ones.
+	/// </summary>
+	public static string getEffectName (enumParticleEffectType type, Tile tile) {
+		string colour = ELEM_COLOURS[3];
+		if (tile != null && tile.m_strTag != null) {
+			for (int i = 0; i < ELEM_COLOURS.Length; i++) {
+				if (tile.m_strTag.StartsWith("elem" + (i + 1))) {
+					colour = ELEM_COLOURS[i];
+				}
+			}
+		}
+		switch (type) {
+			case enumParticleEffectType.EnumPSEffectType_BOMBT1: return "bomb_01";
+			case enumParticleEffectType.EnumPSEffectType_BOMBT2: return "bomb_02";
+			case enumParticleEffectType.EnumPSEffectType_CreateProp: return "combine_special_element";
+			case enumParticleEffectType.EnumPSEffectType_DelElem: return colour + "_crush";
+			case enumParticleEffectType.EnumPSEffectType_FLASHBG: return "flash_bg";
+			case enumParticleEffectType.EnumPSEffectType_EFFECT4H: return "4crush_H";
+			case enumParticleEffectType.EnumPSEffectType_EFFECT4V: return "4crush_V";
+			case enumParticleEffectType.EnumPSEffectType_EFFECT4HV: return "4crush_HV";
+			case enumParticleEffectType.EnumPSEffectType_EFFECT4HV_T: return "4plusT_crush";
+			case enumParticleEffectType.EnumPSEffectType_EFFECTSWAPTWO5: return "5plus5crush";
+			case enumParticleEffectType.EnumPSEffectType_FISHFLY: return "bee_flying_" + colour;
+			case enumParticleEffectType.EnumPSEffectType_FISHFLY_HV: return "bee_flying_" + colour + "_4";
+			case enumParticleEffectType.EnumPSEffectType_FISHFLY_T: return "bee_flying_" + colour + "_T";
+			case enumParticleEffectType.EnumPSEffectType_FISH_PRECRUSH: return "fish_crush";
+			case enumParticleEffectType.EnumPSEffectType_FishSel: return "fishtarget";
+			case enumParticleEffectType.EnumPSEffectType_GROWBLACKCOC: return "purple_jelly_grow";
+			case enumParticleEffectType.EnumPSEffectType_GROWWHITECOC1: return "chocolate1_jelly_grow";
+			case enumParticleEffectType.EnumPSEffectType_GROWWHITECOC2: return "chocolate2_jelly_grow";
+			case enumParticleEffectType.EnumPSEffectType_GROWNETTERRAIN_L: return "gridmeshTerrain_left";
+			case enumParticleEffectType.EnumPSEffectType_GROWNETTERRAIN_R: return "gridmeshTerrain_right";
+			case enumParticleEffectType.EnumPSEffectType_GROWNETTERRAIN_B: return "gridmeshTerrain_down";
+			case enumParticleEffectType.EnumPSEffectType_GROWNETTERRAIN_T: return "gridmeshTerrain_up";
+			case enumParticleEffectType.EnumPSEffectType_MOVESTOPROP: return "movesToProp";
+			case enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY: return "5_swap";
+		}
+		return type.ToString();
+	}
+
 	public static ParticleEffectObj CreateAndShow (Tile tile, enumParticleEffectType type) {
-		return Create(type.ToString(), tile.transform.position, null);
+		return Show(getEffectName(type, tile), tile.transform.position);
 	}
 
 	public static ParticleEffectObj CreateAndShow (Vector2 pos, enumParticleEffectType type) {
-		return Create(type.ToString(), pos, null);
+		return Show(getEffectName(type, null), pos);
+	}
+
+	private static ParticleEffectObj Show (string name, Vector3 pos) {
+		ParticleEffectObj effectObj = EffectCache.getCacheEffect(name);
+		if (effectObj != null) {
+			effectObj.m_bPooled = true;
+		} else {
+			// Every instance is out (or the pool was never made): a loose one, destroyed when done.
+			effectObj = Create("prefabs/effects/" + name, null);
+			effectObj.m_bUsed = true;
+			effectObj.m_bNoNeedUpdateEffect = !(name == "bomb_02" || name == "5_swap");
+		}
+		effectObj.m_fShowTime = 0f;
+		effectObj.m_fShowLife = name == "5_swap" ? SodaUtil.m_fProp5Time + 0.2f : 1f;
+		effectObj.transform.position = pos;
+		foreach (ParticleSystem ps in effectObj.m_effectGo.GetComponentsInChildren<ParticleSystem>()) {
+			ps.Play();
+		}
+		return effectObj;
 	}
 
 	/// <summary>
-	/// Shows the effect at a position local to the parent.
+	/// Shows the effect prefab at a position local to the parent (the guide effects).
 	/// </summary>
 	public static ParticleEffectObj playEffect (string resPath, Vector2 localPos, Transform parent) {
-		return Create(resPath, localPos, parent);
+		ParticleEffectObj effectObj = Create(resPath, parent);
+		effectObj.transform.localPosition = localPos;
+		effectObj.m_bUsed = true;
+		return effectObj;
 	}
 
-	private static ParticleEffectObj Create (string name, Vector3 pos, Transform parent) {
-		GameObject go = new GameObject(name);
+	private static ParticleEffectObj Create (string resPath, Transform parent) {
+		GameObject prefab = Resources.Load<GameObject>(resPath);
+		GameObject go = prefab != null ? (GameObject)Instantiate(prefab) : new GameObject(resPath);
 		if (parent != null) {
 			go.transform.SetParent(parent, false);
-			go.transform.localPosition = pos;
-		} else {
-			go.transform.position = pos;
 		}
 		ParticleEffectObj effectObj = go.AddComponent<ParticleEffectObj>();
 		effectObj.m_effectGo = go;
-		effectObj.m_bUsed = true;
 		return effectObj;
 	}
 
@@ -43,8 +114,36 @@ public class ParticleEffectObj : MonoBehaviour {
 		return m_effectGo;
 	}
 
+	void Update () {
+		if (m_bNoNeedUpdateEffect || !m_bUsed) {
+			return;
+		}
+		m_fShowTime += Time.deltaTime;
+		if (m_fShowTime >= m_fShowLife) {
+			removeEffect();
+		}
+	}
+
 	public void delayRemoveEffect (float delay) {
-		Destroy(gameObject, delay);
+		StartCoroutine(removeAfter(delay));
+	}
+
+	private IEnumerator removeAfter (float delay) {
+		yield return new WaitForSeconds(delay);
+		removeEffect();
+	}
+
+	/// <summary>
+	/// A pooled instance goes back to the pool hidden; a loose one is destroyed.
+	/// </summary>
+	private void removeEffect () {
+		if (!m_bPooled) {
+			Destroy(gameObject);
+			return;
+		}
+		// Hiding it also ends its pending removals, so a later use is not cut short.
+		m_effectGo.SetActive(false);
+		m_bUsed = false;
 	}
 
 	public void delayDestroyEffect (float delay) {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace SODA
@@ -118,6 +119,7 @@ namespace SODA
 			m_fStableTime += Time.deltaTime;
 			updateInput();
 			updateSwapBack();
+			updateSpecials();
 			updateStep();
 		}
 
@@ -378,14 +380,6 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// A booster chosen on the HUD applied to the pressed cell (the boosters' work; nothing
-		/// yet).
-		/// </summary>
-		private void useGameItemInKey(int nKey)
-		{
-		}
-
-		/// <summary>
 		/// Swaps two neighbouring tiles. A swap that makes a line of three costs a move and the
 		/// step update clears it; any other swap is undone once it has landed and costs nothing.
 		/// </summary>
@@ -406,7 +400,7 @@ namespace SODA
 				return;
 			}
 			SodaUtil.swapTwoTile(ref tile1, ref tile2);
-			if (SodaUtil.checkSelfMatch(tile1) || SodaUtil.checkSelfMatch(tile2))
+			if (SodaUtil.checkSelfMatch(tile1) || SodaUtil.checkSelfMatch(tile2) || isInSquare(tile1) || isInSquare(tile2))
 			{
 				countMove();
 			}
@@ -415,15 +409,6 @@ namespace SODA
 				m_swapBackTile1 = tile1;
 				m_swapBackTile2 = tile2;
 			}
-		}
-
-		/// <summary>
-		/// The swaps of special pieces (two specials, or a colour bomb with a plain piece) with
-		/// their own rules; false leaves the swap to the plain rule. The special pieces' work.
-		/// </summary>
-		private bool swapSpecialTiles(ref Tile tile1, ref Tile tile2)
-		{
-			return false;
 		}
 
 		private void countMove()
@@ -471,7 +456,7 @@ namespace SODA
 					SodaUtil.CheckAutoMatch();
 				}
 			}
-			if (bBusy || m_swapBackTile1 != null || isTilesMoving() || hasMarkedTiles())
+			if (bBusy || m_swapBackTile1 != null || isTilesMoving() || hasMarkedTiles() || isSpecialsBusy())
 			{
 				m_fStableTime = 0f;
 				m_bGridStableFlag = false;
@@ -499,7 +484,7 @@ namespace SODA
 				{
 					continue;
 				}
-				if (tile.m_enumPropType != enumPROPTYPE.PropType_NULL && useMarkedProp(tile))
+				if (useMarkedProp(tile))
 				{
 					continue;
 				}
@@ -511,15 +496,6 @@ namespace SODA
 				m_bPlayLandedSound = false;
 			}
 			return bRemoved;
-		}
-
-		/// <summary>
-		/// A marked special piece fires its rule instead of going at once (the special pieces'
-		/// work); false removes it like a plain piece.
-		/// </summary>
-		private bool useMarkedProp(Tile tile)
-		{
-			return false;
 		}
 
 		private bool isTilesMoving()
@@ -802,11 +778,19 @@ namespace SODA
 		}
 		#endregion
 
-		#region special pieces (their rules fill these in)
+		#region special pieces
+		// Fired colour bombs that stay on the board until removeProp5 takes them off.
+		private HashSet<Tile> m_setProp5Tiles = new HashSet<Tile>();
+		// Timers (delays on the engine's frames) not yet run; the board does not settle meanwhile.
+		private int m_nPendingTimers = 0;
+
+		/// <summary>
+		/// A rewarded chain: chain[0] becomes the special piece its reward type names (placed in its
+		/// cell, which takes the hit like a cleared piece), the rest is cleared.
+		/// </summary>
 		public void rewardPropElems(ref List<Tile> chain, bool bFlag)
 		{
-			// Until the special pieces exist, a rewarded chain clears like a line of three.
-			for (int i = 0; i < chain.Count; i++)
+			for (int i = 1; i < chain.Count; i++)
 			{
 				Tile tile = chain[i];
 				tile.m_bMatch3RemoveFlag = true;
@@ -816,26 +800,225 @@ namespace SODA
 				}
 				SodaUtil.markTileNeedRemove(ref tile);
 			}
+
+			Tile rewardTile = chain[0];
+			Tile propTile = SodaUtil.getTileByTag(rewardTile.getRewardPropTag());
+			rewardTile.m_bMatch3RemoveFlag = true;
+			SodaUtil.markTileNeedRemove(ref rewardTile);
+			if (propTile == null)
+			{
+				return;
+			}
+			addScore(SodaUtil.getScore(rewardTile.tag));
+			collectTarget(rewardTile.tag);
+			propTile.m_enumPropType = rewardTile.m_enumRewardPropType;
+			propTile.m_bHasRewardProp = true;
+			SodaUtil.replaceTileSrcToDes(rewardTile, ref propTile);
+			if (bFlag)
+			{
+				SodaUtil.useEffect(propTile, enumParticleEffectType.EnumPSEffectType_CreateProp);
+			}
 		}
 
+		/// <summary>
+		/// Tween callback with the spent colour bomb's GameObject: takes it off the board.
+		/// </summary>
 		public void removeProp5(object obj)
 		{
+			GameObject go = obj as GameObject;
+			if (go == null)
+				return;
+			Tile tile = go.GetComponent<Tile>();
+			m_setProp5Tiles.Remove(tile);
+			removeTile(go);
 		}
 
+		/// <summary>
+		/// When the bolt has struck, the target is hit (its cover first, as any hit).
+		/// </summary>
 		public void delayRemoveProp5Target(Tile tile, float fDelay)
 		{
+			runAfter(fDelay, delegate()
+			{
+				if (tile == null)
+					return;
+				SodaUtil.setUseProp5Complete(new object[] { tile, null });
+				SodaUtil.useRemovePropInKey((int)(MapSize.x * tile.m_nRow + tile.m_nCol), false);
+			});
 		}
 
 		public void delaySetElemStableFlag(float fDelay, Tile tile)
 		{
+			runAfter(fDelay, delegate()
+			{
+				if (tile != null)
+					tile.m_bStableFlag = true;
+			});
 		}
 
 		public void addBombBlastEffect(Tile tile)
 		{
+			ParticleEffectObj.CreateAndShow(tile, enumParticleEffectType.EnumPSEffectType_BOMBT1).delayRemoveEffect(1f);
 		}
 
 		public void handleProp55Timer(float fDelay, int nRadius, int nCol, int nRow)
 		{
+			runAfter(fDelay, delegate()
+			{
+				SodaUtil.handleCircleRemoveElem(nRadius, nCol, nRow);
+			});
+		}
+
+		/// <summary>
+		/// Runs the action after the delay, on the engine's frames; dies with the board.
+		/// </summary>
+		private void runAfter(float fDelay, System.Action action)
+		{
+			m_nPendingTimers++;
+			StartCoroutine(runAfterRoutine(fDelay, action));
+		}
+
+		private IEnumerator runAfterRoutine(float fDelay, System.Action action)
+		{
+			yield return new WaitForSeconds(fDelay);
+			m_nPendingTimers--;
+			action();
+		}
+
+		/// <summary>
+		/// Whether a special piece's work is still under way (a colour bomb sweep, the two colour
+		/// bombs' rings, a timer).
+		/// </summary>
+		private bool isSpecialsBusy()
+		{
+			return m_bCheckUseProp5 || m_bTwoProp5Time || m_nPendingTimers > 0;
+		}
+
+		/// <summary>
+		/// Each frame: a colour bomb sweep swaps in each replacement piece once its bolt has struck,
+		/// and when every struck piece is done, fires the pieces it made; a settled board ends the
+		/// two-6 refill mode.
+		/// </summary>
+		private void updateSpecials()
+		{
+			if (m_bGridStableFlag)
+			{
+				m_bSwapTwoProp6Flag = false;
+			}
+			if (!m_bCheckUseProp5)
+			{
+				return;
+			}
+			bool bComplete = true;
+			TileLayer elemLayer = m_dictTileLayers["elem"];
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile tile = elemLayer.Tiles[i];
+				if (tile == null)
+					continue;
+				if (tile.m_useProp5ReplaceProp != null)
+				{
+					Tile srcTile = tile;
+					Tile replaceTile = tile.m_useProp5ReplaceProp;
+					tile.m_useProp5ReplaceProp = null;
+					runAfter(SodaUtil.m_fProp5Time, delegate()
+					{
+						if (srcTile == null || srcTile.m_bIsNeedRemove)
+						{
+							// The piece went another way meanwhile: its replacement is not used.
+							Destroy(replaceTile.gameObject);
+							return;
+						}
+						SodaUtil.setUseProp5ReplacePropComplete(new object[] { srcTile, replaceTile, null });
+					});
+				}
+				if (!tile.m_bUseProp5Complete)
+				{
+					bComplete = false;
+				}
+			}
+			if (!bComplete || m_nPendingTimers > 0)
+			{
+				return;
+			}
+			m_bCheckUseProp5 = false;
+			for (int i = 0; i < elemLayer.Tiles.Length; i++)
+			{
+				Tile tile = elemLayer.Tiles[i];
+				if (tile != null && tile.m_bUsedProp5Flag && tile.m_enumPropType != enumPROPTYPE.PropType_NULL)
+				{
+					SodaUtil.markTileNeedRemove(ref tile);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Does the tile stand in a square of four (which makes a bee)?
+		/// </summary>
+		private bool isInSquare(Tile tile)
+		{
+			List<Tile> square = new List<Tile>();
+			return SodaUtil.getSquareChain(ref tile, ref square);
+		}
+
+		/// <summary>
+		/// The swaps of special pieces with their own rules: two specials run their combination, a
+		/// colour bomb with a plain piece strikes every piece of that colour. False leaves the swap
+		/// to the plain rule.
+		/// </summary>
+		private bool swapSpecialTiles(ref Tile tile1, ref Tile tile2)
+		{
+			bool bProp1 = tile1.m_enumPropType != enumPROPTYPE.PropType_NULL;
+			bool bProp2 = tile2.m_enumPropType != enumPROPTYPE.PropType_NULL;
+			if (bProp1 && bProp2)
+			{
+				SodaUtil.swapOperatePropAndProp(ref tile1, ref tile2);
+				return true;
+			}
+			Tile elemTile = bProp1 ? tile2 : tile1;
+			Tile propTile = bProp1 ? tile1 : tile2;
+			if (propTile.m_enumPropType == enumPROPTYPE.PropType_5 && elemTile.m_strSamekindSubTag != string.Empty)
+			{
+				SodaUtil.swapProp5AndElemTile(ref tile1, ref tile2);
+				SodaUtil.swapOperatePropAndElem(ref tile1, ref tile2);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// A marked special piece fires through SodaUtil.useProp and stays this frame; true keeps
+		/// it on the board. A fired colour bomb stays until removeProp5; a fired T bomb keeps its
+		/// type but not its stable flag, and goes like a plain piece.
+		/// </summary>
+		private bool useMarkedProp(Tile tile)
+		{
+			if (m_setProp5Tiles.Contains(tile))
+				return true;
+			if (tile.m_enumPropType == enumPROPTYPE.PropType_NULL || !tile.m_bStableFlag)
+				return false;
+			if (tile.m_enumPropType == enumPROPTYPE.PropType_5)
+			{
+				m_setProp5Tiles.Add(tile);
+			}
+			SodaUtil.useProp(tile);
+			return true;
+		}
+
+		/// <summary>
+		/// A booster chosen on the HUD applied to the pressed cell: its effect, the hit (as a
+		/// booster hits), then the HUD spends one.
+		/// </summary>
+		private void useGameItemInKey(int nKey)
+		{
+			string strKey = m_GameSceneUI.getCurGameItemKey();
+			Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nKey % (int)MapSize.x, nKey / (int)MapSize.x));
+			BoosterEffectObj effect = SodaUtil.useGameItemSelEffect(pos, strKey);
+			Destroy(effect.gameObject, 1f);
+			m_bGridStableFlag = false;
+			m_fStableTime = 0f;
+			SodaUtil.useRemovePropInKey(nKey, true);
+			m_GameSceneUI.useGameItem();
 		}
 		#endregion
 
