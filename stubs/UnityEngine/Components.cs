@@ -108,6 +108,28 @@ namespace UnityEngine
 			foreach (KeyValuePair<string, string> s in states) if (GetBool(s.Key)) return new AnimatorStateInfo(s.Value);
 			return new AnimatorStateInfo("");
 		}
+
+		/// <summary>The playing clip's events (time, method, string argument), sent to the object's
+		/// scripts as the clip passes them; the clip loops after clipLength seconds (0: plays once).</summary>
+		internal float clipLength;
+		internal ClipEvent[] clipEvents = new ClipEvent[0];
+		[System.NonSerialized] float m_clipTime;
+
+		internal void Tick(float dt)
+		{
+			if (clipEvents.Length == 0) return;
+			float from = m_clipTime, to = m_clipTime + dt * speed;
+			m_clipTime = clipLength > 0 && to >= clipLength ? to - clipLength : to;
+			foreach (ClipEvent e in clipEvents)
+				if ((e.time >= from && e.time < to) || (clipLength > 0 && e.time < to - clipLength))
+					gameObject.SendMessage(e.function, e.argument);
+		}
+	}
+
+	internal sealed class ClipEvent
+	{
+		internal float time;
+		internal string function, argument;
 	}
 
 	public sealed class ParticleSystem : Component

@@ -119,6 +119,14 @@ namespace UnityEngine
 			if (ce.TryGetProperty("enabled", out v) && c is Behaviour) ((Behaviour)c).enabled = v.GetBoolean();
 			if (c is Animator && ce.TryGetProperty("states", out v))
 				foreach (JsonProperty p in v.EnumerateObject()) ((Animator)c).states[p.Name] = p.Value.GetString();
+			if (c is Animator && ce.TryGetProperty("clipLength", out v)) ((Animator)c).clipLength = v.GetSingle();
+			if (c is Animator && ce.TryGetProperty("clipEvents", out v))
+			{
+				List<ClipEvent> events = new List<ClipEvent>();
+				foreach (JsonElement ev in v.EnumerateArray())
+					events.Add(new ClipEvent { time = ev[0].GetSingle(), function = ev[1].GetString(), argument = ev.GetArrayLength() > 2 ? ev[2].GetString() : null });
+				((Animator)c).clipEvents = events.ToArray();
+			}
 			if (c is UI.Button && ce.TryGetProperty("onClick", out v))
 			{
 				JsonElement calls = v;

@@ -185,18 +185,23 @@ namespace UnityEngine
 		internal static void Invoke(MonoBehaviour owner, string name, float t) { s_invokes.Add(Tuple.Create(owner, name, Time.time + t)); }
 		internal static void CancelInvoke(MonoBehaviour owner, string name) { s_invokes.RemoveAll(i => i.Item1 == (object)owner && (name == null || i.Item2 == name)); }
 
-		/// <summary>One frame: Start, Update, coroutines and timers, LateUpdate, then due destroys.</summary>
+		/// <summary>One frame: Start, Update, the animators' clip events, coroutines and timers, LateUpdate, then
+		/// due destroys.</summary>
 		internal static void Frame(float dt)
 		{
 			Time.deltaTime = dt;
 			Time.time += dt;
 			Time.frameCount++;
 			List<Component> live = new List<Component>();
+			List<Animator> animators = new List<Animator>();
 			foreach (GameObject go in Objects.ToArray())
-				if (go.activeInHierarchy) foreach (Component c in go.m_components) if (c is MonoBehaviour) live.Add(c);
+				if (go.activeInHierarchy)
+					foreach (Component c in go.m_components)
+						if (c is MonoBehaviour) live.Add(c); else if (c is Animator) animators.Add((Animator)c);
 			foreach (Component c in live)
 				if (!c.m_started && Runs(c)) { c.m_started = true; Send(c, "Start", null, false); }
 			foreach (Component c in live) if (c.m_started && Runs(c)) Send(c, "Update", null, false);
+			foreach (Animator a in animators) if (Runs(a)) a.Tick(dt);
 			foreach (Coroutine co in s_coroutines.ToArray())
 			{
 				if (co.m_done || !co.m_owner || !co.m_owner.gameObject.activeInHierarchy) { co.m_done = true; continue; }
