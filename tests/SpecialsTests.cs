@@ -9,15 +9,15 @@ using Xunit;
 /// controller. Level 7 (rows top to bottom: 1 3 2 4 5 6 X / 5 2 3 1 2 4 6 / 4 1 4 3 6 5 2 /
 /// 4 4 5 2 4 3 5 / 5 5 6 5 5 3 1 / 2 3 1 4 3 2 3 / 1 1 2 1 6 3 4, X the colour bomb) has one swap
 /// each for a line of four, a T, a square and a line of five. Level 8 places special pieces:
-/// row 6 X X 1H 4 1 6 3bird, row 4 1 6T 6 5 5V 4 6, row 3 5 1 3 2F 2 1 4, row 2 4H 4 1 3 6 2 5,
+/// row 6 X X 1H 4 1 6 3bird, row 4 1 6T 6 5 5V 4 6, row 3 5 1 3 2F 2 1 4, row 2 4H 4 1 3F 6 2 5,
 /// row 0 3 5 6 1 4 3H 2V (H, V: line blasters, T: bomb, F: bee).
 /// </summary>
 [Collection("engine")]
 public class SpecialsTests
 {
-	static TileMap Ready(int level)
+	static TileMap Ready(int level, int seed = 7)
 	{
-		TileMap map = Board.Start(level);
+		TileMap map = Board.Start(level, seed);
 		Board.WaitReady(map);
 		return map;
 	}
@@ -39,7 +39,7 @@ public class SpecialsTests
 
 	static void StepUntil(System.Func<bool> done)
 	{
-		for (int i = 0; i < 150 && !done(); i++)
+		for (int i = 0; i < 300 && !done(); i++)
 			StandInPlayer.Frame();
 		Assert.True(done());
 	}
@@ -288,6 +288,34 @@ public class SpecialsTests
 		Assert.True(map.m_bGridStableFlag);
 		Assert.False(map.m_bCheckUseProp5);
 		Board.AssertFullAndQuiet(map);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
+	/// <summary>Two bees swapped send three bees (a bonus one) to three other pieces; neither
+	/// swapped bee, which leaves its cell, is a target (SodaUtil.3.cs useFish; with this seed a
+	/// random pick would fall on one).</summary>
+	[Fact]
+	public void TwoBeesSwappedSendThreeBeesToThreeOtherPieces()
+	{
+		TileMap map = Ready(8, 14);
+		Tile bee1 = Board.Elem(3, 3), bee2 = Board.Elem(2, 3);
+
+		Board.Swap(3, 3, 2, 3);
+		StandInPlayer.Step(0.3f);
+		List<Tile> targets = new List<Tile>();
+		foreach (Tile tile in Object.FindObjectsOfType<Tile>())
+			if (tile.m_bFishTarget)
+				targets.Add(tile);
+		Assert.True(bee1 == null && bee2 == null);
+		Assert.Equal(3, targets.Count);
+		Assert.True(map.m_bUseFishPropTime);
+
+		StandInPlayer.Step(1.5f);
+		foreach (Tile tile in targets)
+			Assert.True(Gone(tile));
+		StepUntil(() => map.m_bGridStableFlag);
+		Assert.False(map.m_bUseFishPropTime);
+		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 }

@@ -1131,6 +1131,7 @@ namespace SODA
         {
             m_tileMapInstance.m_bUseFishPropTime = true;
             m_tileMapInstance.m_bGridStableFlag = false;
+            proptile.m_bStableFlag = false; // a bee leaving its cell is no target for another bee (twoFishSwap)
 
             Tile fishTarget;
             // When no target is found, the fish time flag stays set and the prop tile is kept.
