@@ -134,15 +134,16 @@ public class ParticleEffectObj : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A pooled instance goes back to the pool hidden; a loose one is destroyed.
+	/// A pooled instance goes back to the pool hidden; a loose one is hidden and destroyed a
+	/// little later, so that a tween ending with it (a bee's flight) still completes.
 	/// </summary>
 	private void removeEffect () {
-		if (!m_bPooled) {
-			Destroy(gameObject);
-			return;
-		}
 		// Hiding it also ends its pending removals, so a later use is not cut short.
 		m_effectGo.SetActive(false);
+		if (!m_bPooled) {
+			Destroy(gameObject, 0.5f);
+			return;
+		}
 		m_bUsed = false;
 	}
 

@@ -380,8 +380,9 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// Swaps two neighbouring tiles. A swap that makes a line of three costs a move and the
-		/// step update clears it; any other swap is undone once it has landed and costs nothing.
+		/// Swaps two neighbouring tiles. A swap of special pieces runs their rule; a swap that makes a
+		/// line of three or a square costs a move and the step update clears it; any other swap is
+		/// undone once it has landed and costs nothing.
 		/// </summary>
 		private void swapTiles(Tile tile1, Tile tile2)
 		{
