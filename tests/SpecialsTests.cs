@@ -15,10 +15,13 @@ using Xunit;
 [Collection("engine")]
 public class SpecialsTests
 {
+	/// <summary>The level loaded and settled; the random draws of the move (refills, targets)
+	/// start from the seed whatever the idle board drew.</summary>
 	static TileMap Ready(int level, int seed = 7)
 	{
 		TileMap map = Board.Start(level, seed);
 		Board.WaitReady(map);
+		Random.seed = seed;
 		return map;
 	}
 
@@ -61,8 +64,7 @@ public class SpecialsTests
 		Assert.Equal(type, special.m_enumPropType);
 		Assert.True(special.m_bHasRewardProp);
 		Assert.Equal(19, map.m_nCurMoves);
-		StandInPlayer.Step(3f);
-		Assert.True(map.m_bGridStableFlag);
+		StepUntil(() => map.m_bGridStableFlag);
 		Board.AssertFullAndQuiet(map);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -88,8 +90,7 @@ public class SpecialsTests
 			bool hit = (r >= rowMin && r <= rowMax && c >= colMin && c <= colMax) || (r == row && System.Math.Abs(c - col) <= 1);
 			Assert.True(hit == Gone(cell.Value), "cell " + r + "," + c);
 		}
-		StandInPlayer.Step(3f);
-		Assert.True(map.m_bGridStableFlag);
+		StepUntil(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -112,11 +113,10 @@ public class SpecialsTests
 		Assert.True(Gone(cells[40]) && Gone(cells[43]) && Gone(cells[53]) && Gone(cells[63]));
 		Assert.False(Gone(cells[30]) || Gone(cells[66]));
 
-		StandInPlayer.Step(4f);
+		StepUntil(() => map.m_bGridStableFlag);
 		foreach (Tile tile in cells.Values)
 			Assert.True(tile == null);
 		Assert.False(map.m_bTwoProp5Time);
-		Assert.True(map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		Board.AssertFullAndQuiet(map);
 		Assert.Empty(StandInPlayer.Exceptions);
@@ -204,8 +204,7 @@ public class SpecialsTests
 		Assert.False(map.m_bUseFishPropTime);
 		Assert.Equal(2, map.getRestTargetNum("elemBird"));
 		Assert.Equal("2", Board.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
-		StandInPlayer.Step(3f);
-		Assert.True(map.m_bGridStableFlag);
+		StepUntil(() => map.m_bGridStableFlag);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
@@ -232,8 +231,7 @@ public class SpecialsTests
 		Assert.True(bomb == null);
 		Assert.False(map.m_bCheckUseProp5);
 		Assert.Empty(Object.FindObjectsOfType<LightningBolt>());
-		StandInPlayer.Step(3f);
-		Assert.True(map.m_bGridStableFlag);
+		StepUntil(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		foreach (CACHEEFFECT effect in EffectCache.m_dictCacheEffects["5_swap"])
 			Assert.False(effect.m_effectObj.m_bUsed);
@@ -250,8 +248,7 @@ public class SpecialsTests
 
 		foreach (KeyValuePair<int, Tile> cell in cells)
 			Assert.True((cell.Key / 10 == 0 || cell.Key % 10 == 6) == Gone(cell.Value), "cell " + cell.Key);
-		StandInPlayer.Step(3f);
-		Assert.True(map.m_bGridStableFlag);
+		StepUntil(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -279,13 +276,12 @@ public class SpecialsTests
 		foreach (Tile tile in ones)
 			Assert.False(Gone(tile));
 
-		StandInPlayer.Step(5f);
+		StepUntil(() => map.m_bGridStableFlag);
 		foreach (Tile tile in ones)
 			Assert.True(tile == null);
 		foreach (Tile tile in made)
 			Assert.True(tile == null);
 		Assert.True(blaster == null);
-		Assert.True(map.m_bGridStableFlag);
 		Assert.False(map.m_bCheckUseProp5);
 		Board.AssertFullAndQuiet(map);
 		Assert.Empty(StandInPlayer.Exceptions);
