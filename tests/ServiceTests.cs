@@ -67,6 +67,8 @@ public class ServiceTests
 		StandInPlayer.Step(0.2f);
 		Assert.Equal("Logout", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
 		Assert.Equal(2, FBHandler.instance.friends.Count);
+		// The avatar downloads end (here with no network they fail) before the logout.
+		for (int i = 0; i < 200 && FBHandler.instance.avatars.Count < 3; i++) { System.Threading.Thread.Sleep(20); StandInPlayer.Frame(); }
 
 		Click("Canvas/InfoPanel(Clone)/FBButton");
 		Assert.False(FB.IsLoggedIn);
