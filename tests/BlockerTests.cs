@@ -102,7 +102,7 @@ public class BlockerTests
 		Assert.Null(At("cookie", 4, 5));
 		Assert.Equal("1", Hud(map, "cookie"));
 		Assert.Equal("1", Hud(map, "coc"));
-		Assert.Equal(19 - 1, map.m_nCurMoves);
+		Assert.Equal(18, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
