@@ -14,7 +14,7 @@ static class Program
 		StandInPlayer.PersistentDataPath = args.Length > 1 && args[0] == "--data" ? args[1] : Path.Combine(AppContext.BaseDirectory, "save");
 		StandInPlayer.LoadScene("LoginScene");
 		StandInPlayer.Frame();
-		int reported = Report(0);
+		int reported = Report(0), urls = 0;
 		Console.WriteLine("ready: click <path> | drag <x1> <y1> <x2> <y2> | tap <x> <y> | wait <seconds> | show | quit");
 		string line;
 		while (!StandInPlayer.QuitRequested && (line = Console.ReadLine()) != null)
@@ -39,7 +39,9 @@ static class Program
 				Console.WriteLine("error: " + e.Message);
 			}
 			reported = Report(reported);
+			for (; urls < StandInPlayer.OpenedUrls.Count; urls++) Console.WriteLine("opened " + StandInPlayer.OpenedUrls[urls]);
 		}
+		if (StandInPlayer.QuitRequested) Console.WriteLine("the game quit");
 		return 0;
 	}
 
