@@ -282,7 +282,7 @@ public class BlockerTests
 		Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
 		LevelCompleteScript panel = Object.FindObjectOfType<LevelCompleteScript>();
-		Assert.Equal("0", Board.Text("Canvas/MoveCount"));
+		Assert.Equal("0", Play.Text("Canvas/MoveCount"));
 		Assert.True(map.m_nScore >= score + 9 * 80 + 9 * 8);
 		Assert.Equal(map.m_nScore.ToString(), panel.scoreText.text);
 		foreach (Tile tile in SodaUtil.getLayerByName("elem").Tiles)

@@ -48,11 +48,6 @@ static class Board
 		return SodaUtil.getLayerByName("elem").Tiles[(int)(map.MapSize.x * row + col)];
 	}
 
-	public static string Text(string path)
-	{
-		return StandInPlayer.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-	}
-
 	/// <summary>Every cell holds an elem tile and none stands in a line of three.</summary>
 	public static void AssertFullAndQuiet(TileMap map)
 	{

@@ -25,14 +25,14 @@ public class BoardTests
 		Board.AssertFullAndQuiet(map);
 		Assert.Equal(7, map.m_dictTilesDir.Count);
 		Assert.Equal(6, map.m_dictTilesDir["dir3"][0].m_nRow);
-		Assert.Equal("1", Board.Text("Canvas/MoveCount"));
-		Assert.Equal("1", Board.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
+		Assert.Equal("1", Play.Text("Canvas/MoveCount"));
+		Assert.Equal("1", Play.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
 		Assert.False(map.m_bGuidTime);
 		Assert.NotNull(StandInPlayer.Find("Canvas/LoadingUI"));
 
 		StandInPlayer.Step(1f);
 		Assert.Null(StandInPlayer.Find("Canvas/LoadingUI"));
-		Assert.Equal("0/1", Board.Text("Canvas/TargetPreview/Panel/Targets/SingleTarget(Clone)/Count"));
+		Assert.Equal("0/1", Play.Text("Canvas/TargetPreview/Panel/Targets/SingleTarget(Clone)/Count"));
 		StandInPlayer.Step(2.5f);
 		Assert.Null(StandInPlayer.Find("Canvas/TargetPreview/Panel"));
 		Assert.True(map.m_bGridStableFlag);
@@ -52,7 +52,7 @@ public class BoardTests
 		StandInPlayer.Step(2f);
 
 		Assert.True(moved == null && right1 == null && right2 == null);
-		Assert.Equal("0", Board.Text("Canvas/MoveCount"));
+		Assert.Equal("0", Play.Text("Canvas/MoveCount"));
 		Assert.True(map.m_nScore >= 24);
 		Assert.True(StandInPlayer.Find("Canvas/Progress").GetComponent<Image>().fillAmount > 0f);
 		Board.AssertFullAndQuiet(map);
@@ -139,7 +139,7 @@ public class BoardTests
 
 		OutMoveScript panel = Object.FindObjectOfType<OutMoveScript>();
 		Assert.NotNull(panel);
-		Assert.Equal("0/1", Board.Text("Canvas/OutMovePanel(Clone)/Targets/SingleTarget(Clone)/Count"));
+		Assert.Equal("0/1", Play.Text("Canvas/OutMovePanel(Clone)/Targets/SingleTarget(Clone)/Count"));
 		Assert.Equal(Config.ADD5MOVES_GEM.ToString(), panel.gemCountText.text);
 
 		StandInPlayer.Click("Canvas/OutMovePanel(Clone)/BuyButton");
@@ -147,7 +147,7 @@ public class BoardTests
 
 		Assert.Null(Object.FindObjectOfType<OutMoveScript>());
 		Assert.Equal(0, DBHandler.instance.GetGemCount());
-		Assert.Equal("5", Board.Text("Canvas/MoveCount"));
+		Assert.Equal("5", Play.Text("Canvas/MoveCount"));
 		Tile tile1, tile2;
 		Assert.True(SodaUtil.isMatch3Enable(out tile1, out tile2, false));
 		Board.Swap(tile1.m_nRow, tile1.m_nCol, tile2.m_nRow, tile2.m_nCol);

@@ -9,15 +9,11 @@ using Xunit;
 [Collection("engine")]
 public class MenuTests
 {
-	static string Text(string path) { return StandInPlayer.Find(path).GetComponent<Text>().text; }
-
-	static void Click(string path) { StandInPlayer.Click(path); StandInPlayer.Step(0.1f); }
-
 	/// <summary>A new player who chose to play as a guest, on the level select.</summary>
 	static void Guest()
 	{
 		Play.Start();
-		Click("Canvas/GuestButton");
+		Play.Click("Canvas/GuestButton");
 	}
 
 	[Fact]
@@ -25,9 +21,9 @@ public class MenuTests
 	{
 		Guest();
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
-		Assert.Equal("20", Text("Canvas/GemButton/Text"));
-		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
-		Assert.Equal("7", Text("Canvas/Levels/Level7/Text"));
+		Assert.Equal("20", Play.Text("Canvas/GemButton/Text"));
+		Assert.Equal("5", Play.Text("Canvas/HeartButton/Text"));
+		Assert.Equal("7", Play.Text("Canvas/Levels/Level7/Text"));
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
@@ -35,16 +31,16 @@ public class MenuTests
 	public void ALevelCostsAHeartAndNeedsOne()
 	{
 		Guest();
-		Click("Canvas/Levels/Level" + (SODA.LevelDropParamLoader.getInstance().listLevels.Count + 1));
-		Assert.Equal("More levels will come soon!", Text("Canvas/NoticePanel(Clone)/Description"));
+		Play.Click("Canvas/Levels/Level" + (SODA.LevelDropParamLoader.getInstance().listLevels.Count + 1));
+		Assert.Equal("More levels will come soon!", Play.Text("Canvas/NoticePanel(Clone)/Description"));
 
 		for (int i = 0; i < 5; i++) DBHandler.instance.useOneLife();
-		Click("Canvas/Levels/Level1");
+		Play.Click("Canvas/Levels/Level1");
 		Assert.NotNull(StandInPlayer.Find("Canvas/RefillHeartPanel(Clone)"));
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
 
 		DBHandler.instance.addOneLife();
-		Click("Canvas/Levels/Level2");
+		Play.Click("Canvas/Levels/Level2");
 		Assert.Equal(0, DBHandler.instance.GetLifeInfo().lifeCount);
 		Assert.Equal(2, RamData.level);
 		Assert.Equal("GameScene", Application.loadedLevelName);
@@ -54,19 +50,19 @@ public class MenuTests
 	public void InfoPanelTogglesNotificationsAndOpensMail()
 	{
 		Guest();
-		Click("Canvas/InfoButton");
+		Play.Click("Canvas/InfoButton");
 		Assert.NotNull(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
-		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Assert.Equal("Connect", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
 
-		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		Play.Click("Canvas/InfoPanel(Clone)/CheckButton");
 		Assert.False(DBHandler.instance.notification);
 		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
 		Assert.DoesNotContain("global", ParseInstallation.CurrentInstallation.Channels);
-		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		Play.Click("Canvas/InfoPanel(Clone)/CheckButton");
 		Assert.True(DBHandler.instance.notification);
 		Assert.Contains("global", ParseInstallation.CurrentInstallation.Channels);
 
-		Click("Canvas/InfoPanel(Clone)/MailButton");
+		Play.Click("Canvas/InfoPanel(Clone)/MailButton");
 		Assert.StartsWith("mailto:support@", StandInPlayer.OpenedUrls[0]);
 	}
 
@@ -77,21 +73,21 @@ public class MenuTests
 		string[] texts = { "Like this game? Rate now?", "Rate the game five stars now?", "Rate five stars now and you will get " + Config.RATE_BONUS_GEM + " gems!" };
 		foreach (string text in texts)
 		{
-			Click("Canvas/RateButton");
-			Assert.Equal(text, Text("Canvas/RatePanel(Clone)/Description"));
-			Click("Canvas/RatePanel(Clone)/CloseButton");
+			Play.Click("Canvas/RateButton");
+			Assert.Equal(text, Play.Text("Canvas/RatePanel(Clone)/Description"));
+			Play.Click("Canvas/RatePanel(Clone)/CloseButton");
 			StandInPlayer.Step(1f);
 		}
-		Click("Canvas/RateButton");
-		Click("Canvas/RatePanel(Clone)/RateButton");
+		Play.Click("Canvas/RateButton");
+		Play.Click("Canvas/RatePanel(Clone)/RateButton");
 		Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
-		Assert.Equal((20 + Config.RATE_BONUS_GEM).ToString(), Text("Canvas/GemButton/Text"));
+		Assert.Equal((20 + Config.RATE_BONUS_GEM).ToString(), Play.Text("Canvas/GemButton/Text"));
 		Assert.True(DBHandler.instance.rated);
 		Assert.Single(StandInPlayer.OpenedUrls);
 		StandInPlayer.Step(1f);
 
-		Click("Canvas/RateButton");
-		Click("Canvas/RatePanel(Clone)/RateButton");
+		Play.Click("Canvas/RateButton");
+		Play.Click("Canvas/RatePanel(Clone)/RateButton");
 		Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
 		Assert.Single(StandInPlayer.OpenedUrls);
 	}
@@ -100,44 +96,44 @@ public class MenuTests
 	public void RefillingHeartsCostsGems()
 	{
 		Guest();
-		Click("Canvas/HeartButton");
-		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
-		Assert.Equal("Your heart is full!", Text("Canvas/NoticePanel(Clone)/Description"));
-		Click("Canvas/NoticePanel(Clone)/CloseButton");
+		Play.Click("Canvas/HeartButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Assert.Equal("Your heart is full!", Play.Text("Canvas/NoticePanel(Clone)/Description"));
+		Play.Click("Canvas/NoticePanel(Clone)/CloseButton");
 
 		DBHandler.instance.useOneLife();
 		DBHandler.instance.AddGem(Config.REFILL_HEART_GEM - 21);
-		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
 		Assert.NotNull(StandInPlayer.Find("Canvas/ShopPanel(Clone)"));
 		Assert.Equal(4, DBHandler.instance.GetLifeInfo().lifeCount);
 
 		DBHandler.instance.AddGem(1);
-		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
 		Assert.Equal(0, DBHandler.instance.GetGemCount());
-		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
+		Assert.Equal("5", Play.Text("Canvas/HeartButton/Text"));
 		StandInPlayer.Step(1f);
 		Assert.Null(StandInPlayer.Find("Canvas/RefillHeartPanel(Clone)"));
 		Assert.Contains("heart_full", StandInPlayer.SoundsPlayed);
 
-		Click("Canvas/HeartButton");
-		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
-		Assert.Equal("You must connect to Facebook first!", Text("Canvas/NoticePanel(Clone)/Description"));
+		Play.Click("Canvas/HeartButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Assert.Equal("You must connect to Facebook first!", Play.Text("Canvas/NoticePanel(Clone)/Description"));
 	}
 
 	[Fact]
 	public void NoticeOkQuitsOrLogsIn()
 	{
 		Guest();
-		Click("Canvas/BackButton");
-		Assert.Equal("Do you want to quit the game now?", Text("Canvas/NoticePanel(Clone)/Description"));
-		Assert.Equal("Quit", Text("Canvas/NoticePanel(Clone)/OkButton/Text"));
-		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Play.Click("Canvas/BackButton");
+		Assert.Equal("Do you want to quit the game now?", Play.Text("Canvas/NoticePanel(Clone)/Description"));
+		Assert.Equal("Quit", Play.Text("Canvas/NoticePanel(Clone)/OkButton/Text"));
+		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
 		Assert.True(StandInPlayer.QuitRequested);
 		StandInPlayer.Step(1f);
 
-		Click("Canvas/HeartButton");
-		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
-		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Play.Click("Canvas/HeartButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
 		Assert.True(FB.IsLoggedIn);
 	}
 
@@ -145,14 +141,14 @@ public class MenuTests
 	public void UnpaidPurchaseShowsTheFailure()
 	{
 		Guest();
-		Click("Canvas/GemButton");
-		Assert.Equal("55 gems", Text("Canvas/ShopPanel(Clone)/Rows/Row1/Gems"));
-		Assert.Equal("$4.99", Text("Canvas/ShopPanel(Clone)/Rows/Row1/Price"));
+		Play.Click("Canvas/GemButton");
+		Assert.Equal("55 gems", Play.Text("Canvas/ShopPanel(Clone)/Rows/Row1/Gems"));
+		Assert.Equal("$4.99", Play.Text("Canvas/ShopPanel(Clone)/Rows/Row1/Price"));
 		Assert.NotNull(StandInPlayer.Find("Canvas/ShopPanel(Clone)/Rows/Row5"));
 
-		Click("Canvas/ShopPanel(Clone)/Rows/Row1");
-		Assert.Equal("Purchase failed", Text("Canvas/ShopPanel(Clone)/Message"));
-		Assert.Equal("20", Text("Canvas/ShopPanel(Clone)/GemCount"));
+		Play.Click("Canvas/ShopPanel(Clone)/Rows/Row1");
+		Assert.Equal("Purchase failed", Play.Text("Canvas/ShopPanel(Clone)/Message"));
+		Assert.Equal("20", Play.Text("Canvas/ShopPanel(Clone)/GemCount"));
 		Assert.Equal(20, DBHandler.instance.GetGemCount());
 	}
 
@@ -160,16 +156,16 @@ public class MenuTests
 	public void SettingsAndGemsSurviveARestart()
 	{
 		Guest();
-		Click("Canvas/InfoButton");
-		Click("Canvas/InfoPanel(Clone)/CheckButton");
+		Play.Click("Canvas/InfoButton");
+		Play.Click("Canvas/InfoPanel(Clone)/CheckButton");
 		DBHandler.instance.useOneLife();
-		Click("Canvas/HeartButton");
-		Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Play.Click("Canvas/HeartButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
 
 		Play.Restart();
-		Click("Canvas/GuestButton");
-		Assert.Equal((20 - Config.REFILL_HEART_GEM).ToString(), Text("Canvas/GemButton/Text"));
-		Click("Canvas/InfoButton");
+		Play.Click("Canvas/GuestButton");
+		Assert.Equal((20 - Config.REFILL_HEART_GEM).ToString(), Play.Text("Canvas/GemButton/Text"));
+		Play.Click("Canvas/InfoButton");
 		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
 	}
 
@@ -178,12 +174,12 @@ public class MenuTests
 	{
 		Board.WaitReady(Board.Start(5));
 		for (int i = 0; i < 3; i++) DBHandler.instance.useGameItem("hammer");
-		Click("Canvas/GameItems/Item1");
-		Assert.Equal("Hammer", Text("Canvas/PurchaseItemPanel(Clone)/ItemName"));
-		Assert.Equal("Buy for 6", Text("Canvas/PurchaseItemPanel(Clone)/BuyButton/Text"));
-		Click("Canvas/PurchaseItemPanel(Clone)/BuyButton");
+		Play.Click("Canvas/GameItems/Item1");
+		Assert.Equal("Hammer", Play.Text("Canvas/PurchaseItemPanel(Clone)/ItemName"));
+		Assert.Equal("Buy for 6", Play.Text("Canvas/PurchaseItemPanel(Clone)/BuyButton/Text"));
+		Play.Click("Canvas/PurchaseItemPanel(Clone)/BuyButton");
 		Assert.Equal(20 - Config.GAMEITEMS["hammer"].cost, DBHandler.instance.GetGemCount());
-		Assert.Equal("3", Text("Canvas/GameItems/Item1/CountText"));
+		Assert.Equal("3", Play.Text("Canvas/GameItems/Item1/CountText"));
 	}
 
 	[Fact]
@@ -192,9 +188,9 @@ public class MenuTests
 		Board.WaitReady(Board.Start(5));
 		Board.Swap(6, 4, 5, 4);
 		StandInPlayer.Step(2f);
-		Click("Canvas/OutMovePanel(Clone)/CloseButton");
-		Assert.Equal("0/1", Text("Canvas/FailedPanel(Clone)/Targets/SingleTarget(Clone)/Count"));
-		Click("Canvas/FailedPanel(Clone)/BackButton");
+		Play.Click("Canvas/OutMovePanel(Clone)/CloseButton");
+		Assert.Equal("0/1", Play.Text("Canvas/FailedPanel(Clone)/Targets/SingleTarget(Clone)/Count"));
+		Play.Click("Canvas/FailedPanel(Clone)/BackButton");
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}

@@ -29,4 +29,17 @@ static class Play
 		StandInPlayer.LoadScene("LoginScene");
 		StandInPlayer.Frame();
 	}
+
+	/// <summary>The text at an object path.</summary>
+	public static string Text(string path)
+	{
+		return StandInPlayer.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+	}
+
+	/// <summary>Clicks a button and runs 0.1 s, as the host does.</summary>
+	public static void Click(string path)
+	{
+		StandInPlayer.Click(path);
+		StandInPlayer.Step(0.1f);
+	}
 }

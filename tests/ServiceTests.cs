@@ -12,21 +12,17 @@ using Xunit;
 [Collection("engine")]
 public class ServiceTests
 {
-	static string Text(string path) { return StandInPlayer.Find(path).GetComponent<Text>().text; }
-
-	static void Click(string path) { StandInPlayer.Click(path); StandInPlayer.Step(0.1f); }
-
 	/// <summary>Signs in (or out and in again) as a user of the stand-in's graph, from the info panel.</summary>
 	static void LoginAs(string fbId)
 	{
 		Environment.SetEnvironmentVariable("FB_STANDIN_USER", fbId);
 		try
 		{
-			Click("Canvas/InfoButton");
-			if (FB.IsLoggedIn) Click("Canvas/InfoPanel(Clone)/FBButton");
-			Click("Canvas/InfoPanel(Clone)/FBButton");
+			Play.Click("Canvas/InfoButton");
+			if (FB.IsLoggedIn) Play.Click("Canvas/InfoPanel(Clone)/FBButton");
+			Play.Click("Canvas/InfoPanel(Clone)/FBButton");
 			StandInPlayer.Step(0.2f);
-			Click("Canvas/InfoPanel(Clone)/CloseButton");
+			Play.Click("Canvas/InfoPanel(Clone)/CloseButton");
 			StandInPlayer.Step(0.6f);
 		}
 		finally { Environment.SetEnvironmentVariable("FB_STANDIN_USER", null); }
@@ -60,19 +56,19 @@ public class ServiceTests
 	public void InfoPanelConnectsAndLogsOut()
 	{
 		Play.Start();
-		Click("Canvas/GuestButton");
-		Click("Canvas/InfoButton");
-		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
-		Click("Canvas/InfoPanel(Clone)/FBButton");
+		Play.Click("Canvas/GuestButton");
+		Play.Click("Canvas/InfoButton");
+		Assert.Equal("Connect", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Play.Click("Canvas/InfoPanel(Clone)/FBButton");
 		StandInPlayer.Step(0.2f);
-		Assert.Equal("Logout", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Assert.Equal("Logout", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
 		Assert.Equal(2, FBHandler.instance.friends.Count);
 		// The avatar downloads end (here with no network they fail) before the logout.
 		for (int i = 0; i < 200 && FBHandler.instance.avatars.Count < 3; i++) { System.Threading.Thread.Sleep(20); StandInPlayer.Frame(); }
 
-		Click("Canvas/InfoPanel(Clone)/FBButton");
+		Play.Click("Canvas/InfoPanel(Clone)/FBButton");
 		Assert.False(FB.IsLoggedIn);
-		Assert.Equal("Connect", Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
+		Assert.Equal("Connect", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
 		Assert.Empty(FBHandler.instance.friends);
 		Assert.Empty(FBHandler.instance.messages);
 		Assert.Empty(FBHandler.instance.avatars);
@@ -83,30 +79,30 @@ public class ServiceTests
 	public void HeartsTravelBetweenFriends()
 	{
 		Play.Start();
-		Click("Canvas/GuestButton");
+		Play.Click("Canvas/GuestButton");
 		LoginAs("1002");
-		Click("Canvas/HeartButton");
-		Click("Canvas/RefillHeartPanel(Clone)/AskButton");
-		Click("Canvas/InviteButton");
+		Play.Click("Canvas/HeartButton");
+		Play.Click("Canvas/RefillHeartPanel(Clone)/AskButton");
+		Play.Click("Canvas/InviteButton");
 
 		// Ann, a friend of Ben's, answers his ask with a heart; his invite is no heart message.
 		LoginAs("1001");
 		Assert.Single(FBHandler.instance.messages);
-		Assert.Equal("Ben Carter asks for a heart", Text("Canvas/Messages/Message0/Text"));
+		Assert.Equal("Ben Carter asks for a heart", Play.Text("Canvas/Messages/Message0/Text"));
 		string inbox = null;
 		FB.API("/me/apprequests", Facebook.HttpMethod.GET, r => inbox = r.Text);
 		StandInPlayer.Step(0.1f);
 		Assert.Contains("is smashing", inbox);
-		Click("Canvas/Messages/Message0");
+		Play.Click("Canvas/Messages/Message0");
 		Assert.Empty(FBHandler.instance.messages);
 		Assert.Null(StandInPlayer.Find("Canvas/Messages/Message0"));
 
 		// Ben accepts the heart; the request is gone from the graph.
 		LoginAs("1002");
 		DBHandler.instance.useOneLife();
-		Assert.Equal("Ann Baker sent you a heart", Text("Canvas/Messages/Message0/Text"));
-		Click("Canvas/Messages/Message0");
-		Assert.Equal("5", Text("Canvas/HeartButton/Text"));
+		Assert.Equal("Ann Baker sent you a heart", Play.Text("Canvas/Messages/Message0/Text"));
+		Play.Click("Canvas/Messages/Message0");
+		Assert.Equal("5", Play.Text("Canvas/HeartButton/Text"));
 		FB.API("/me/apprequests", Facebook.HttpMethod.GET, r => inbox = r.Text);
 		StandInPlayer.Step(0.1f);
 		Assert.DoesNotContain("heart", inbox);
@@ -117,15 +113,15 @@ public class ServiceTests
 	public void PaidGemsAreCreditedOnceConsumed()
 	{
 		Play.Start();
-		Click("Canvas/GuestButton");
+		Play.Click("Canvas/GuestButton");
 		OpenIAB.StandInPaying = true;
-		Click("Canvas/GemButton");
-		Click("Canvas/ShopPanel(Clone)/Rows/Row2");
+		Play.Click("Canvas/GemButton");
+		Play.Click("Canvas/ShopPanel(Clone)/Rows/Row2");
 		// The gems, and the first purchase's reward once.
 		Assert.Equal(20 + IabScript.GEMS[2] + 20, DBHandler.instance.GetGemCount());
-		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Text("Canvas/ShopPanel(Clone)/GemCount"));
-		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Text("Canvas/GemButton/Text"));
-		Click("Canvas/ShopPanel(Clone)/Rows/Row0");
+		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Play.Text("Canvas/ShopPanel(Clone)/GemCount"));
+		Assert.Equal(DBHandler.instance.GetGemCount().ToString(), Play.Text("Canvas/GemButton/Text"));
+		Play.Click("Canvas/ShopPanel(Clone)/Rows/Row0");
 		int gems = 20 + IabScript.GEMS[2] + 20 + IabScript.GEMS[0];
 		Assert.Equal(gems, DBHandler.instance.GetGemCount());
 
@@ -154,12 +150,12 @@ public class ServiceTests
 	public void ShareNeedsALoginThenPosts()
 	{
 		WinLevel5(Board.Start(5));
-		Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
-		Assert.Equal("You must connect to Facebook first!", Text("Canvas/NoticePanel(Clone)/Description"));
-		Click("Canvas/NoticePanel(Clone)/OkButton");
+		Play.Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
+		Assert.Equal("You must connect to Facebook first!", Play.Text("Canvas/NoticePanel(Clone)/Description"));
+		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
 		Assert.True(FB.IsLoggedIn);
 
-		Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
+		Play.Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
 		Assert.Single(FB.Posts);
 		// The stars earned (the first commit always claimed 3).
 		int stars = 0;
@@ -181,11 +177,11 @@ public class ServiceTests
 		FBHandler.instance.Login();
 		WinLevel5(map);
 		string list = "Canvas/LevelCompletePanel(Clone)/FBTopList/";
-		Assert.Equal("1. Cleo Diaz 5000", Text(list + "Row0"));
-		Assert.Equal("2. Ann Baker " + map.m_nScore, Text(list + "Row1"));
-		Assert.Equal("3. Ben Carter 90", Text(list + "Row2"));
+		Assert.Equal("1. Cleo Diaz 5000", Play.Text(list + "Row0"));
+		Assert.Equal("2. Ann Baker " + map.m_nScore, Play.Text(list + "Row1"));
+		Assert.Equal("3. Ben Carter 90", Play.Text(list + "Row2"));
 
-		Click("Canvas/LevelCompletePanel(Clone)/NextButton");
+		Play.Click("Canvas/LevelCompletePanel(Clone)/NextButton");
 		StandInPlayer.Step(0.5f);
 		Assert.Single(Ads.AdNetwork.Shown);
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);

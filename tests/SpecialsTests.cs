@@ -164,7 +164,7 @@ public class SpecialsTests
 		Assert.True(tile == null || tile.m_bHasRemoved);
 		Assert.NotNull(Object.FindObjectOfType<BoosterEffectObj>());
 		Assert.Equal(2, DBHandler.instance.GetGameItemCount("hammer"));
-		Assert.Equal("2", Board.Text("Canvas/GameItems/Item1/CountText"));
+		Assert.Equal("2", Play.Text("Canvas/GameItems/Item1/CountText"));
 		Assert.False(gray.activeSelf);
 		Assert.Equal("", map.m_GameSceneUI.getCurGameItemKey());
 		StandInPlayer.Step(2f);
@@ -203,7 +203,7 @@ public class SpecialsTests
 		Assert.True(bird == null);
 		Assert.False(map.m_bUseFishPropTime);
 		Assert.Equal(2, map.getRestTargetNum("elemBird"));
-		Assert.Equal("2", Board.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
+		Assert.Equal("2", Play.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
 		StepUntil(() => map.m_bGridStableFlag);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
