@@ -25,6 +25,15 @@ public class ParseHandler : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Subscribes the device when notifications are on, as they are for a new player.
+	/// </summary>
+	void Start () {
+		if (DBHandler.instance.notification) {
+			SubscribeNotification();
+		}
+	}
+
+	/// <summary>
 	/// Forgets the scores fetched for the last signed-in player.
 	/// </summary>
 	public void Clear () {

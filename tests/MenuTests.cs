@@ -50,6 +50,8 @@ public class MenuTests
 	public void InfoPanelTogglesNotificationsAndOpensMail()
 	{
 		Guest();
+		// A new player's setting is on, and the device subscribed at the start.
+		Assert.Contains("global", ParseInstallation.CurrentInstallation.Channels);
 		Play.Click("Canvas/InfoButton");
 		Assert.NotNull(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
 		Assert.Equal("Connect", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));

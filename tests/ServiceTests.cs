@@ -40,16 +40,36 @@ public class ServiceTests
 		Assert.Null(StandInPlayer.Find("Canvas/LoadingUI"));
 		Assert.Equal("LoginScene", Application.loadedLevelName);
 
-		Parse.ParseObject score = new Parse.ParseObject("Score");
-		score["fbId"] = "1002"; score["level"] = 3; score["score"] = 700;
-		score.SaveAsync();
 		StandInPlayer.Click("Canvas/FbButton");
 		Assert.NotNull(StandInPlayer.Find("Canvas/LoadingUI"));
 		StandInPlayer.Step(0.2f);
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
 		Assert.Equal("Ann Baker", FBHandler.instance.user.name);
 		Assert.Equal(new[] { "1002", "1003" }, FBHandler.instance.friends.Keys);
-		Assert.Equal(700, ParseHandler.instance.GetScores(3)["1002"]);
+	}
+
+	[Fact]
+	public void TheFacebookSessionLastsUntilALogout()
+	{
+		Play.Start();
+		Play.Click("Canvas/FbButton");
+		StandInPlayer.Step(0.2f);
+
+		// The next start is signed in: no login button, then the level select by itself.
+		Play.Restart();
+		Assert.Null(StandInPlayer.Find("Canvas/FbButton"));
+		StandInPlayer.Step(0.2f);
+		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		Assert.Equal("Ann Baker", FBHandler.instance.user.name);
+		// The pictures come from the stand-in's graph, not the network.
+		Assert.NotNull(FBHandler.instance.avatars["1002"]);
+
+		Play.Click("Canvas/InfoButton");
+		Play.Click("Canvas/InfoPanel(Clone)/FBButton");
+		Play.Restart();
+		StandInPlayer.Step(0.2f);
+		Assert.NotNull(StandInPlayer.Find("Canvas/FbButton"));
+		Assert.Equal("LoginScene", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -63,8 +83,7 @@ public class ServiceTests
 		StandInPlayer.Step(0.2f);
 		Assert.Equal("Logout", Play.Text("Canvas/InfoPanel(Clone)/FBButton/Text"));
 		Assert.Equal(2, FBHandler.instance.friends.Count);
-		// The avatar downloads end (here with no network they fail) before the logout.
-		for (int i = 0; i < 200 && FBHandler.instance.avatars.Count < 3; i++) { System.Threading.Thread.Sleep(20); StandInPlayer.Frame(); }
+		Assert.Equal(3, FBHandler.instance.avatars.Count);
 
 		Play.Click("Canvas/InfoPanel(Clone)/FBButton");
 		Assert.False(FB.IsLoggedIn);
@@ -85,7 +104,10 @@ public class ServiceTests
 		Play.Click("Canvas/RefillHeartPanel(Clone)/AskButton");
 		Play.Click("Canvas/InviteButton");
 
-		// Ann, a friend of Ben's, answers his ask with a heart; his invite is no heart message.
+		// Ann, a friend of Ben's, starts next and answers his ask with a heart; his invite is no
+		// heart message.
+		Play.Restart();
+		StandInPlayer.Step(0.2f);
 		LoginAs("1001");
 		Assert.Single(FBHandler.instance.messages);
 		Assert.Equal("Ben Carter asks for a heart", Play.Text("Canvas/Messages/Message0/Text"));
@@ -97,7 +119,9 @@ public class ServiceTests
 		Assert.Empty(FBHandler.instance.messages);
 		Assert.Null(StandInPlayer.Find("Canvas/Messages/Message0"));
 
-		// Ben accepts the heart; the request is gone from the graph.
+		// Ben accepts the heart at his next start; the request is gone from the graph.
+		Play.Restart();
+		StandInPlayer.Step(0.2f);
 		LoginAs("1002");
 		DBHandler.instance.useOneLife();
 		Assert.Equal("Ann Baker sent you a heart", Play.Text("Canvas/Messages/Message0/Text"));
@@ -165,29 +189,34 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void NextShowsAnAdAfterTheFriendsScores()
+	public void FriendsScoresListBestFirstThenNextShowsAnAd()
 	{
-		TileMap map = Board.Start(5);
-		foreach (string[] row in new[] { new[] { "1002", "90" }, new[] { "1003", "5000" }, new[] { "1001", "10" } })
-		{
-			Parse.ParseObject score = new Parse.ParseObject("Score");
-			score["fbId"] = row[0]; score["level"] = 5; score["score"] = int.Parse(row[1]);
-			score.SaveAsync();
-		}
-		FBHandler.instance.Login();
-		WinLevel5(map);
+		// Ann wins level 5; Ben, her friend, starts next on the same device and wins it too.
+		Play.Start();
+		Play.Click("Canvas/GuestButton");
+		LoginAs("1001");
+		UnityEngine.Random.seed = 7;
+		Play.Click("Canvas/Levels/Level5");
+		int ann = WinLevel5(TileMap.GetInstance()).m_nScore;
+		Play.Restart();
+		StandInPlayer.Step(0.2f);
+		LoginAs("1002");
+		UnityEngine.Random.seed = 7;
+		Play.Click("Canvas/Levels/Level5");
+		// A hammer first scores Ben a little more.
+		Board.WaitReady(TileMap.GetInstance());
+		Play.Click("Canvas/GameItems/Item1");
+		StandInPlayer.Tap(Board.Screen(1, 4));
+		int ben = WinLevel5(TileMap.GetInstance()).m_nScore;
+		Assert.True(ben > ann);
 		string list = "Canvas/LevelCompletePanel(Clone)/FBTopList/";
-		Assert.Equal("1. Cleo Diaz 5000", Play.Text(list + "Row0"));
-		Assert.Equal("2. Ann Baker " + map.m_nScore, Play.Text(list + "Row1"));
-		Assert.Equal("3. Ben Carter 90", Play.Text(list + "Row2"));
+		Assert.Equal("1. Ben Carter " + ben, Play.Text(list + "Row0"));
+		Assert.Equal("2. Ann Baker " + ann, Play.Text(list + "Row1"));
 
 		Play.Click("Canvas/LevelCompletePanel(Clone)/NextButton");
 		StandInPlayer.Step(0.5f);
 		Assert.Single(Ads.AdNetwork.Shown);
 		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
-		// The best score reached the server: a new sign-in fetches it.
-		FBHandler.instance.Login();
-		StandInPlayer.Step(0.2f);
-		Assert.Equal(map.m_nScore, ParseHandler.instance.GetScores(5)["1001"]);
+		Assert.Empty(StandInPlayer.Exceptions);
 	}
 }

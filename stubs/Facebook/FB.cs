@@ -3,13 +3,17 @@
 // as the graph's first user, or as the user the FB_STANDIN_USER environment variable names; API
 // answers the Graph paths the game asks from the graph; AppRequest stores requests for their
 // recipients; Feed records the post in Posts. Answers arrive on the next frame. The graph reloads
-// from the file, signed out, on StandInPlayer.Resetting.
+// from the file, signed out, on StandInPlayer.Resetting. As a device keeps its session and the
+// server its requests, the signed-in id and the requests are kept in facebook.json under
+// StandInPlayer.PersistentDataPath, and Init starts from it. WWW gets a graph user's picture
+// (the blank placeholder) from here instead of the network.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Facebook;
 
 public static class FB
@@ -32,6 +36,7 @@ public static class FB
 	{
 		Load();
 		UnityEngine.StandInPlayer.Resetting += Load;
+		UnityEngine.WWW.s_standIns["graph.facebook.com"] = Picture;
 	}
 
 	public static bool IsLoggedIn { get { return s_userId != ""; } }
@@ -40,6 +45,14 @@ public static class FB
 
 	public static void Init(InitDelegate onInitComplete)
 	{
+		if (File.Exists(SavePath()))
+		{
+			Saved saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(SavePath()));
+			s_userId = saved.userId;
+			s_nextId = saved.nextId;
+			s_requests.Clear();
+			s_requests.AddRange(saved.requests);
+		}
 		StandInNextFrame.Run(() => { if (onInitComplete != null) onInitComplete(); });
 	}
 
@@ -51,6 +64,7 @@ public static class FB
 		StandInNextFrame.Run(() =>
 		{
 			s_userId = s_names.ContainsKey(id) ? id : "";
+			Save();
 			if (IsLoggedIn)
 				Answer(callback, new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", id } }, null);
 			else
@@ -61,6 +75,7 @@ public static class FB
 	public static void Logout()
 	{
 		s_userId = "";
+		Save();
 	}
 
 	/// <summary>Sends a request to the named ids, or to every friend when to is null.</summary>
@@ -95,6 +110,7 @@ public static class FB
 				s_requests.Add(new Dictionary<string, string> {
 					{ "id", requestId + "_" + id }, { "from", s_userId }, { "to", id }, { "message", message }, { "data", data ?? "" } });
 			}
+			Save();
 			Answer(callback, new Dictionary<string, object> { { "request", requestId }, { "to", recipients } }, null);
 		});
 	}
@@ -172,6 +188,7 @@ public static class FB
 			if (i >= 0)
 			{
 				s_requests.RemoveAt(i);
+				Save();
 				return new Dictionary<string, object> { { "success", true } };
 			}
 			error = "Unknown request '" + parts[0] + "'";
@@ -220,6 +237,34 @@ public static class FB
 	{
 		if (callback != null)
 			callback(new FBResult(error == null ? JsonSerializer.Serialize(answer) : null, error));
+	}
+
+	/// <summary>WWW's answer for graph.facebook.com: "/<id>/picture" of a user of the graph.</summary>
+	private static Task<byte[]> Picture(Uri url)
+	{
+		string[] parts = url.AbsolutePath.Trim('/').Split('/');
+		if (parts.Length != 2 || parts[1] != "picture" || !s_names.ContainsKey(parts[0]))
+			return Task.FromException<byte[]>(new IOException("Unknown picture " + url.AbsolutePath));
+		return Task.FromResult(File.ReadAllBytes(Path.Combine(UnityEngine.StandInPlayer.ResourcesPath, "sprites", "blank.png")));
+	}
+
+	/// <summary>What facebook.json holds.</summary>
+	private class Saved
+	{
+		public string userId { get; set; }
+		public int nextId { get; set; }
+		public List<Dictionary<string, string>> requests { get; set; }
+	}
+
+	private static string SavePath()
+	{
+		return Path.Combine(UnityEngine.StandInPlayer.PersistentDataPath, "facebook.json");
+	}
+
+	private static void Save()
+	{
+		Directory.CreateDirectory(UnityEngine.StandInPlayer.PersistentDataPath);
+		File.WriteAllText(SavePath(), JsonSerializer.Serialize(new Saved { userId = s_userId, nextId = s_nextId, requests = s_requests }));
 	}
 
 	private static void Load()

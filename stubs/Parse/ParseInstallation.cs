@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK's ParseInstallation: this device's record on the in-memory server
+// Stand-in for the Parse SDK's ParseInstallation: this device's record on the server
 // stand-in, with the push channels it is subscribed to.
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Parse SDK's ParseObject: a row of the game's score/push server stand-in
-// (ParseServer, in memory). SaveAsync stores or updates it; values stay as given (an int stays an
+// (ParseServer). SaveAsync stores or updates it; values stay as given (an int stays an
 // int). The Task completes on the next frame, on the main thread.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Parse SDK's ParsePush: subscribes this device's installation to a push
-// channel on the in-memory server stand-in. The Task completes on the next frame.
+// channel on the server stand-in. The Task completes on the next frame.
 using System.Threading.Tasks;
 
 namespace Parse

@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK's ParseQuery: conditions on one class of the in-memory server
+// Stand-in for the Parse SDK's ParseQuery: conditions on one class of the server
 // stand-in. Each Where returns a new query; FindAsync answers copies of the matching objects on
 // the next frame.
 using System.Collections.Generic;

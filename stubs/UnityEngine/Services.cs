@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Input, Application, PlayerPrefs, WWW and JsonUtility. Input is
 // what the host (StandInPlayer) set for the current frame; PlayerPrefs are kept in memory and
-// saved to prefs.json under Application.persistentDataPath.
+// saved to prefs.json under Application.persistentDataPath. WWW asks the stand-in registered for a
+// URL's host (graph.facebook.com: the Facebook stand-in) instead of the network.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,14 +87,17 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
+		internal static readonly Dictionary<string, Func<Uri, Task<byte[]>>> s_standIns = new Dictionary<string, Func<Uri, Task<byte[]>>>();
 		readonly Task<byte[]> m_task;
 		public readonly string url;
 
 		public WWW(string url)
 		{
 			this.url = url;
+			Func<Uri, Task<byte[]>> standIn;
 			m_task = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)
 				? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath))
+				: s_standIns.TryGetValue(new Uri(url).Host, out standIn) ? standIn(new Uri(url))
 				: s_http.GetByteArrayAsync(url);
 		}
 		public bool isDone { get { return m_task.IsCompleted; } }

@@ -133,8 +133,8 @@ namespace UnityEngine
 		}
 		public static GameObject Find(string path) { Transform t = FindPath(path); return t != null ? t.gameObject : null; }
 
-		/// <summary>The scene's name, the active UI objects that hold a text or take a click, and every
-		/// active SpriteRenderer with its object's name, tag and screen position.</summary>
+		/// <summary>The scene's name, the active UI objects that hold a text, take a click or show a
+		/// picture, and every active SpriteRenderer with its object's name, tag and screen position.</summary>
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -146,6 +146,7 @@ namespace UnityEngine
 				UI.Text text = go.GetComponent<UI.Text>();
 				if (text != null) sb.AppendLine("text " + PathOf(go.transform) + " \"" + text.text + "\"");
 				else if (go.GetComponent<UI.Button>() != null) sb.AppendLine("button " + PathOf(go.transform));
+				else if (go.GetComponent<UI.RawImage>() != null && go.GetComponent<UI.RawImage>().texture != null) sb.AppendLine("picture " + PathOf(go.transform));
 				SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 				if (sr != null && sr.enabled)
 				{
