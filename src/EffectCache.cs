@@ -131,8 +131,8 @@ public class EffectCache : MonoBehaviour {
             effect.m_effectObj.m_bUsed = true;
             return effect.m_effectObj;
         }
-        // Also reached when every instance is in use. A key has at most 15 instances, or 1 for the
-        // single-instance keys.
+        // Also reached when every instance is in use. A key starts with 15 instances, or 1 for the
+        // single-instance keys; ParticleEffectObj.Show adds one with addCacheEffect then.
         return null;
     }
 
@@ -236,8 +236,8 @@ public class EffectCache : MonoBehaviour {
             GameObject effectPrefab = (GameObject)Resources.Load(strEffectKey, typeof(GameObject));
 
             List<CACHEEFFECT> listEffect = new List<CACHEEFFECT>();
-            // At most 15 instances per effect, which caps how many copies of one effect can be out
-            // at once.
+            // 15 instances per effect to start with; more join through addCacheEffect when all are
+            // out at once.
             for (int j = 0; j < 15; j++)
             {                
                 CACHEEFFECT cacheObj = new CACHEEFFECT();  
@@ -280,8 +280,8 @@ public class EffectCache : MonoBehaviour {
                     || arrEffectPrefabNmae[i] == "pop_nomatches"
                 )
                 {
-                    // These keys get a single instance, so only one of each can be active at a
-                    // time. Besides the pop effects, 5plus5crush is also limited this way.
+                    // These keys start with a single instance. Besides the pop effects,
+                    // 5plus5crush also starts this way.
                     break;
                 }
             }

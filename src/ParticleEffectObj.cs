@@ -1,11 +1,12 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using SODA;
 
 /// <summary>
 /// One shown effect, also the unit of EffectCache's pool. CreateAndShow takes a free instance of
-/// the effect type's prefab from the pool (or makes one when the pool has none free) and shows it
-/// at the spot; delayRemoveEffect hands it back to the pool (or destroys it) after the delay.
+/// the effect type's prefab from the pool (or makes one and adds it to the pool when none is
+/// free) and shows it at the spot; delayRemoveEffect hands it back to the pool after the delay.
 /// "bomb_02" and "5_swap" (m_bNoNeedUpdateEffect false) end themselves in Update.
 /// </summary>
 public class ParticleEffectObj : MonoBehaviour {
@@ -15,18 +16,28 @@ public class ParticleEffectObj : MonoBehaviour {
 
 	// Tile colours elem1..elem6 as the colour names of the effect prefabs.
 	private static readonly string[] ELEM_COLOURS = { "red", "orange", "yel", "gre", "blue", "pur" };
+	// The break effects of the blockers (by the level a hit takes off) and of the colour bomb.
+	private static readonly Dictionary<string, string> CRUSH_NAMES = new Dictionary<string, string> {
+		{ "ice1", "ice_crush" }, { "ice2", "ice_crush" }, { "ice3", "ice_crush" },
+		{ "cookie1", "cookiebox_1_crush" }, { "cookie2", "cookiebox_2_crush" }, { "cookie3", "cookiebox_35_crush" },
+		{ "cookie4", "cookiebox_4_crush" }, { "cookie5", "cookiebox_35_crush" },
+		{ "trans1", "trans1235_crush" }, { "trans2", "trans1235_crush" }, { "trans3", "trans1235_crush" },
+		{ "trans4", "trans4_crush" }, { "trans5", "trans1235_crush" },
+		{ "coc1", "chocolatejelly_crush" }, { "coc2", "chocolatejelly_crush" }, { "blackcoc", "purplejelly_crush" },
+		{ "net", "iron_crush" }, { "netTerrain", "bubblegum_crush" }, { "elem_5", "5crush" } };
 
-	private bool m_bPooled = false;
 	private float m_fShowTime = 0f;
 	private float m_fShowLife = 1f;
 
 	/// <summary>
 	/// The pool name (prefabs/effects/<name>) of an effect type; the colour of the tile, if any,
-	/// picks among the coloured ones.
+	/// picks among the coloured ones, and a blocker or the colour bomb breaks with its own.
 	/// </summary>
 	public static string getEffectName (enumParticleEffectType type, Tile tile) {
 		string colour = ELEM_COLOURS[3];
+		string crush = null;
 		if (tile != null && tile.m_strTag != null) {
+			CRUSH_NAMES.TryGetValue(tile.m_strTag, out crush);
 			for (int i = 0; i < ELEM_COLOURS.Length; i++) {
 				if (tile.m_strTag.StartsWith("elem" + (i + 1))) {
 					colour = ELEM_COLOURS[i];
@@ -37,7 +48,7 @@ public class ParticleEffectObj : MonoBehaviour {
 			case enumParticleEffectType.EnumPSEffectType_BOMBT1: return "bomb_01";
 			case enumParticleEffectType.EnumPSEffectType_BOMBT2: return "bomb_02";
 			case enumParticleEffectType.EnumPSEffectType_CreateProp: return "combine_special_element";
-			case enumParticleEffectType.EnumPSEffectType_DelElem: return colour + "_crush";
+			case enumParticleEffectType.EnumPSEffectType_DelElem: return crush ?? colour + "_crush";
 			case enumParticleEffectType.EnumPSEffectType_FLASHBG: return "flash_bg";
 			case enumParticleEffectType.EnumPSEffectType_EFFECT4H: return "4crush_H";
 			case enumParticleEffectType.EnumPSEffectType_EFFECT4V: return "4crush_V";
@@ -70,15 +81,16 @@ public class ParticleEffectObj : MonoBehaviour {
 		return Show(getEffectName(type, null), pos);
 	}
 
-	private static ParticleEffectObj Show (string name, Vector3 pos) {
+	/// <summary>
+	/// Shows the effect prefabs/effects/<name> at a world position.
+	/// </summary>
+	public static ParticleEffectObj Show (string name, Vector3 pos) {
 		ParticleEffectObj effectObj = EffectCache.getCacheEffect(name);
-		if (effectObj != null) {
-			effectObj.m_bPooled = true;
-		} else {
-			// Every instance is out (or the pool was never made): a loose one, destroyed when done.
-			effectObj = Create("prefabs/effects/" + name, null);
-			effectObj.m_bUsed = true;
+		if (effectObj == null) {
+			// Every instance is out (or the pool was never made): a new one joins the pool.
+			effectObj = Create("prefabs/effects/" + name, EffectCache.m_objEffectCacheDir != null ? EffectCache.m_objEffectCacheDir.transform : null);
 			effectObj.m_bNoNeedUpdateEffect = !(name == "bomb_02" || name == "5_swap");
+			EffectCache.addCacheEffect(name, effectObj);
 		}
 		effectObj.m_fShowTime = 0f;
 		effectObj.m_fShowLife = name == "5_swap" ? SodaUtil.m_fProp5Time + 0.2f : 1f;
@@ -96,6 +108,8 @@ public class ParticleEffectObj : MonoBehaviour {
 		ParticleEffectObj effectObj = Create(resPath, parent);
 		effectObj.transform.localPosition = localPos;
 		effectObj.m_bUsed = true;
+		// It lasts until its delayDestroyEffect, not the life Update gives.
+		effectObj.m_bNoNeedUpdateEffect = true;
 		return effectObj;
 	}
 
@@ -134,16 +148,11 @@ public class ParticleEffectObj : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A pooled instance goes back to the pool hidden; a loose one is hidden and destroyed a
-	/// little later, so that a tween ending with it (a bee's flight) still completes.
+	/// The instance goes back to the pool hidden.
 	/// </summary>
 	private void removeEffect () {
 		// Hiding it also ends its pending removals, so a later use is not cut short.
 		m_effectGo.SetActive(false);
-		if (!m_bPooled) {
-			Destroy(gameObject, 0.5f);
-			return;
-		}
 		m_bUsed = false;
 	}
 

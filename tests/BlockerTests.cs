@@ -106,6 +106,28 @@ public class BlockerTests
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
+	static bool Shown(string effect)
+	{
+		return EffectCache.m_dictCacheEffects[effect].Exists(e => e.m_effectObj != null && e.m_effectObj.m_bUsed);
+	}
+
+	[Fact]
+	public void ABlockerBreaksWithItsOwnEffectAndItsGoalFliesToTheHud()
+	{
+		TileMap map = Board.Start(9);
+		Board.WaitReady(map);
+
+		Board.Swap(1, 2, 2, 2);
+		Until(() => Shown("target_collect_ice"));
+		// cookie2 lost a level; the ice and the chocolate went, none as a green piece.
+		Assert.True(Shown("cookiebox_2_crush") && Shown("ice_crush") && Shown("chocolatejelly_crush"));
+		Assert.False(Shown("gre_crush"));
+		Until(() => Shown("hit_ui_target"));
+		Vector3 icon = map.m_GameSceneUI.getTargetGO("ice").transform.position;
+		Assert.Contains(EffectCache.m_dictCacheEffects["hit_ui_target"], e => e.m_effectObj.m_bUsed && e.m_effectObj.transform.position == icon);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
 	[Fact]
 	public void ChocolateAndSlimeGrowAfterAMoveThatMissedThem()
 	{

@@ -138,7 +138,10 @@ public class SpecialsTests
 		Assert.Equal("ice_crush(Clone)", effects[5].name);
 		for (int i = 0; i < 3; i++)
 			Assert.Equal(guide.transform.Find("slot" + i).localPosition, effects[3 + i].transform.localPosition);
-		StandInPlayer.Step(2f);
+		// They last the 2 s the script asks for.
+		StandInPlayer.Step(0.9f);
+		Assert.All(effects, e => Assert.True(e.gameObject.activeSelf));
+		StandInPlayer.Step(1.1f);
 		Assert.Empty(guide.GetComponentsInChildren<ParticleEffectObj>());
 
 		GuidEffectScript script = guide.GetComponent<GuidEffectScript>();

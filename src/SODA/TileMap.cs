@@ -26,6 +26,11 @@ namespace SODA
 		/// Seconds with no removal, drop or swap before the board counts as settled.
 		/// </summary>
 		public const float STABLE_TIME = 0.3f;
+		// Seconds a collected goal's effect flies to its icon on the HUD.
+		private const float COLLECT_FLY_TIME = 0.6f;
+		// The praise after a move whose cascades count (m_nAutoMatchNum) reach each mark.
+		private static readonly int[] PRAISE_MARKS = { 4, 7, 10 };
+		private static readonly string[] PRAISE_NAMES = { "pop_great", "pop_super", "pop_perfect" };
 
 		public Vector2 MapSize;
 		public Vector2 TileSize = new Vector2(1f, 1f);
@@ -579,6 +584,15 @@ namespace SODA
 		/// </summary>
 		private void onMoveSettled()
 		{
+			string strPraise = null;
+			for (int i = 0; i < PRAISE_MARKS.Length && m_nAutoMatchNum >= PRAISE_MARKS[i]; i++)
+			{
+				strPraise = PRAISE_NAMES[i];
+			}
+			if (strPraise != null)
+			{
+				showPop(strPraise);
+			}
 			SodaUtil.UpdateWheelElem();
 			if (!m_bRemoveNetTerrainFlag)
 			{
@@ -611,6 +625,7 @@ namespace SODA
 		private void onLevelWon()
 		{
 			m_bBonusTime = true;
+			showPop("pop_cookiecrush");
 			List<Tile> tiles = new List<Tile>();
 			getAllBasicTiles(ref tiles);
 			if (m_nCurMoves > 0 && tiles.Count > 0)
@@ -679,6 +694,10 @@ namespace SODA
 
 			addScore(SodaUtil.getScore(go.tag));
 			collectTarget(go.tag);
+			if (isTargetType(go.tag))
+			{
+				showCollectEffect(getTargetKey(go.tag), go.transform.position);
+			}
 
 			if (tile.m_bPlayDelElemEffect)
 			{
@@ -697,6 +716,39 @@ namespace SODA
 			{
 				Destroy(go);
 			}
+		}
+
+		/// <summary>
+		/// A collected goal's effect: an elemBear is saved; a goal with a target_collect_* effect
+		/// flies from the cell to its icon on the HUD, where hit_ui_target plays when it arrives.
+		/// </summary>
+		private void showCollectEffect(string strKey, Vector3 pos)
+		{
+			if (strKey == "elemBear")
+			{
+				ParticleEffectObj.Show("save_elembear", pos).delayRemoveEffect(1f);
+				return;
+			}
+			string strName = "target_collect_" + (strKey == "coc" ? "whitecoc" : strKey == "netTerrain" ? "bubblegum" : strKey);
+			if (!EffectCache.isWorldTypePSEffect(strName))
+			{
+				return;
+			}
+			ParticleEffectObj effect = ParticleEffectObj.Show(strName, pos);
+			effect.delayRemoveEffect(COLLECT_FLY_TIME);
+			LeanTween.move(effect.getEffectGO(), m_GameSceneUI.GetTargetUIWorldPos(strKey), COLLECT_FLY_TIME).setOnComplete(delegate()
+			{
+				ParticleEffectObj.Show("hit_ui_target", m_GameSceneUI.getTargetGO(strKey).transform.position).delayRemoveEffect(1f);
+			});
+		}
+
+		/// <summary>
+		/// A praise or notice pops up over the middle of the board.
+		/// </summary>
+		private void showPop(string strName)
+		{
+			Vector2 centre = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((MapSize.x - 1) / 2f, (MapSize.y - 1) / 2f));
+			ParticleEffectObj.Show(strName, centre).delayRemoveEffect(1f);
 		}
 
 		public void scaleTileAnimation(GameObject go)
@@ -1244,6 +1296,8 @@ namespace SODA
 					LeanTween.scale(tile.gameObject, new Vector3(0.1f, 0.1f, 1f), 0.3f);
 					Destroy(tile.gameObject, 0.3f);
 				}
+				Vector2 centre = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(bear.fCenterCol, bear.fCenterRow));
+				ParticleEffectObj.Show("saverabbit" + System.Math.Min(bear.width, bear.height) + System.Math.Max(bear.width, bear.height), centre).delayRemoveEffect(1f);
 				addScore(SodaUtil.getScore("bear"));
 				addTargetNum("bear", 1);
 				bBusy = true;
@@ -1279,6 +1333,8 @@ namespace SODA
 				removeTile(tile.gameObject);
 				return;
 			}
+			// Its break effect by tag (removeTile shows it for a blocker that goes).
+			ParticleEffectObj.CreateAndShow(tile, enumParticleEffectType.EnumPSEffectType_DelElem).delayRemoveEffect(1f);
 			addScore(SodaUtil.getScore(strTag));
 			placeLayerTile(layer, (int)(MapSize.x * tile.m_nRow + tile.m_nCol), strLowerTag);
 		}
@@ -1520,6 +1576,7 @@ namespace SODA
 					}
 					m_bGridStableFlag = false;
 					m_fStableTime = 0f;
+					showPop("pop_nomatches");
 					return true;
 				}
 				for (int i = 0; i + 1 < tiles.Count; i += 2)

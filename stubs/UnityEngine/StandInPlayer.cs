@@ -133,8 +133,9 @@ namespace UnityEngine
 		}
 		public static GameObject Find(string path) { Transform t = FindPath(path); return t != null ? t.gameObject : null; }
 
-		/// <summary>The scene's name, the active UI objects that hold a text or take a click, and every
-		/// active SpriteRenderer with its object's name, tag and screen position.</summary>
+		/// <summary>The scene's name, the active UI objects that hold a text or take a click, every
+		/// active SpriteRenderer with its object's name, tag and screen position, and every active
+		/// effect (a ParticleEffectObj) with its name and screen position.</summary>
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -151,6 +152,11 @@ namespace UnityEngine
 				{
 					Vector3 p = Camera.MainWorldToScreen(go.transform.position);
 					sprites.Add(string.Format(CultureInfo.InvariantCulture, "sprite {0} tag {1} at {2:F0} {3:F0}", go.name, go.tag, p.x, p.y));
+				}
+				if (go.GetComponent("ParticleEffectObj") != null)
+				{
+					Vector3 p = Camera.MainWorldToScreen(go.transform.position);
+					sprites.Add(string.Format(CultureInfo.InvariantCulture, "effect {0} at {1:F0} {2:F0}", go.name.Replace("(Clone)", ""), p.x, p.y));
 				}
 			}
 			foreach (string s in sprites) sb.AppendLine(s);
