@@ -177,8 +177,9 @@ public class BoardTests
 		StandInPlayer.Click("Canvas/SettingContainer/Button_quit");
 		Assert.False(menu.GetBool("isShow"));
 		Assert.NotNull(Object.FindObjectOfType<QuitPanelScript>());
-		// The panel covers the board: a matching drag that starts under it does nothing.
-		Board.Swap(5, 4, 6, 4);
+		// The panel's backdrop covers the board: a matching drag that starts above the panel does
+		// nothing.
+		Board.Swap(6, 4, 5, 4);
 		StandInPlayer.Step(1f);
 		Assert.Equal(1, map.m_nCurMoves);
 		StandInPlayer.Click("Canvas/QuitPanel(Clone)/ResumeButton");
