@@ -13,7 +13,8 @@ using Xunit;
 /// 10: soda on row 0, a nut at (2,1) above a row-1 line (1,1)-(1,3) with a bottle, made by
 ///    (0,3)-(1,3); nuts come in at (5,1).
 /// 11: a bear under ice at (1,2) and (1,3); (3,3)-(3,4) clears (1,3), then (2,1)-(2,2) clears
-///    (1,2); (0,3)-(1,3) clears both at once; a wheel on (6,5), (5,5), (6,6), (5,6).
+///    (1,2); (0,3)-(1,3) clears both at once; a wheel on (6,5), (5,5), (6,6), (5,6); elemBear
+///    blocks (0,6).
 /// 12: a gingerman at (4,2), a spawn cell at (0,0); (4,4)-(4,5) and (0,3)-(1,3) are moves away
 ///    from it.
 /// 13: a 5x5 board with no move.
@@ -203,6 +204,8 @@ public class BlockerTests
 		Assert.Single(map.m_wheels);
 		Assert.Single(map.m_bears);
 		Assert.Equal(2, map.m_bears[0].useGrids.Count);
+		Assert.Equal("elemBear", TagAt("elemBear", 0, 6));
+		Assert.Null(At("elem", 0, 6));
 		Tile tl = At("elem", 6, 5), bl = At("elem", 5, 5), tr = At("elem", 6, 6), br = At("elem", 5, 6);
 
 		Move(map, 3, 3, 3, 4);
@@ -263,6 +266,21 @@ public class BlockerTests
 		after.Sort();
 		Assert.Equal(before, after);
 		Assert.Equal(15, map.m_nCurMoves);
+		Assert.Empty(StandInPlayer.Exceptions);
+	}
+
+	[Fact]
+	public void ABoardWhoseOnlyMoveIsAColourBombSwapStays()
+	{
+		TileMap map = Board.Start(13);
+		Tile bomb = SodaUtil.getTileByTag("elem_5");
+		bomb.m_enumPropType = enumPROPTYPE.PropType_5;
+		SodaUtil.replaceTileSrcToDes(Board.Elem(2, 2), ref bomb);
+		List<Tile> before = new List<Tile>(SodaUtil.getLayerByName("elem").Tiles);
+
+		Board.WaitReady(map);
+
+		Assert.Equal(before, new List<Tile>(SodaUtil.getLayerByName("elem").Tiles));
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 

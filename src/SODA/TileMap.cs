@@ -1469,7 +1469,7 @@ namespace SODA
 		private bool reshuffleIfStuck()
 		{
 			Tile tile1, tile2;
-			if (m_enumGameStatus != enumGameStatus.STATUS_RUNNING || SodaUtil.isMatch3Enable(out tile1, out tile2, false))
+			if (m_enumGameStatus != enumGameStatus.STATUS_RUNNING || SodaUtil.isMatch3Enable(out tile1, out tile2, true))
 			{
 				return false;
 			}
