@@ -75,7 +75,7 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		readonly string m_state;
+		internal readonly string m_state;
 		internal AnimatorStateInfo(string state) { m_state = state; }
 		public bool IsName(string name) { return m_state == name; }
 	}

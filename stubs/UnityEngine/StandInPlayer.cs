@@ -146,6 +146,10 @@ namespace UnityEngine
 				UI.Text text = go.GetComponent<UI.Text>();
 				if (text != null) sb.AppendLine("text " + PathOf(go.transform) + " \"" + text.text + "\"");
 				else if (go.GetComponent<UI.Button>() != null) sb.AppendLine("button " + PathOf(go.transform));
+				// An animator in a named state (a goal met, a panel or the setting menu shown).
+				Animator animator = go.GetComponent<Animator>();
+				string state = animator != null && animator.enabled ? animator.GetCurrentAnimatorStateInfo(0).m_state : "";
+				if (state != "") sb.AppendLine("state " + PathOf(go.transform) + " " + state);
 				SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 				if (sr != null && sr.enabled)
 				{
