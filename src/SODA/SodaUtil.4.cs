@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using Parse;
 
 namespace SODA
 {	
@@ -1086,9 +1087,7 @@ namespace SODA
 			newElem.m_bGridElemFlag = false;
 			
 			Vector2 vc2Pos = GetGridIndexPosInWorldSpace(new Vector2((float)desTile.m_nCol, (float)desTile.m_nRow));
-			// The +0.5 offset puts the new piece at the centre of the cell, since
-			// GetGridIndexPosInWorldSpace is used here as its corner.
-			newElem.gameObject.transform.position = new Vector3(vc2Pos.x+0.5f, vc2Pos.y+0.5f, 0);
+			newElem.gameObject.transform.position = new Vector3(vc2Pos.x, vc2Pos.y, 0);
 
 			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
 			Vector3 desTilePosition = desTile.gameObject.transform.position;
