@@ -133,8 +133,8 @@ namespace UnityEngine
 		}
 		public static GameObject Find(string path) { Transform t = FindPath(path); return t != null ? t.gameObject : null; }
 
-		/// <summary>The scene's name, the active UI objects that hold a text, take a click or show a
-		/// picture, every active SpriteRenderer with its object's name, tag and screen position, and
+		/// <summary>The scene's name, the active UI objects that hold a text, take a click, show a
+		/// picture or animate in a named state, every active SpriteRenderer with its object's name, tag and screen position, and
 		/// every active effect (a ParticleEffectObj) with its name and screen position.</summary>
 		public static string Show()
 		{
@@ -148,6 +148,10 @@ namespace UnityEngine
 				if (text != null) sb.AppendLine("text " + PathOf(go.transform) + " \"" + text.text + "\"");
 				else if (go.GetComponent<UI.Button>() != null) sb.AppendLine("button " + PathOf(go.transform));
 				else if (go.GetComponent<UI.RawImage>() != null && go.GetComponent<UI.RawImage>().texture != null) sb.AppendLine("picture " + PathOf(go.transform));
+				// An animator in a named state (a goal met, a panel or the setting menu shown).
+				Animator animator = go.GetComponent<Animator>();
+				string state = animator != null && animator.enabled ? animator.GetCurrentAnimatorStateInfo(0).m_state : "";
+				if (state != "") sb.AppendLine("state " + PathOf(go.transform) + " " + state);
 				SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 				if (sr != null && sr.enabled)
 				{
