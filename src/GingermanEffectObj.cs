@@ -2,21 +2,15 @@ using UnityEngine;
 using SODA;
 
 /// <summary>
-/// The visual of a gingerman, in place of its hidden tile (placeholder art: the tile's sprite). It
-/// jumps and blinks (a squash), flies ahead when the gingerman jumps, otherwise keeps to its tile
-/// (which falls and swaps like any piece), and goes when the tile does.
+/// The visual of a gingerman, in place of its hidden tile. It jumps and blinks (a squash), flies
+/// ahead when the gingerman jumps, otherwise keeps to its tile (which falls and swaps like any
+/// piece), and goes when the tile does.
 /// </summary>
-public class GingermanEffectObj : MonoBehaviour {
+public class GingermanEffectObj : TileEffectObj {
 	private Tile m_tile;
 
 	public static GingermanEffectObj CreateAndShow (Tile tile) {
-		GameObject go = new GameObject("GingermanEffect");
-		go.transform.SetParent(tile.transform.parent, false);
-		go.transform.position = tile.transform.position;
-		SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
-		renderer.sprite = tile.GetComponent<SpriteRenderer>().sprite;
-		renderer.sortingLayerName = "elem";
-		GingermanEffectObj effect = go.AddComponent<GingermanEffectObj>();
+		GingermanEffectObj effect = CreateOnTile<GingermanEffectObj>(tile, "GingermanEffect", "elem");
 		effect.m_tile = tile;
 		return effect;
 	}

@@ -31,6 +31,12 @@ namespace SODA
 		// The praise after a move whose cascades count (m_nAutoMatchNum) reach each mark.
 		private static readonly int[] PRAISE_MARKS = { 4, 7, 10 };
 		private static readonly string[] PRAISE_NAMES = { "pop_great", "pop_super", "pop_perfect" };
+		// Blockers whose tag ends in their level: a hit takes one level off (cookie3 to cookie2),
+		// the last level goes.
+		private static readonly string[] LAYERED_TAGS = { "ice", "cookie", "trans", "coc" };
+		// The layers whose tiles the rules mark for a hit (the elem layer has its own removal).
+		private static readonly string[] HIT_LAYER_NAMES = { "ice", "net", "netTerrain", "trans", "cookie", "coc" };
+		private const int SHUFFLE_TRIES = 50;
 
 		public Vector2 MapSize;
 		public Vector2 TileSize = new Vector2(1f, 1f);
@@ -78,6 +84,14 @@ namespace SODA
 		private Vector3 m_vPressPos;
 		private Tile m_swapBackTile1 = null;
 		private Tile m_swapBackTile2 = null;
+		// Fired colour bombs that stay on the board until removeProp5 takes them off.
+		private HashSet<Tile> m_setProp5Tiles = new HashSet<Tile>();
+		// Timers (delays on the engine's frames) not yet run; the board does not settle meanwhile.
+		private int m_nPendingTimers = 0;
+		private Dictionary<string, int> m_dictCurNuts = new Dictionary<string, int>();
+		private int m_nMovesToPropTimers = 0;
+		private bool m_bBonusTime = false;
+		private bool m_bLevelCompleteShown = false;
 
 		public static TileMap GetInstance()
 		{
@@ -188,7 +202,7 @@ namespace SODA
 			}
 			foreach (List<Tile> chain in m_dictTilesDir.Values)
 			{
-				chain.Sort(delegate(Tile p1, Tile p2) { return p1.m_nFallIndex.CompareTo(p2.m_nFallIndex); });
+				chain.Sort((p1, p2) => p1.m_nFallIndex.CompareTo(p2.m_nFallIndex));
 			}
 			foreach (LayerData layerData in levelData.listLayerData)
 			{
@@ -233,22 +247,13 @@ namespace SODA
 			}
 			foreach (TileParam param in layerData.listTileParam)
 			{
-				Tile tile = SodaUtil.getTileByTag(param.strTag);
+				Tile tile = placeLayerTile(layer, (int)(MapSize.x * param.nRow + param.nCol), param.strTag);
 				if (tile == null)
 				{
-					Debug.LogWarning("no tile data for tag: " + param.strTag);
 					continue;
 				}
-				int nKey = (int)(MapSize.x * param.nRow + param.nCol);
-				tile.transform.parent = layer.transform;
-				tile.m_nRow = param.nRow;
-				tile.m_nCol = param.nCol;
 				tile.m_nFallIndex = param.nFallIndex;
 				tile.m_enumPropType = getPropTypeByTag(param.strTag);
-				tile.gameObject.name = "Tile_" + param.nCol + "_" + param.nRow;
-				tile.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(param.nCol, param.nRow));
-				tile.GetComponent<SpriteRenderer>().material = m_customSpriteMaterial;
-				layer.Tiles[nKey] = tile;
 
 				if (layerData.strLayerName == "dir")
 				{
@@ -260,6 +265,36 @@ namespace SODA
 					m_dictTilesDir[param.strTag].Add(tile);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Puts a new tile of the tag on a layer's cell, in place of the one there; none for a tag
+		/// that no tile set holds.
+		/// </summary>
+		private Tile placeLayerTile(TileLayer layer, int nKey, string strTag)
+		{
+			int nRow = nKey / (int)MapSize.x;
+			int nCol = nKey % (int)MapSize.x;
+			Tile tile = SodaUtil.getTileByTag(strTag);
+			if (tile == null)
+			{
+				Debug.LogWarning("no tile data for tag: " + strTag);
+				return null;
+			}
+			tile.transform.parent = layer.transform;
+			tile.m_nRow = nRow;
+			tile.m_nCol = nCol;
+			tile.gameObject.name = "Tile_" + nCol + "_" + nRow;
+			tile.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
+			tile.GetComponent<SpriteRenderer>().material = m_customSpriteMaterial;
+			Tile oldTile = layer.Tiles[nKey];
+			if (oldTile != null)
+			{
+				oldTile.m_bHasRemoved = true;
+				Destroy(oldTile.gameObject);
+			}
+			layer.Tiles[nKey] = tile;
+			return tile;
 		}
 
 		/// <summary>
@@ -736,7 +771,7 @@ namespace SODA
 			}
 			ParticleEffectObj effect = ParticleEffectObj.Show(strName, pos);
 			effect.delayRemoveEffect(COLLECT_FLY_TIME);
-			LeanTween.move(effect.getEffectGO(), m_GameSceneUI.GetTargetUIWorldPos(strKey), COLLECT_FLY_TIME).setOnComplete(delegate()
+			LeanTween.move(effect.getEffectGO(), m_GameSceneUI.GetTargetUIWorldPos(strKey), COLLECT_FLY_TIME).setOnComplete(() =>
 			{
 				ParticleEffectObj.Show("hit_ui_target", m_GameSceneUI.getTargetGO(strKey).transform.position).delayRemoveEffect(1f);
 			});
@@ -902,11 +937,6 @@ namespace SODA
 		#endregion
 
 		#region special pieces
-		// Fired colour bombs that stay on the board until removeProp5 takes them off.
-		private HashSet<Tile> m_setProp5Tiles = new HashSet<Tile>();
-		// Timers (delays on the engine's frames) not yet run; the board does not settle meanwhile.
-		private int m_nPendingTimers = 0;
-
 		/// <summary>
 		/// A rewarded chain: chain[0] becomes the special piece its reward type names (placed in its
 		/// cell, which takes the hit like a cleared piece), the rest is cleared.
@@ -961,7 +991,7 @@ namespace SODA
 		/// </summary>
 		public void delayRemoveProp5Target(Tile tile, float fDelay)
 		{
-			runAfter(fDelay, delegate()
+			runAfter(fDelay, () =>
 			{
 				if (tile == null)
 					return;
@@ -972,7 +1002,7 @@ namespace SODA
 
 		public void delaySetElemStableFlag(float fDelay, Tile tile)
 		{
-			runAfter(fDelay, delegate()
+			runAfter(fDelay, () =>
 			{
 				if (tile != null)
 					tile.m_bStableFlag = true;
@@ -986,7 +1016,7 @@ namespace SODA
 
 		public void handleProp55Timer(float fDelay, int nRadius, int nCol, int nRow)
 		{
-			runAfter(fDelay, delegate()
+			runAfter(fDelay, () =>
 			{
 				SodaUtil.handleCircleRemoveElem(nRadius, nCol, nRow);
 			});
@@ -1044,7 +1074,7 @@ namespace SODA
 					Tile srcTile = tile;
 					Tile replaceTile = tile.m_useProp5ReplaceProp;
 					tile.m_useProp5ReplaceProp = null;
-					runAfter(SodaUtil.m_fProp5Time, delegate()
+					runAfter(SodaUtil.m_fProp5Time, () =>
 					{
 						if (srcTile == null || srcTile.m_bIsNeedRemove)
 						{
@@ -1146,18 +1176,6 @@ namespace SODA
 		#endregion
 
 		#region blockers, creatures, shuffle and bonus
-		// Blockers whose tag ends in their level: a hit takes one level off (cookie3 to cookie2),
-		// the last level goes.
-		private static readonly string[] LAYERED_TAGS = { "ice", "cookie", "trans", "coc" };
-		// The layers whose tiles the rules mark for a hit (the elem layer has its own removal).
-		private static readonly string[] HIT_LAYER_NAMES = { "ice", "net", "netTerrain", "trans", "cookie", "coc" };
-		private const int SHUFFLE_TRIES = 50;
-
-		private Dictionary<string, int> m_dictCurNuts = new Dictionary<string, int>();
-		private int m_nMovesToPropTimers = 0;
-		private bool m_bBonusTime = false;
-		private bool m_bLevelCompleteShown = false;
-
 		private void initSpriteMaterials()
 		{
 			m_customSpriteMaterial = new Material(Shader.Find("Sprites/Custom"));
@@ -1368,30 +1386,6 @@ namespace SODA
 				AudioManager.instance.PlayChocolateBreakSound();
 			else if (strTag.StartsWith("ice"))
 				AudioManager.instance.PlayIceBreakSound(1);
-		}
-
-		/// <summary>
-		/// Puts a new tile of the tag on a layer's cell, in place of the one there.
-		/// </summary>
-		private Tile placeLayerTile(TileLayer layer, int nKey, string strTag)
-		{
-			int nRow = nKey / (int)MapSize.x;
-			int nCol = nKey % (int)MapSize.x;
-			Tile tile = SodaUtil.getTileByTag(strTag);
-			tile.transform.parent = layer.transform;
-			tile.m_nRow = nRow;
-			tile.m_nCol = nCol;
-			tile.gameObject.name = "Tile_" + nCol + "_" + nRow;
-			tile.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
-			tile.GetComponent<SpriteRenderer>().material = m_customSpriteMaterial;
-			Tile oldTile = layer.Tiles[nKey];
-			if (oldTile != null)
-			{
-				oldTile.m_bHasRemoved = true;
-				Destroy(oldTile.gameObject);
-			}
-			layer.Tiles[nKey] = tile;
-			return tile;
 		}
 
 		/// <summary>
