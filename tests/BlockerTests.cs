@@ -51,25 +51,11 @@ public class BlockerTests
 		return target.transform.Find("TargetCount").GetComponent<Text>().text;
 	}
 
-	static void Settle(TileMap map)
-	{
-		for (int i = 0; i < 200 && !map.m_bGridStableFlag; i++)
-			StandInPlayer.Step(0.1f);
-		Assert.True(map.m_bGridStableFlag);
-	}
-
-	static void Until(System.Func<bool> condition)
-	{
-		for (int i = 0; i < 3000 && !condition(); i++)
-			StandInPlayer.Frame();
-		Assert.True(condition());
-	}
-
 	static void Move(TileMap map, int row1, int col1, int row2, int col2)
 	{
 		Board.Swap(row1, col1, row2, col2);
 		StandInPlayer.Step(0.5f);
-		Settle(map);
+		Board.Until(() => map.m_bGridStableFlag);
 	}
 
 	[Fact]
@@ -119,11 +105,11 @@ public class BlockerTests
 		Board.WaitReady(map);
 
 		Board.Swap(1, 2, 2, 2);
-		Until(() => Shown("target_collect_ice"));
+		Board.Until(() => Shown("target_collect_ice"));
 		// cookie2 lost a level; the ice and the chocolate went, none as a green piece.
 		Assert.True(Shown("cookiebox_2_crush") && Shown("ice_crush") && Shown("chocolatejelly_crush"));
 		Assert.False(Shown("gre_crush"));
-		Until(() => Shown("hit_ui_target"));
+		Board.Until(() => Shown("hit_ui_target"));
 		Vector3 icon = map.m_GameSceneUI.getTargetGO("ice").transform.position;
 		Assert.Contains(EffectCache.m_dictCacheEffects["hit_ui_target"], e => e.m_effectObj.m_bUsed && e.m_effectObj.transform.position == icon);
 		Assert.Empty(StandInPlayer.Exceptions);
@@ -313,13 +299,13 @@ public class BlockerTests
 		Board.WaitReady(map);
 
 		Board.Swap(0, 3, 1, 3);
-		Until(() => map.getRestTargetNum("bear") == 0);
+		Board.Until(() => map.getRestTargetNum("bear") == 0);
 		int score = map.m_nScore;
-		Until(() => map.m_nCurMoves < 9);
+		Board.Until(() => map.m_nCurMoves < 9);
 		Assert.Null(Object.FindObjectOfType<LevelCompleteScript>());
-		Until(() => map.m_nCurMoves == 0);
+		Board.Until(() => map.m_nCurMoves == 0);
 		Assert.Null(Object.FindObjectOfType<LevelCompleteScript>());
-		Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
+		Board.Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
 		LevelCompleteScript panel = Object.FindObjectOfType<LevelCompleteScript>();
 		Assert.Equal("0", Play.Text("Canvas/MoveCount"));
@@ -339,7 +325,7 @@ public class BlockerTests
 		map.m_nCurMoves = 60;
 
 		Board.Swap(0, 3, 1, 3);
-		Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
+		Board.Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
 		Assert.InRange(map.m_nCurMoves, 1, 59 - 30);
 		Assert.Empty(StandInPlayer.Exceptions);

@@ -12,10 +12,6 @@ static class Board
 	public static TileMap Start(int level, int seed = 7)
 	{
 		Play.Start();
-		// The effect pool lives in EffectCache's statics for the whole run; a reset player has
-		// destroyed its objects, so it is built again.
-		EffectCache.m_bInitedFlag = false;
-		EffectCache.m_dictCacheEffects.Clear();
 		RamData.level = level;
 		Random.seed = seed;
 		StandInPlayer.LoadScene("GameScene");
@@ -29,6 +25,24 @@ static class Board
 	{
 		StandInPlayer.Step(3.5f);
 		Assert.True(map.m_bGridStableFlag);
+	}
+
+	/// <summary>Runs frames until the condition holds.</summary>
+	public static void Until(System.Func<bool> condition)
+	{
+		for (int i = 0; i < 3000 && !condition(); i++)
+			StandInPlayer.Frame();
+		Assert.True(condition());
+	}
+
+	/// <summary>Wins level 5 (seeded board, one winning swap).</summary>
+	public static TileMap WinLevel5(TileMap map)
+	{
+		WaitReady(map);
+		Swap(6, 2, 5, 2);
+		StandInPlayer.Step(2f);
+		Assert.NotNull(StandInPlayer.Find("Canvas/LevelCompletePanel(Clone)"));
+		return map;
 	}
 
 	public static Vector2 Screen(int row, int col)
@@ -46,6 +60,16 @@ static class Board
 	{
 		TileMap map = TileMap.GetInstance();
 		return SodaUtil.getLayerByName("elem").Tiles[(int)(map.MapSize.x * row + col)];
+	}
+
+	/// <summary>The elem tiles with this tag.</summary>
+	public static List<Tile> Tagged(string tag)
+	{
+		List<Tile> tiles = new List<Tile>();
+		foreach (Tile tile in SodaUtil.getLayerByName("elem").Tiles)
+			if (tile != null && tile.tag == tag)
+				tiles.Add(tile);
+		return tiles;
 	}
 
 	/// <summary>Every cell holds an elem tile and none stands in a line of three.</summary>

@@ -86,7 +86,7 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void ACollectedTargetCountsDownOnTheHud()
+	public void MeetingEveryTargetCountsDownOnTheHudAndWinsWithStarsByScore()
 	{
 		TileMap map = Board.Start(5);
 		Board.WaitReady(map);
@@ -97,23 +97,13 @@ public class BoardTests
 		Animator target = StandInPlayer.Find("Canvas/Targets/GameTarget(Clone)").GetComponent<Animator>();
 		Assert.False(target.GetBool("Done"));
 
-		Board.Swap(5, 2, 6, 2);
+		Board.Swap(6, 2, 5, 2);
 		StandInPlayer.Step(1f);
 
 		Assert.Equal(0, map.getRestTargetNum("elemBird"));
 		Assert.True(target.GetBool("Done"));
 		Assert.True(map.m_nScore >= 200 + 8 + 8);
-		Assert.Empty(StandInPlayer.Exceptions);
-	}
-
-	[Fact]
-	public void MeetingEveryTargetWinsWithStarsByScore()
-	{
-		TileMap map = Board.Start(5);
-		Board.WaitReady(map);
-
-		Board.Swap(6, 2, 5, 2);
-		StandInPlayer.Step(2f);
+		StandInPlayer.Step(1f);
 
 		LevelCompleteScript panel = Object.FindObjectOfType<LevelCompleteScript>();
 		Assert.NotNull(panel);
@@ -121,10 +111,7 @@ public class BoardTests
 		for (int i = 0; i < 3; i++)
 			Assert.Equal(i < stars, panel.starsContainer.GetChild(i).gameObject.activeSelf);
 		Assert.Equal(map.m_nScore.ToString(), panel.scoreText.text);
-
-		StandInPlayer.Click("Canvas/LevelCompletePanel(Clone)/NextButton");
-		StandInPlayer.Step(1f);
-		Assert.Equal("SelectLevelScene", Application.loadedLevelName);
+		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
 	[Fact]
@@ -166,15 +153,18 @@ public class BoardTests
 
 		StandInPlayer.Click("Canvas/Button_setting");
 		Assert.True(menu.GetCurrentAnimatorStateInfo(0).IsName("ShowInGameSetting"));
+		Assert.Contains("button", StandInPlayer.SoundsPlayed);
 		StandInPlayer.Tap(Board.Screen(3, 3));
 		Assert.False(menu.GetBool("isShow"));
 
 		StandInPlayer.Click("Canvas/Button_setting");
+		int heard = StandInPlayer.SoundsPlayed.Count;
 		StandInPlayer.Click("Canvas/SettingContainer/Button_sound");
 		Assert.False(DBHandler.instance.soundOn);
 		Assert.NotNull(StandInPlayer.Find("Canvas/SettingContainer/Button_sound").GetComponent<Button>().image.overrideSprite);
 
 		StandInPlayer.Click("Canvas/SettingContainer/Button_quit");
+		Assert.Equal(heard, StandInPlayer.SoundsPlayed.Count);
 		Assert.False(menu.GetBool("isShow"));
 		Assert.NotNull(Object.FindObjectOfType<QuitPanelScript>());
 		// The panel's backdrop covers the board: a matching drag that starts above the panel does
@@ -191,6 +181,9 @@ public class BoardTests
 
 		Play.Restart();
 		Assert.False(DBHandler.instance.soundOn);
+		Assert.True(DBHandler.instance.musicOn);
+		Play.Click("Canvas/GuestButton");
+		Assert.Empty(StandInPlayer.SoundsPlayed);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 

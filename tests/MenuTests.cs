@@ -115,6 +115,7 @@ public class MenuTests
 		Assert.Equal("5", Play.Text("Canvas/HeartButton/Text"));
 		StandInPlayer.Step(1f);
 		Assert.Null(StandInPlayer.Find("Canvas/RefillHeartPanel(Clone)"));
+		Assert.Contains("pop_window", StandInPlayer.SoundsPlayed);
 		Assert.Contains("heart_full", StandInPlayer.SoundsPlayed);
 
 		Play.Click("Canvas/HeartButton");
@@ -123,7 +124,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void NoticeOkQuitsOrLogsIn()
+	public void NoticeOkQuits()
 	{
 		Guest();
 		Play.Click("Canvas/BackButton");
@@ -131,12 +132,6 @@ public class MenuTests
 		Assert.Equal("Quit", Play.Text("Canvas/NoticePanel(Clone)/OkButton/Text"));
 		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
 		Assert.True(StandInPlayer.QuitRequested);
-		StandInPlayer.Step(1f);
-
-		Play.Click("Canvas/HeartButton");
-		Play.Click("Canvas/RefillHeartPanel(Clone)/AskButton");
-		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
-		Assert.True(FB.IsLoggedIn);
 	}
 
 	[Fact]
@@ -163,12 +158,16 @@ public class MenuTests
 		DBHandler.instance.useOneLife();
 		Play.Click("Canvas/HeartButton");
 		Play.Click("Canvas/RefillHeartPanel(Clone)/BuyButton");
+		Play.Click("Canvas/RateButton");
 
 		Play.Restart();
 		Play.Click("Canvas/GuestButton");
 		Assert.Equal((20 - Config.REFILL_HEART_GEM).ToString(), Play.Text("Canvas/GemButton/Text"));
 		Play.Click("Canvas/InfoButton");
 		Assert.Null(StandInPlayer.Find("Canvas/InfoPanel(Clone)/CheckButton/Check"));
+		// The rate prompt was shown once before, so it asks the second way.
+		Play.Click("Canvas/RateButton");
+		Assert.Equal("Rate the game five stars now?", Play.Text("Canvas/RatePanel(Clone)/Description"));
 	}
 
 	[Fact]

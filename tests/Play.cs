@@ -26,6 +26,10 @@ static class Play
 
 	static void Boot()
 	{
+		// The effect pool lives in EffectCache's statics for the whole run; a reset player has
+		// destroyed its objects, so it is built again.
+		EffectCache.m_bInitedFlag = false;
+		EffectCache.m_dictCacheEffects.Clear();
 		StandInPlayer.LoadScene("LoginScene");
 		StandInPlayer.Frame();
 	}

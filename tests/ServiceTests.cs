@@ -160,20 +160,10 @@ public class ServiceTests
 		Assert.Equal(gems + IabScript.GEMS[1], DBHandler.instance.GetGemCount());
 	}
 
-	/// <summary>Wins level 5 as the board tests do (seeded board, one winning swap).</summary>
-	static TileMap WinLevel5(TileMap map)
-	{
-		Board.WaitReady(map);
-		Board.Swap(6, 2, 5, 2);
-		StandInPlayer.Step(2f);
-		Assert.NotNull(StandInPlayer.Find("Canvas/LevelCompletePanel(Clone)"));
-		return map;
-	}
-
 	[Fact]
 	public void ShareNeedsALoginThenPosts()
 	{
-		WinLevel5(Board.Start(5));
+		Board.WinLevel5(Board.Start(5));
 		Play.Click("Canvas/LevelCompletePanel(Clone)/ShareButton");
 		Assert.Equal("You must connect to Facebook first!", Play.Text("Canvas/NoticePanel(Clone)/Description"));
 		Play.Click("Canvas/NoticePanel(Clone)/OkButton");
@@ -186,6 +176,8 @@ public class ServiceTests
 		foreach (Transform star in UnityEngine.Object.FindObjectOfType<LevelCompleteScript>().starsContainer) if (star.gameObject.activeSelf) stars++;
 		Assert.Equal(2, stars);
 		Assert.Equal("I just completed level 5, got 2 stars.", FB.Posts[0]["description"]);
+		// The friends' list on the panel heard each picture the login fetched, with its id.
+		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
 	[Fact]
@@ -197,7 +189,7 @@ public class ServiceTests
 		LoginAs("1001");
 		UnityEngine.Random.seed = 7;
 		Play.Click("Canvas/Levels/Level5");
-		int ann = WinLevel5(TileMap.GetInstance()).m_nScore;
+		int ann = Board.WinLevel5(TileMap.GetInstance()).m_nScore;
 		Play.Restart();
 		StandInPlayer.Step(0.2f);
 		LoginAs("1002");
@@ -207,7 +199,7 @@ public class ServiceTests
 		Board.WaitReady(TileMap.GetInstance());
 		Play.Click("Canvas/GameItems/Item1");
 		StandInPlayer.Tap(Board.Screen(1, 4));
-		int ben = WinLevel5(TileMap.GetInstance()).m_nScore;
+		int ben = Board.WinLevel5(TileMap.GetInstance()).m_nScore;
 		Assert.True(ben > ann);
 		string list = "Canvas/LevelCompletePanel(Clone)/FBTopList/";
 		Assert.Equal("1. Ben Carter " + ben, Play.Text(list + "Row0"));

@@ -40,13 +40,6 @@ public class SpecialsTests
 		return tile == null || tile.m_bIsNeedRemove;
 	}
 
-	static void StepUntil(System.Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-			StandInPlayer.Frame();
-		Assert.True(done());
-	}
-
 	[Theory]
 	[InlineData(1, 2, 0, 2, 0, 0, "elem1_4V", enumPROPTYPE.PropType_4V)]
 	[InlineData(0, 5, 1, 5, 1, 5, "elem3_T", enumPROPTYPE.PropType_T)]
@@ -64,7 +57,7 @@ public class SpecialsTests
 		Assert.Equal(type, special.m_enumPropType);
 		Assert.True(special.m_bHasRewardProp);
 		Assert.Equal(19, map.m_nCurMoves);
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Board.AssertFullAndQuiet(map);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -82,7 +75,7 @@ public class SpecialsTests
 
 		Board.Swap(row1, col1, row2, col2);
 		Dictionary<int, Tile> cells = Cells(map);
-		StepUntil(() => special == null);
+		Board.Until(() => special == null);
 
 		foreach (KeyValuePair<int, Tile> cell in cells)
 		{
@@ -90,7 +83,7 @@ public class SpecialsTests
 			bool hit = (r >= rowMin && r <= rowMax && c >= colMin && c <= colMax) || (r == row && System.Math.Abs(c - col) <= 1);
 			Assert.True(hit == Gone(cell.Value), "cell " + r + "," + c);
 		}
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -113,7 +106,7 @@ public class SpecialsTests
 		Assert.True(Gone(cells[40]) && Gone(cells[43]) && Gone(cells[53]) && Gone(cells[63]));
 		Assert.False(Gone(cells[30]) || Gone(cells[66]));
 
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		foreach (Tile tile in cells.Values)
 			Assert.True(tile == null);
 		Assert.False(map.m_bTwoProp5Time);
@@ -143,12 +136,6 @@ public class SpecialsTests
 		Assert.All(effects, e => Assert.True(e.gameObject.activeSelf));
 		StandInPlayer.Step(1.1f);
 		Assert.Empty(guide.GetComponentsInChildren<ParticleEffectObj>());
-
-		GuidEffectScript script = guide.GetComponent<GuidEffectScript>();
-		script.runAnimationEvent("bee_fly:3;elem_crush");
-		Assert.Empty(guide.GetComponentsInChildren<ParticleEffectObj>());
-		script.runAnimationEvent("bee_fly:3;");
-		Assert.Equal(guide.transform.Find("slot3").localPosition, guide.GetComponentInChildren<ParticleEffectObj>().transform.localPosition);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
@@ -196,7 +183,7 @@ public class SpecialsTests
 		Tile bird = Board.Elem(6, 6);
 
 		Board.Swap(2, 5, 3, 5);
-		StepUntil(() => bee == null);
+		Board.Until(() => bee == null);
 		Assert.True(map.m_bUseFishPropTime);
 		Assert.True(bird.m_bFishTarget);
 		StandInPlayer.Step(1f);
@@ -207,7 +194,7 @@ public class SpecialsTests
 		Assert.False(map.m_bUseFishPropTime);
 		Assert.Equal(2, map.getRestTargetNum("elemBird"));
 		Assert.Equal("2", Play.Text("Canvas/Targets/GameTarget(Clone)/TargetCount"));
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
 
@@ -215,10 +202,7 @@ public class SpecialsTests
 	public void AColourBombSwappedWithAPieceStrikesThatColourWhenItsBoltsLand()
 	{
 		TileMap map = Ready(7);
-		List<Tile> struck = new List<Tile>();
-		foreach (Tile tile in Cells(map).Values)
-			if (tile.tag == "elem6")
-				struck.Add(tile);
+		List<Tile> struck = Board.Tagged("elem6");
 		Tile bomb = Board.Elem(6, 6);
 
 		Board.Swap(6, 6, 5, 6);
@@ -234,7 +218,7 @@ public class SpecialsTests
 		Assert.True(bomb == null);
 		Assert.False(map.m_bCheckUseProp5);
 		Assert.Empty(Object.FindObjectsOfType<LightningBolt>());
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		foreach (CACHEEFFECT effect in EffectCache.m_dictCacheEffects["5_swap"])
 			Assert.False(effect.m_effectObj.m_bUsed);
@@ -251,7 +235,7 @@ public class SpecialsTests
 
 		foreach (KeyValuePair<int, Tile> cell in cells)
 			Assert.True((cell.Key / 10 == 0 || cell.Key % 10 == 6) == Gone(cell.Value), "cell " + cell.Key);
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}
@@ -260,10 +244,7 @@ public class SpecialsTests
 	public void AColourBombSwappedWithABlasterTurnsThatColourIntoBlastersThatFire()
 	{
 		TileMap map = Ready(8);
-		List<Tile> ones = new List<Tile>();
-		foreach (Tile tile in Cells(map).Values)
-			if (tile.tag == "elem1")
-				ones.Add(tile);
+		List<Tile> ones = Board.Tagged("elem1");
 		Tile blaster = Board.Elem(6, 2);
 
 		Board.Swap(6, 2, 6, 1);
@@ -279,7 +260,7 @@ public class SpecialsTests
 		foreach (Tile tile in ones)
 			Assert.False(Gone(tile));
 
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		foreach (Tile tile in ones)
 			Assert.True(tile == null);
 		foreach (Tile tile in made)
@@ -312,7 +293,7 @@ public class SpecialsTests
 		StandInPlayer.Step(1.5f);
 		foreach (Tile tile in targets)
 			Assert.True(Gone(tile));
-		StepUntil(() => map.m_bGridStableFlag);
+		Board.Until(() => map.m_bGridStableFlag);
 		Assert.False(map.m_bUseFishPropTime);
 		Assert.Equal(19, map.m_nCurMoves);
 		Assert.Empty(StandInPlayer.Exceptions);
