@@ -96,8 +96,7 @@ public static class FB
 					Answer(callback, null, "Unknown user '" + id + "'");
 					return;
 				}
-				if ((excludeIds == null || Array.IndexOf(excludeIds, id) < 0) && recipients.Count < (maxRecipients ?? int.MaxValue))
-					recipients.Add(id);
+				recipients.Add(id);
 			}
 			if (recipients.Count == 0)
 			{

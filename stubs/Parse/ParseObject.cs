@@ -36,11 +36,6 @@ namespace Parse
 			return (T)Convert.ChangeType(value, typeof(T));
 		}
 
-		public bool ContainsKey(string key)
-		{
-			return m_data.ContainsKey(key);
-		}
-
 		public Task SaveAsync()
 		{
 			// The values are taken now; the server stores them when it answers.

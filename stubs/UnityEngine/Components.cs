@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's built-in components and assets: Camera, renderers, Animator,
+// Stand-in for the Unity engine's built-in components and assets: Camera, SpriteRenderer, Animator,
 // ParticleSystem, AudioSource, and the Sprite, Texture, AudioClip, TextAsset and Material assets.
 using System.Collections.Generic;
 
@@ -9,7 +9,6 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 
 		public static Camera main
 		{
@@ -57,20 +56,13 @@ namespace UnityEngine
 		public static int height { get { return 1280; } }
 	}
 
-	public class Renderer : Component
+	public sealed class SpriteRenderer : Component
 	{
 		public Material material;
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public string sortingLayerName = "Default";
 		public int sortingOrder;
-		public bool enabled = true;
-	}
-
-	public sealed class SpriteRenderer : Renderer
-	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public struct AnimatorStateInfo
@@ -86,7 +78,6 @@ namespace UnityEngine
 	{
 		public Dictionary<string, string> states = new Dictionary<string, string>();
 		[System.NonSerialized] Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
-		public float speed = 1f;
 
 		public static int StringToHash(string name)
 		{
@@ -98,11 +89,8 @@ namespace UnityEngine
 			}
 		}
 		public void SetBool(int id, bool value) { m_bools[id] = value; }
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public bool GetBool(int id) { bool v; return m_bools.TryGetValue(id, out v) && v; }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public void SetTrigger(string name) { }
-		public void Play(string state) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			foreach (KeyValuePair<string, string> s in states) if (GetBool(s.Key)) return new AnimatorStateInfo(s.Value);
@@ -118,7 +106,7 @@ namespace UnityEngine
 		internal void Tick(float dt)
 		{
 			if (clipEvents.Length == 0) return;
-			float from = m_clipTime, to = m_clipTime + dt * speed;
+			float from = m_clipTime, to = m_clipTime + dt;
 			m_clipTime = clipLength > 0 && to >= clipLength ? to - clipLength : to;
 			foreach (ClipEvent e in clipEvents)
 				if ((e.time >= from && e.time < to) || (clipLength > 0 && e.time < to - clipLength))
@@ -135,10 +123,7 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		public float startDelay;
-		public float duration = 1f;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
 		public void Clear() { }
 	}
 
@@ -146,34 +131,16 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute, playOnAwake;
-		public float volume = 1f;
-		[System.NonSerialized] bool m_playing;
-		public bool isPlaying { get { return m_playing && clip != null; } }
-		public void Play() { m_playing = true; Heard(clip); }
-		public void PlayDelayed(float delay) { Play(); }
-		public void Stop() { m_playing = false; }
+		public bool loop, mute;
+		public void Play() { Heard(clip); }
 		public void PlayOneShot(AudioClip c) { Heard(c); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
-		void Heard(AudioClip c) { if (!mute && c != null && volume > 0) StandInPlayer.SoundsPlayed.Add(c.name); }
+		void Heard(AudioClip c) { if (!mute && c != null) StandInPlayer.SoundsPlayed.Add(c.name); }
 	}
 
-	public class Texture : Object
-	{
-		public int width, height;
-	}
-	public sealed class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
-	public sealed class Sprite : Object
-	{
-		public Texture2D texture;
-	}
-	public sealed class AudioClip : Object
-	{
-		public float length;
-	}
+	public class Texture : Object { }
+	public sealed class Texture2D : Texture { }
+	public sealed class Sprite : Object { }
+	public sealed class AudioClip : Object { }
 	public sealed class TextAsset : Object
 	{
 		readonly string m_text;
@@ -186,18 +153,11 @@ namespace UnityEngine
 	}
 	public sealed class Material : Object
 	{
-		public Shader shader;
-		public Color color = Color.white;
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 	}
 
-	public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
 		public Vector2 position;
-		public TouchPhase phase;
-		public int fingerId;
 	}
 }

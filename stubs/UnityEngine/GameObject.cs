@@ -17,10 +17,7 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0)
-		{
-			foreach (Type t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-		}
+		public GameObject(string name, params Type[] components) : this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0) { }
 		internal GameObject(string name, bool asset, bool rect)
 		{
 			this.name = name;
@@ -37,7 +34,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
 		public int layer { get; set; }
 		public bool activeSelf { get { return m_activeSelf; } }
@@ -55,7 +51,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			if (type == typeof(Transform)) return m_transform;
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			if (!m_isAsset && activeInHierarchy) World.Awaken(c);
@@ -101,7 +96,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null)
 		{
 			foreach (Component c in m_components.ToArray())
-				if (c is MonoBehaviour) World.Send(c, methodName, value == null ? null : new object[] { value }, true);
+				if (c is MonoBehaviour) World.Send(c, methodName, value == null ? null : new object[] { value });
 		}
 
 		/// <summary>The first active object with that name, or the object at that path ("a/b").</summary>
@@ -110,18 +105,6 @@ namespace UnityEngine
 			if (name.Contains("/")) { Transform t = StandInPlayer.FindPath(name); return t != null ? t.gameObject : null; }
 			foreach (GameObject go in World.Objects) if (go.name == name && go.activeInHierarchy) return go;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in World.Objects) if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
 		}
 	}
 
@@ -132,15 +115,11 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.m_transform; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public string tag { get { return m_gameObject.tag; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-		public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { m_gameObject.SendMessage(methodName, value); }
 		public override string ToString() { return (m_gameObject != null ? m_gameObject.name : "") + " (" + GetType().Name + ")"; }
 	}
 
@@ -156,31 +135,17 @@ namespace UnityEngine
 				m_enabled = value;
 				if (m_gameObject == null || m_gameObject.m_isAsset || !m_gameObject.activeInHierarchy) return;
 				if (value && !m_awoken) World.Awaken(this);
-				else World.Send(this, value ? "OnEnable" : "OnDisable", null, false);
+				else World.Send(this, value ? "OnEnable" : "OnDisable", null);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)World.Send(this, methodName, null, true));
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
-		public void StopCoroutine(IEnumerator routine) { World.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { World.StopCoroutines(this, null); }
-		public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
-		public void CancelInvoke() { World.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour m_owner;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -190,11 +155,9 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's object model: Object (fake null, Instantiate, Destroy,
-// DontDestroyOnLoad) and the attributes scripts put on fields.
+// DontDestroyOnLoad).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace UnityEngine
 		readonly int m_id = ++s_nextId;
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return m_name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return other is Object && this == (Object)other; }
 		public override int GetHashCode() { return m_id; }
@@ -29,14 +28,12 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object clone = Cloner.Clone(original, null);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : (clone is Component ? ((Component)clone).transform : null);
-			if (t != null) { t.position = position; t.rotation = rotation; }
+			Object clone = Cloner.Clone(original);
+			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
+			t.position = position; t.rotation = rotation;
 			return clone;
 		}
 
@@ -67,30 +64,19 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-
 	/// <summary>Instantiate: copies a whole hierarchy with its components' serialized fields; references
 	/// to objects inside the copied hierarchy point at their copies.</summary>
 	static class Cloner
 	{
-		public static Object Clone(Object original, Transform parent)
+		public static Object Clone(Object original)
 		{
 			if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject srcGo = original is GameObject ? (GameObject)original : (original is Component ? ((Component)original).gameObject : null);
-			if (srcGo == null)
-			{
-				Object copy = (Object)original.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-				return copy;
-			}
+			GameObject srcGo = original is GameObject ? (GameObject)original : ((Component)original).gameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CopyTree(srcGo, map);
 			root.name = srcGo.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map))
 				if (pair.Key is Component) CopyFields((Component)pair.Key, (Component)pair.Value, map);
-			if (parent != null) root.transform.SetParentRaw(parent);
 			World.Adopt(root);
 			return original is GameObject ? root : map[original];
 		}
@@ -124,7 +110,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
-					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (!engine && !f.IsPublic) continue;
 					if (!engine && typeof(IDictionary).IsAssignableFrom(f.FieldType)) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map));
 				}

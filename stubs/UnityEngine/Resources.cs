@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine's Resources folder and prefab/scene assets. Assets are read from
 // the Resources folder next to the assemblies (StandInPlayer.ResourcesPath): a GameObject (or a
-// component of its root) from <path>.json (the prefab format in the README), a Sprite, Texture2D
-// or AudioClip when a file of that name exists, a TextAsset from <path>.json or <path>.txt;
-// anything else is null.
+// component of its root) from <path>.json (the prefab format, read by Prefab below), a Sprite or
+// AudioClip when a file of that name exists, a TextAsset from <path>.json; anything else is null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +16,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
 		{
@@ -32,17 +30,16 @@ namespace UnityEngine
 
 		static Object Read(string path, Type type)
 		{
-			string file = FindFile(StandInPlayer.ResourcesPath, path, type == typeof(TextAsset) ? new[] { ".json", ".txt" } : null);
+			string file = FindFile(StandInPlayer.ResourcesPath, path, type == typeof(TextAsset) ? new[] { ".json" } : null);
 			if (file == null) return null;
 			bool json = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase);
-			if ((type == typeof(GameObject) || type == typeof(Object)) && json) return Prefab.Build(File.ReadAllText(file))[0];
+			if (type == typeof(GameObject) && json) return Prefab.Build(File.ReadAllText(file))[0];
 			// A prefab asked for as one of its components (a RectTransform or script field) is that
 			// component of the prefab's root, as in Unity.
 			if (typeof(Component).IsAssignableFrom(type) && json) return Prefab.Build(File.ReadAllText(file))[0].GetComponent(type);
-			if (type == typeof(TextAsset) || (type == typeof(Object) && file.EndsWith(".txt"))) return new TextAsset(File.ReadAllText(file));
+			if (type == typeof(TextAsset)) return new TextAsset(File.ReadAllText(file));
 			if (json) return null;
-			if (type == typeof(Sprite)) return new Sprite { texture = new Texture2D(1, 1) };
-			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1);
+			if (type == typeof(Sprite)) return new Sprite();
 			if (type == typeof(AudioClip)) return new AudioClip();
 			return null;
 		}
@@ -98,10 +95,8 @@ namespace UnityEngine
 				rt.sizeDelta = new Vector2(r[2], r[3]);
 			}
 			if (e.TryGetProperty("position", out v)) { float[] p = Floats(v); go.transform.localPosition = new Vector3(p[0], p[1], p.Length > 2 ? p[2] : 0); }
-			if (e.TryGetProperty("scale", out v)) { float[] s = Floats(v); go.transform.localScale = new Vector3(s[0], s[1], s.Length > 2 ? s[2] : 1); }
 			if (e.TryGetProperty("active", out v)) go.m_activeSelf = v.GetBoolean();
 			if (e.TryGetProperty("tag", out v)) go.tag = v.GetString();
-			if (e.TryGetProperty("layer", out v)) go.layer = v.GetInt32();
 			if (e.TryGetProperty("components", out v))
 				foreach (JsonElement ce in v.EnumerateArray()) Component(go, root, ce.Clone(), bindings, roots);
 			if (e.TryGetProperty("children", out v))
@@ -116,7 +111,6 @@ namespace UnityEngine
 			if (type == null) throw new InvalidDataException("Unknown component type " + typeName + " on " + go.name);
 			Component c = go.AddComponent(type);
 			JsonElement v;
-			if (ce.TryGetProperty("enabled", out v) && c is Behaviour) ((Behaviour)c).enabled = v.GetBoolean();
 			if (c is Animator && ce.TryGetProperty("states", out v))
 				foreach (JsonProperty p in v.EnumerateObject()) ((Animator)c).states[p.Name] = p.Value.GetString();
 			if (c is Animator && ce.TryGetProperty("clipLength", out v)) ((Animator)c).clipLength = v.GetSingle();
@@ -134,13 +128,11 @@ namespace UnityEngine
 				{
 					foreach (JsonElement call in calls.EnumerateArray())
 					{
-						JsonElement arg;
 						((UI.Button)c).onClick.persistentCalls.Add(new PersistentCall
 						{
 							target = Resolve(root, roots, Str(call, "target") ?? ""),
 							component = Str(call, "component"),
-							method = Str(call, "method"),
-							argument = call.TryGetProperty("arg", out arg) ? (arg.ValueKind == JsonValueKind.Number ? (object)arg.GetInt32() : arg.GetString()) : null
+							method = Str(call, "method")
 						});
 					}
 				});
@@ -153,11 +145,8 @@ namespace UnityEngine
 					foreach (JsonProperty p in fields.EnumerateObject())
 					{
 						FieldInfo f = type.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-						PropertyInfo prop = f == null ? type.GetProperty(p.Name) : null;
-						if (f == null && (prop == null || !prop.CanWrite)) throw new InvalidDataException(typeName + " has no field " + p.Name);
-						Type ft = f != null ? f.FieldType : prop.PropertyType;
-						object value = Value(p.Value, ft, root, roots);
-						if (f != null) f.SetValue(c, value); else prop.SetValue(c, value);
+						if (f == null) throw new InvalidDataException(typeName + " has no field " + p.Name);
+						f.SetValue(c, Value(p.Value, f.FieldType, root, roots));
 					}
 				});
 			}
@@ -182,33 +171,23 @@ namespace UnityEngine
 
 		static object Value(JsonElement v, Type t, GameObject root, List<GameObject> roots)
 		{
-			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+			if (t.IsArray)
 			{
-				Type item = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+				Type item = t.GetElementType();
 				List<object> items = new List<object>();
 				foreach (JsonElement e in v.EnumerateArray()) items.Add(Value(e, item, root, roots));
-				if (t.IsArray)
-				{
-					Array a = Array.CreateInstance(item, items.Count);
-					for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
-					return a;
-				}
-				System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(t);
-				foreach (object o in items) list.Add(o);
-				return list;
+				Array a = Array.CreateInstance(item, items.Count);
+				for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+				return a;
 			}
 			switch (v.ValueKind)
 			{
 				case JsonValueKind.Null: return null;
-				case JsonValueKind.True: case JsonValueKind.False: return v.GetBoolean();
 				case JsonValueKind.Number:
-					if (t.IsEnum) return Enum.ToObject(t, v.GetInt32());
 					return Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
 			}
 			string s = v.GetString();
 			if (s.StartsWith("text:")) return s.Substring(5);
-			if (t == typeof(string)) return s;
-			if (t.IsEnum) return Enum.Parse(t, s);
 			if (s.StartsWith("res:")) return Resources.Load(s.Substring(4), t);
 			GameObject go = Resolve(root, roots, s);
 			if (t == typeof(GameObject)) return go;

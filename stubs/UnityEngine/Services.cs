@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine's Input, Application, PlayerPrefs, WWW and JsonUtility. Input is
 // what the host (StandInPlayer) set for the current frame; PlayerPrefs are kept in memory and
-// saved to prefs.json under Application.persistentDataPath. WWW asks the stand-in registered for a
+// saved to prefs.json under StandInPlayer.PersistentDataPath. WWW asks the stand-in registered for a
 // URL's host (graph.facebook.com: the Facebook stand-in) instead of the network.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
 
@@ -14,27 +13,21 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		internal static bool s_down, s_pressedThisFrame, s_releasedThisFrame;
+		internal static bool s_down, s_pressedThisFrame;
 		internal static Vector3 s_position;
 		public static Vector3 mousePosition { get { return s_position; } }
 		public static bool GetMouseButton(int button) { return button == 0 && s_down; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_pressedThisFrame; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_releasedThisFrame; }
-		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
 	}
 
 	public static class Application
 	{
-		public static string persistentDataPath { get { return StandInPlayer.PersistentDataPath; } }
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static void LoadLevel(string name) { StandInPlayer.s_pendingScene = name; }
-		public static void OpenURL(string url) { StandInPlayer.OpenedUrls.Add(url); StandInPlayer.WriteLog("OpenURL " + url); }
-		public static void Quit() { StandInPlayer.QuitRequested = true; StandInPlayer.WriteLog("Application.Quit"); }
+		public static void OpenURL(string url) { StandInPlayer.OpenedUrls.Add(url); }
+		public static void Quit() { StandInPlayer.QuitRequested = true; }
 	}
 
 	public static class PlayerPrefs
@@ -55,25 +48,11 @@ namespace UnityEngine
 		internal static void Forget() { s_values = null; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int value) { Values[key] = JsonSerializer.SerializeToElement(value); }
-		public static void SetFloat(string key, float value) { Values[key] = JsonSerializer.SerializeToElement(value); }
-		public static void SetString(string key, string value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			JsonElement v; int i;
 			return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			JsonElement v;
-			return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-		}
-		public static string GetString(string key, string defaultValue = "")
-		{
-			JsonElement v;
-			return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
 		}
 		public static void Save()
 		{
@@ -82,23 +61,18 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Fetches file: and http(s): URLs in the background with a short timeout; on failure error
+	/// <summary>Fetches http(s): URLs in the background with a short timeout; on failure error
 	/// is set and texture is null.</summary>
 	public sealed class WWW
 	{
 		static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
 		internal static readonly Dictionary<string, Func<Uri, Task<byte[]>>> s_standIns = new Dictionary<string, Func<Uri, Task<byte[]>>>();
 		readonly Task<byte[]> m_task;
-		public readonly string url;
 
 		public WWW(string url)
 		{
-			this.url = url;
 			Func<Uri, Task<byte[]>> standIn;
-			m_task = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)
-				? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath))
-				: s_standIns.TryGetValue(new Uri(url).Host, out standIn) ? standIn(new Uri(url))
-				: s_http.GetByteArrayAsync(url);
+			m_task = s_standIns.TryGetValue(new Uri(url).Host, out standIn) ? standIn(new Uri(url)) : s_http.GetByteArrayAsync(url);
 		}
 		public bool isDone { get { return m_task.IsCompleted; } }
 		public string error
@@ -111,15 +85,13 @@ namespace UnityEngine
 			}
 		}
 		public byte[] bytes { get { return isDone && error == null ? m_task.Result : null; } }
-		public string text { get { byte[] b = bytes; return b == null ? "" : System.Text.Encoding.UTF8.GetString(b); } }
-		public Texture2D texture { get { byte[] b = bytes; return b == null || b.Length == 0 ? null : new Texture2D(1, 1); } }
+		public Texture2D texture { get { byte[] b = bytes; return b == null || b.Length == 0 ? null : new Texture2D(); } }
 	}
 
-	/// <summary>Reads and writes the public fields of plain serializable classes as JSON.</summary>
+	/// <summary>Reads the public fields of plain serializable classes from JSON.</summary>
 	public static class JsonUtility
 	{
 		static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { IncludeFields = true };
 		public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, s_options); }
-		public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), s_options); }
 	}
 }

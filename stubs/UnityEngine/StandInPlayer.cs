@@ -17,8 +17,6 @@ namespace UnityEngine
 		public static string ScenesPath = Path.Combine(AppContext.BaseDirectory, "Scenes");
 		public static string PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "save");
 		public static float FrameTime = 1f / 30f;
-		/// <summary>Where Debug.Log goes; null drops it.</summary>
-		public static TextWriter LogWriter;
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static readonly List<string> SoundsPlayed = new List<string>();
 		public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -34,7 +32,7 @@ namespace UnityEngine
 		{
 			World.Clear();
 			Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
-			Input.s_down = Input.s_pressedThisFrame = Input.s_releasedThisFrame = false;
+			Input.s_down = Input.s_pressedThisFrame = false;
 			PlayerPrefs.Forget();
 			Resources.Clear();
 			OpenedUrls.Clear(); SoundsPlayed.Clear(); Exceptions.Clear();
@@ -58,14 +56,14 @@ namespace UnityEngine
 			World.Adopt(roots.ToArray());
 			foreach (GameObject go in World.Objects.ToArray())
 				if (go.activeInHierarchy)
-					foreach (Component c in go.m_components.ToArray()) if (c is MonoBehaviour) World.Send(c, "OnLevelWasLoaded", new object[] { Application.loadedLevel }, true);
+					foreach (Component c in go.m_components.ToArray()) if (c is MonoBehaviour) World.Send(c, "OnLevelWasLoaded", new object[] { Application.loadedLevel });
 		}
 
 		/// <summary>One frame; a scene asked for with Application.LoadLevel loads at its end.</summary>
 		public static void Frame()
 		{
 			World.Frame(FrameTime);
-			Input.s_pressedThisFrame = Input.s_releasedThisFrame = false;
+			Input.s_pressedThisFrame = false;
 			if (s_pendingScene != null) { string name = s_pendingScene; s_pendingScene = null; LoadScene(name); }
 		}
 		public static void Step(float seconds)
@@ -81,7 +79,7 @@ namespace UnityEngine
 		public static void Move(Vector2 screen) { Input.s_position = screen; }
 		public static void Release()
 		{
-			Input.s_down = false; Input.s_releasedThisFrame = true;
+			Input.s_down = false;
 			GameObject button = ButtonAt(Input.s_position);
 			if (button != null && button == s_pressedButton) Invoke(button.GetComponent<UI.Button>());
 			s_pressedButton = null;
@@ -106,7 +104,7 @@ namespace UnityEngine
 		}
 		static void Invoke(UI.Button button)
 		{
-			if (button.interactable && button.enabled && button.gameObject.activeInHierarchy) button.onClick.Invoke();
+			if (button.enabled && button.gameObject.activeInHierarchy) button.onClick.Invoke();
 		}
 
 		/// <summary>Clicks the button at an object path such as "Canvas/GuestButton".</summary>
@@ -115,7 +113,7 @@ namespace UnityEngine
 			Transform t = FindPath(path);
 			UI.Button button = t != null ? t.GetComponent<UI.Button>() : null;
 			if (button == null) throw new InvalidOperationException("No active button at " + path);
-			if (!button.interactable || !button.enabled) throw new InvalidOperationException("The button at " + path + " is not interactable");
+			if (!button.enabled) throw new InvalidOperationException("The button at " + path + " is not interactable");
 			button.onClick.Invoke();
 		}
 
@@ -153,7 +151,7 @@ namespace UnityEngine
 				string state = animator != null && animator.enabled ? animator.GetCurrentAnimatorStateInfo(0).m_state : "";
 				if (state != "") sb.AppendLine("state " + PathOf(go.transform) + " " + state);
 				SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
-				if (sr != null && sr.enabled)
+				if (sr != null)
 				{
 					Vector3 p = Camera.MainWorldToScreen(go.transform.position);
 					sprites.Add(string.Format(CultureInfo.InvariantCulture, "sprite {0} tag {1} at {2:F0} {3:F0}", go.name, go.tag, p.x, p.y));
@@ -169,11 +167,6 @@ namespace UnityEngine
 		}
 		static string PathOf(Transform t) { return t.m_parent == null ? t.gameObject.name : PathOf(t.m_parent) + "/" + t.gameObject.name; }
 
-		internal static void ReportException(Exception e)
-		{
-			Exceptions.Add(e);
-			WriteLog(e.ToString());
-		}
-		internal static void WriteLog(string message) { if (LogWriter != null) LogWriter.WriteLine(message); }
+		internal static void ReportException(Exception e) { Exceptions.Add(e); }
 	}
 }

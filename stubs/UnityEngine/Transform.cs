@@ -32,9 +32,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 		public Vector3 position
 		{
 			get { Vector3 p, s; Quaternion r; WorldFrame(out p, out r, out s); return p; }
@@ -56,7 +54,6 @@ namespace UnityEngine
 			get { Vector3 p, s; Quaternion r; WorldFrame(out p, out r, out s); return r; }
 			set { m_localRotation = m_parent == null ? value : m_parent.rotation.inverse * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { Vector3 p, s; Quaternion r; WorldFrame(out p, out r, out s); return s; } }
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
@@ -73,7 +70,6 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return m_children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			Vector3 pos = position; Quaternion rot = rotation;
@@ -86,15 +82,12 @@ namespace UnityEngine
 			m_parent = newParent;
 			if (newParent != null) newParent.m_children.Add(this);
 		}
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
+		public void SetAsLastSibling()
 		{
 			if (m_parent == null) return;
 			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
+			m_parent.m_children.Add(this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		/// <summary>A child by name, or a path of names ("a/b"); null when there is none.</summary>
 		public Transform Find(string path)
@@ -109,13 +102,8 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
 		public void Rotate(float x, float y, float z) { m_localRotation = m_localRotation * Quaternion.Euler(x, y, z); }
-		public void Rotate(Vector3 e) { Rotate(e.x, e.y, e.z); }
-		public void Translate(Vector3 d) { position = position + rotation * d; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 	}
 
 	/// <summary>A UI transform: anchoredPosition is the centre relative to the parent's centre, in
@@ -125,10 +113,8 @@ namespace UnityEngine
 		public Vector2 sizeDelta;
 		public Vector2 anchoredPosition
 		{
-			get { return new Vector2(m_localPosition.x, m_localPosition.y); }
 			set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
 		}
-		public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
 
 		internal override void ParentFrame(out Vector3 pos, out Quaternion rot, out Vector3 scale)
 		{

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -16,27 +15,24 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>A persistent call, as a prefab stores it: a method of a component on a target object.</summary>
 	public sealed class PersistentCall
 	{
 		public GameObject target;
 		public string component, method;
-		public object argument;
 	}
 
 	public abstract class UnityEventBase
 	{
 		public List<PersistentCall> persistentCalls = new List<PersistentCall>();
-		public int GetPersistentEventCount() { return persistentCalls.Count; }
 		internal UnityEventBase CloneMapped(Dictionary<Object, Object> map)
 		{
 			UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
 			foreach (PersistentCall p in persistentCalls)
 			{
 				Object target;
-				copy.persistentCalls.Add(new PersistentCall { target = map.TryGetValue(p.target, out target) ? (GameObject)target : p.target, component = p.component, method = p.method, argument = p.argument });
+				copy.persistentCalls.Add(new PersistentCall { target = map.TryGetValue(p.target, out target) ? (GameObject)target : p.target, component = p.component, method = p.method });
 			}
 			return copy;
 		}
@@ -47,9 +43,9 @@ namespace UnityEngine.Events
 				if (p.target == null) continue;
 				Component c = p.target.GetComponent(p.component);
 				if (c == null) continue;
-				MethodInfo m = c.GetType().GetMethod(p.method, p.argument == null ? Type.EmptyTypes : new[] { p.argument.GetType() });
+				MethodInfo m = c.GetType().GetMethod(p.method, Type.EmptyTypes);
 				if (m == null) throw new MissingMethodException(p.component, p.method);
-				try { m.Invoke(c, p.argument == null ? null : new[] { p.argument }); }
+				try { m.Invoke(c, null); }
 				catch (TargetInvocationException e) { StandInPlayer.ReportException(e.InnerException); }
 			}
 		}
@@ -59,8 +55,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] readonly List<UnityAction> m_listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-		public void RemoveAllListeners() { m_listeners.Clear(); }
 		public void Invoke()
 		{
 			InvokePersistent();
@@ -75,35 +69,27 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-	public abstract class Graphic : Behaviour
-	{
-		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
-	}
-	public abstract class MaskableGraphic : Graphic { }
+	public abstract class Graphic : Behaviour { }
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public Sprite sprite;
 		public Sprite overrideSprite;
 		public float fillAmount = 1f;
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		public Texture texture;
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Selectable : Behaviour
 	{
-		public bool interactable = true;
 		public Image image { get { return GetComponent<Image>(); } }
 	}
 
@@ -116,21 +102,15 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-	public class BaseEventData
-	{
-		public BaseEventData(EventSystem eventSystem) { }
-	}
-
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
 		public Vector2 position;
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public PointerEventData(EventSystem eventSystem) { }
 	}
 
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
 	}
 
 	/// <summary>Raycasts hit the active UI objects that draw something or take clicks (a Graphic or a
@@ -179,7 +159,7 @@ namespace UnityEngine.EventSystems
 			if (go.transform is RectTransform)
 			{
 				UI.Graphic g = go.GetComponent<UI.Graphic>();
-				if ((g != null && g.enabled && g.raycastTarget) || go.GetComponent<UI.Selectable>() != null) list.Add(go);
+				if ((g != null && g.enabled) || go.GetComponent<UI.Selectable>() != null) list.Add(go);
 			}
 			foreach (Transform c in t.m_children) Drawn(c, list);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: the scene's objects, script messages, coroutines,
-// Invoke timers, delayed Destroy, and the frame's time.
+// delayed Destroy, and the frame's time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,13 +12,12 @@ namespace UnityEngine
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
-		static readonly List<Tuple<MonoBehaviour, string, float>> s_invokes = new List<Tuple<MonoBehaviour, string, float>>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
 		internal static void Clear()
 		{
 			foreach (GameObject go in Objects.ToArray()) if (go.transform.m_parent == null) DestroyNow(go);
-			Objects.Clear(); s_coroutines.Clear(); s_destroys.Clear(); s_invokes.Clear();
+			Objects.Clear(); s_coroutines.Clear(); s_destroys.Clear();
 		}
 
 		static MethodInfo Method(Type type, string name)
@@ -33,9 +32,9 @@ namespace UnityEngine
 			return byName[name] = m;
 		}
 
-		/// <summary>Calls a script's method by name, as the engine's messages do; an exception is logged, as
-		/// the engine does, and kept for the host to see.</summary>
-		internal static object Send(Component c, string name, object[] args, bool withArg)
+		/// <summary>Calls a script's method by name, as the engine's messages do; an exception is kept for
+		/// the host to see.</summary>
+		internal static object Send(Component c, string name, object[] args)
 		{
 			if (!(c is MonoBehaviour)) return null;
 			MethodInfo m = Method(c.GetType(), name);
@@ -49,8 +48,8 @@ namespace UnityEngine
 		internal static void Awaken(Component c)
 		{
 			if (c.m_destroyed) return;
-			if (!c.m_awoken) { c.m_awoken = true; Send(c, "Awake", null, false); }
-			if (c is Behaviour && ((Behaviour)c).enabled && !c.m_destroyed && c.gameObject.activeInHierarchy) Send(c, "OnEnable", null, false);
+			if (!c.m_awoken) { c.m_awoken = true; Send(c, "Awake", null); }
+			if (c is Behaviour && ((Behaviour)c).enabled && !c.m_destroyed && c.gameObject.activeInHierarchy) Send(c, "OnEnable", null);
 		}
 
 		/// <summary>Makes a newly built hierarchy part of the scene and wakes its active objects.</summary>
@@ -87,7 +86,7 @@ namespace UnityEngine
 			{
 				if (after.Contains(o)) continue;
 				foreach (Component c in o.m_components.ToArray())
-					if (c is Behaviour && ((Behaviour)c).enabled && c.m_awoken) Send(c, "OnDisable", null, false);
+					if (c is Behaviour && ((Behaviour)c).enabled && c.m_awoken) Send(c, "OnDisable", null);
 				StopCoroutines(o);
 			}
 			List<GameObject> woken = new List<GameObject>();
@@ -108,8 +107,8 @@ namespace UnityEngine
 			if (obj is Component && !(obj is Transform))
 			{
 				Component c = (Component)obj;
-				if (c is Behaviour && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy && c.m_awoken) Send(c, "OnDisable", null, false);
-				if (c.m_awoken) Send(c, "OnDestroy", null, false);
+				if (c is Behaviour && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy && c.m_awoken) Send(c, "OnDisable", null);
+				if (c.m_awoken) Send(c, "OnDestroy", null);
 				c.m_destroyed = true;
 				c.gameObject.m_components.Remove(c);
 				return;
@@ -120,10 +119,10 @@ namespace UnityEngine
 			foreach (GameObject o in tree)
 				if (o.activeInHierarchy)
 					foreach (Component c in o.m_components.ToArray())
-						if (c is Behaviour && ((Behaviour)c).enabled && c.m_awoken) Send(c, "OnDisable", null, false);
+						if (c is Behaviour && ((Behaviour)c).enabled && c.m_awoken) Send(c, "OnDisable", null);
 			foreach (GameObject o in tree)
 				foreach (Component c in o.m_components.ToArray())
-					if (c.m_awoken && !c.m_destroyed) Send(c, "OnDestroy", null, false);
+					if (c.m_awoken && !c.m_destroyed) Send(c, "OnDestroy", null);
 			go.transform.SetParentRaw(null);
 			foreach (GameObject o in tree)
 			{
@@ -140,11 +139,6 @@ namespace UnityEngine
 			s_coroutines.Add(co);
 			Advance(co);
 			return co;
-		}
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in s_coroutines)
-				if (co.m_owner == (object)owner && (routine == null || co.m_stack.Contains(routine))) co.m_done = true;
 		}
 		static void StopCoroutines(GameObject go)
 		{
@@ -182,11 +176,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string name, float t) { s_invokes.Add(Tuple.Create(owner, name, Time.time + t)); }
-		internal static void CancelInvoke(MonoBehaviour owner, string name) { s_invokes.RemoveAll(i => i.Item1 == (object)owner && (name == null || i.Item2 == name)); }
-
-		/// <summary>One frame: Start, Update, the animators' clip events, coroutines and timers, LateUpdate, then
-		/// due destroys.</summary>
+		/// <summary>One frame: Start, Update, the animators' clip events, coroutines, LateUpdate, then due
+		/// destroys.</summary>
 		internal static void Frame(float dt)
 		{
 			Time.deltaTime = dt;
@@ -199,8 +190,8 @@ namespace UnityEngine
 					foreach (Component c in go.m_components)
 						if (c is MonoBehaviour) live.Add(c); else if (c is Animator) animators.Add((Animator)c);
 			foreach (Component c in live)
-				if (!c.m_started && Runs(c)) { c.m_started = true; Send(c, "Start", null, false); }
-			foreach (Component c in live) if (c.m_started && Runs(c)) Send(c, "Update", null, false);
+				if (!c.m_started && Runs(c)) { c.m_started = true; Send(c, "Start", null); }
+			foreach (Component c in live) if (c.m_started && Runs(c)) Send(c, "Update", null);
 			foreach (Animator a in animators) if (Runs(a)) a.Tick(dt);
 			foreach (Coroutine co in s_coroutines.ToArray())
 			{
@@ -208,9 +199,7 @@ namespace UnityEngine
 				if (Ready(co)) Advance(co);
 			}
 			s_coroutines.RemoveAll(co => co.m_done);
-			foreach (Tuple<MonoBehaviour, string, float> i in s_invokes.ToArray())
-				if (Time.time >= i.Item3 - 1e-4f && s_invokes.Remove(i) && Runs(i.Item1)) Send(i.Item1, i.Item2, null, false);
-			foreach (Component c in live) if (c.m_started && Runs(c)) Send(c, "LateUpdate", null, false);
+			foreach (Component c in live) if (c.m_started && Runs(c)) Send(c, "LateUpdate", null);
 			foreach (KeyValuePair<Object, float> d in s_destroys.ToArray())
 				if (Time.time >= d.Value - 1e-4f && s_destroys.Remove(d) && !d.Key.m_destroyed) DestroyNow(d.Key);
 		}
@@ -222,15 +211,11 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1f;
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	public static class Debug
 	{
-		public static void Log(object message) { StandInPlayer.WriteLog(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log(message); }
-		public static void LogError(object message) { Log(message); }
-		public static void LogException(Exception e) { StandInPlayer.ReportException(e); }
+		public static void Log(object message) { }
+		public static void LogWarning(object message) { }
 	}
 }
