@@ -251,8 +251,8 @@ public class FBHandler : MonoBehaviour {
 		if (result.Error != null) 
 		{
 			Debug.Log(result.Error);
-			// On any error this retries with a 50-friend limit, with no retry count.
-			FB.API ("/me?fields=id,name,friends.limit(50).fields(name,id)", Facebook.HttpMethod.GET, ProfileCallback);
+			// On an error this retries once, with a 50-friend limit.
+			FB.API ("/me?fields=id,name,friends.limit(50).fields(name,id)", Facebook.HttpMethod.GET, retry => { if (retry.Error == null) ProfileCallback(retry); else Debug.Log(retry.Error); });
 			return;
 		}
 
@@ -312,6 +312,10 @@ public class FBHandler : MonoBehaviour {
 		string url = string.Format ("http://graph.facebook.com/{0}/picture?width=128&height=128", id);
 		WWW www = new WWW(url);
 		yield return www;
+		if (www.error != null)
+		{
+			yield break;
+		}
 		
 		Hashtable data = new Hashtable();
 		data["id"] = id;
@@ -357,11 +361,8 @@ public class FBHandler : MonoBehaviour {
 			}
 		}
 
-		// Listeners hear only when at least one heart request was found.
-		if(mMessages.Count > 0)
-		{
-			NotificationCenter.defaultCenter.PostNotification (this, "OnMessageNotifictation");
-		}
+		// Listeners hear of every refresh, an empty one too.
+		NotificationCenter.defaultCenter.PostNotification (this, "OnMessageNotifictation");
 	}
 
 	private void DeleteMessageCallback(FBResult result)

@@ -61,8 +61,7 @@ public class InfoScript : MonoBehaviour {
         string address = "support@gamestudio.example";
         string title = "Sweet Cookie Blast Support";
 
-        // The subject is passed unencoded, so its spaces go into the mailto URL as they are.
-        Application.OpenURL("mailto:" + address + "?subject=" + title);
+        Application.OpenURL("mailto:" + address + "?subject=" + System.Uri.EscapeDataString(title));
     }
 
     public void OnFBClicked()

@@ -325,8 +325,13 @@ public class BlockerTests
 		map.m_nCurMoves = 60;
 
 		Board.Swap(0, 3, 1, 3);
+		Board.Until(() => map.m_nCurMoves < 59);
+		List<Tile> plain = new List<Tile>();
+		map.getAllBasicTiles(ref plain);
 		Board.Until(() => Object.FindObjectOfType<LevelCompleteScript>() != null);
 
+		// Every plain piece took a move, the last one in the list too.
+		Assert.Equal(59 - plain.Count, map.m_nCurMoves);
 		Assert.InRange(map.m_nCurMoves, 1, 59 - 30);
 		Assert.Empty(StandInPlayer.Exceptions);
 	}

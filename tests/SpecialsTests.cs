@@ -6,9 +6,10 @@ using Xunit;
 
 /// <summary>
 /// Special pieces, their combinations, boosters and the guide effects, through the board
-/// controller. Level 7 (rows top to bottom: 1 3 2 4 5 6 X / 5 2 3 1 2 4 6 / 4 1 4 3 6 5 2 /
+/// controller. Level 7 (rows top to bottom: 1 3 2 4 5 6 X / 5 2 4 1 4 4 6 / 4 1 4 4 6 5 2 /
 /// 4 4 5 2 4 3 5 / 5 5 6 5 5 3 1 / 2 3 1 4 3 2 3 / 1 1 2 1 6 3 4, X the colour bomb) has one swap
-/// each for a line of four, a T, a square and a line of five. Level 8 places special pieces:
+/// each for a line of four, a T, a square, a line of five, and a square one of whose pieces
+/// stands in a line of four (the line wins). Level 8 places special pieces:
 /// row 6 X X 1H 4 1 6 3bird, row 4 1 6T 6 5 5V 4 6, row 3 5 1 3 2F 2 1 4, row 2 4H 4 1 3F 6 2 5,
 /// row 0 3 5 6 1 4 3H 2V (H, V: line blasters, T: bomb, F: bee).
 /// </summary>
@@ -45,6 +46,7 @@ public class SpecialsTests
 	[InlineData(0, 5, 1, 5, 1, 5, "elem3_T", enumPROPTYPE.PropType_T)]
 	[InlineData(4, 2, 4, 1, 3, 0, "elem4_fish", enumPROPTYPE.PropType_FISH)]
 	[InlineData(3, 2, 2, 2, 2, 0, "elem_5", enumPROPTYPE.PropType_5)]
+	[InlineData(6, 3, 5, 3, 5, 2, "elem4_4V", enumPROPTYPE.PropType_4V)]
 	public void LinesTsAndSquaresMakeTheirSpecialPieces(int row1, int col1, int row2, int col2, int row, int col, string tag, enumPROPTYPE type)
 	{
 		TileMap map = Ready(7);

@@ -526,14 +526,18 @@ namespace SODA
 				return enumDropDir.DropDir_NULL;
 			}
 			
-			// -2 marks the end of the list. The direction is borrowed from the list entry at the
-			// lower index.
+			// -2 marks the end of the list. The direction is borrowed from the entry before it:
+			// the lower index, or for a soda cell at index 0 the higher one. A one-cell list has
+			// no direction.
 			if(nextDirKey == -2) {
 				
 				string dirTag = getDirTagByGrid(nRow,nCol);
 				int nIndex = getDirIndex(nRow,nCol);
 				List<Tile> tiles = m_tileMapInstance.m_dictTilesDir[dirTag];
-				Tile preTile = tiles[nIndex - 1];
+				if(tiles.Count == 1) {
+					return enumDropDir.DropDir_NULL;
+				}
+				Tile preTile = tiles[nIndex == 0 ? 1 : nIndex - 1];
 				return getGridDropDir(preTile.m_nRow, preTile.m_nCol);
 			}
 			
@@ -819,7 +823,7 @@ namespace SODA
 						centrePoint = centrePoint + new Vector3(-dis, 0, 0);
 					}
 					else {
-						centrePoint = centrePoint + new Vector3(0, dis, 0);
+						centrePoint = centrePoint + new Vector3(dis, 0, 0);
 					}
 				}
 				else {

@@ -208,7 +208,7 @@ namespace SODA
                         if (isNextAutoMatch5)
                         {
                             chain5[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
-                            resChain[0].m_strSamekindSubTag = string.Empty;
+                            chain5[0].m_strSamekindSubTag = string.Empty;
                             m_tileMapInstance.rewardPropElems(ref chain5, true);
                             m_tileMapInstance.m_nAutoMatchNum += 5;
                             continue;
@@ -232,7 +232,7 @@ namespace SODA
                         if (isNextAutoMatch5)
                         {
                             chain5[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
-                            resChain[0].m_strSamekindSubTag = string.Empty;
+                            chain5[0].m_strSamekindSubTag = string.Empty;
                             m_tileMapInstance.rewardPropElems(ref chain5, true);
                             m_tileMapInstance.m_nAutoMatchNum += 5;
                             continue;
@@ -268,16 +268,16 @@ namespace SODA
                     if (bSquareFlag == true)
                     {
                         List<Tile> chain5 = new List<Tile>();
-                        bool isNextAutoMatch5 = isCanAutoMatch5(ref resChain, ref chain5);
+                        bool isNextAutoMatch5 = isCanAutoMatch5(ref chainSqu, ref chain5);
                         if (isNextAutoMatch5)
                         {
                             chain5[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
-                            resChain[0].m_strSamekindSubTag = string.Empty;
+                            chain5[0].m_strSamekindSubTag = string.Empty;
                             m_tileMapInstance.rewardPropElems(ref chain5, true);
                             m_tileMapInstance.m_nAutoMatchNum += 5;
                             continue;
                         }
-                        bool isNextAutoMatchT = isCanAutoMatchT(ref resChain, ref chain5);
+                        bool isNextAutoMatchT = isCanAutoMatchT(ref chainSqu, ref chain5);
                         if (isNextAutoMatchT)
                         {
                             chain5[0].m_enumRewardPropType = enumPROPTYPE.PropType_T;
@@ -288,7 +288,7 @@ namespace SODA
                         // Before a square falls back to the fish reward, the higher shapes are
                         // checked in order: 5, then T, then 4.
                         bool bVflag = false;
-                        bool isNextAutoMatch4 = isCanAutoMatch4(ref resChain, ref chain5, out bVflag);
+                        bool isNextAutoMatch4 = isCanAutoMatch4(ref chainSqu, ref chain5, out bVflag);
                         if (isNextAutoMatch4)
                         {
                             if (bVflag)
@@ -323,7 +323,7 @@ namespace SODA
                         if (isNextAutoMatch5)
                         {
                             chain5[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
-                            resChain[0].m_strSamekindSubTag = string.Empty;
+                            chain5[0].m_strSamekindSubTag = string.Empty;
                             m_tileMapInstance.rewardPropElems(ref chain5, true);
                             m_tileMapInstance.m_nAutoMatchNum += 5;
                             continue;

@@ -200,9 +200,10 @@ namespace SODA
 								continue;
 								
 							// Uses a substring match, so any elem tag containing the chosen tag is
-							// hit. Cells covered by cookie, coc or trans tiles are skipped, and so
-							// are tiles already marked for removal.
-							if(tile.m_strTag.Contains(str_target_tag))
+							// hit; an empty tag (no colour had an eligible tile) hits nothing. Cells
+							// covered by cookie, coc or trans tiles are skipped, and so are tiles
+							// already marked for removal.
+							if(str_target_tag != string.Empty && tile.m_strTag.Contains(str_target_tag))
 							{
 								
 								Tile cookie_tile = layer_cookie.Tiles[idx];

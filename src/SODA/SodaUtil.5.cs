@@ -971,11 +971,12 @@ namespace SODA
 			
 			Tile fishTarget = null;
 			// A return of ENUM_SOLIDTILE_NULL means no target was found; the method returns before
-			// any tile is destroyed, but the flags set above stay as they are.
+			// any tile is destroyed, and the fish time ends so the grid can settle again.
 			enumTILETYPE nRet = fishSelectRandomTile (ref tileFish, out fishTarget);
 			
 			if (nRet == enumTILETYPE.ENUM_SOLIDTILE_NULL) {
 				Debug.Log ("---- useFish4V --fishTarget==null?--error!----");
+				m_tileMapInstance.m_bUseFishPropTime = false;
 				return;
 			}
 			

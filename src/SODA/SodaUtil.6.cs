@@ -30,11 +30,12 @@ namespace SODA
             m_tileMapInstance.m_bGridStableFlag = false;
             Tile fishTarget;
             // If no target can be chosen, the method returns before anything is destroyed. Both
-            // swapped tiles stay in place, and m_bUseFishPropTime stays set.
+            // swapped tiles stay in place, and the fish time ends so the grid can settle again.
             enumTILETYPE type = fishSelectRandomTile(ref operationTile, out fishTarget);
             if (type == enumTILETYPE.TileType_NUL)
             {
                 Debug.Log("---- useFish4H --fishTarget==null?--error!----");
+                m_tileMapInstance.m_bUseFishPropTime = false;
                 return;
             }
             // The flag is set here and cleared by resetFishTargetGrid in the completion callback.
@@ -202,6 +203,7 @@ namespace SODA
             if (type == enumTILETYPE.TileType_NUL)
             {
                 Debug.Log("---- useFishT --fishTarget==null?--error!----");
+                m_tileMapInstance.m_bUseFishPropTime = false;
                 return;
             }
             fishTarget.m_bFishTarget = true;

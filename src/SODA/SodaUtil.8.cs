@@ -152,10 +152,11 @@ namespace SODA
 			m_tileMapInstance.getAllBasicTiles(ref allBasicTiles);
 			
 			List<int> randomIndexs = new List<int>();
-			int nMax = allBasicTiles.Count - 1;
+			int nMax = allBasicTiles.Count;
+			int nEnable = allBasicTiles.FindAll(t => !t.isFishTargetGrid()).Count;
 			UnityEngine.Random.seed = Util.GetSecondNow();
 			// Picks distinct indices of tiles that are not fish targets until there is one per
-			// remaining move.
+			// remaining move, or until every such tile is picked.
 			while(true)
 			{
 				int idx = UnityEngine.Random.Range(0, nMax);
@@ -167,10 +168,14 @@ namespace SODA
 						randomIndexs.Add(idx);
 					}
 				}
-				if(randomIndexs.Count == m_tileMapInstance.m_nCurMoves || randomIndexs.Count >= nMax)
+				if(randomIndexs.Count == m_tileMapInstance.m_nCurMoves || randomIndexs.Count == nEnable)
 				{
 					break;
 				}
+			}
+			if(randomIndexs.Count == 0)
+			{
+				return false;
 			}
 			
 			// Conversion then runs one tile at a time, starting with the first picked index after

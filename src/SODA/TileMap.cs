@@ -663,9 +663,8 @@ namespace SODA
 			showPop("pop_cookiecrush");
 			List<Tile> tiles = new List<Tile>();
 			getAllBasicTiles(ref tiles);
-			if (m_nCurMoves > 0 && tiles.Count > 0)
+			if (m_nCurMoves > 0 && tiles.Count > 0 && SodaUtil.restMoveToProp())
 			{
-				SodaUtil.restMoveToProp();
 				return;
 			}
 			updateLevelEnd();
