@@ -760,86 +760,86 @@ namespace SODA
                     if (nLeftTileCol >= 0)
                     {
                         int nOtherTileKey = (int)(tilesToCheck[0].m_nRow * m_tileMapInstance.MapSize.x + nLeftTileCol);
-                        Tile bottomLeftCheckTile = layer.Tiles[nOtherTileKey];
-                        if (bottomLeftCheckTile != null && bottomLeftCheckTile.isSameKind(tilesToCheck[0]))
+                        Tile leftCheckTile = layer.Tiles[nOtherTileKey];
+                        if (leftCheckTile != null && leftCheckTile.isSameKind(tilesToCheck[0]))
                         {
-                            chain.Add(bottomLeftCheckTile);
+                            chain.Add(leftCheckTile);
                         }
                     }
                     if (nDownTileRow >= 0)
                     {
                         int nOtherTileKey = (int)(nDownTileRow * m_tileMapInstance.MapSize.x + tilesToCheck[0].m_nCol);
-                        Tile bottomRightCheckTile = layer.Tiles[nOtherTileKey];
-                        if (bottomRightCheckTile != null && bottomRightCheckTile.isSameKind(tilesToCheck[0]))
+                        Tile downCheckTile = layer.Tiles[nOtherTileKey];
+                        if (downCheckTile != null && downCheckTile.isSameKind(tilesToCheck[0]))
                         {
-                            chain.Add(bottomRightCheckTile);
+                            chain.Add(downCheckTile);
                         }
                     }
                     //search right of and below the bottom right tile
                     if (nRightTileCol < m_tileMapInstance.MapSize.x)
                     {
                         int nOtherTileKey = (int)(tilesToCheck[1].m_nRow * m_tileMapInstance.MapSize.x + nRightTileCol);
-                        Tile bottomRightCheckTile = layer.Tiles[nOtherTileKey];
-                        if (bottomRightCheckTile != null && bottomRightCheckTile.isSameKind(tilesToCheck[1]))
+                        Tile rightCheckTile = layer.Tiles[nOtherTileKey];
+                        if (rightCheckTile != null && rightCheckTile.isSameKind(tilesToCheck[1]))
                         {
-                            chain.Add(bottomRightCheckTile);
+                            chain.Add(rightCheckTile);
                         }
                     }
                     if (nDownTileRow >= 0)
                     {
                         int nOtherTileKey = (int)(nDownTileRow * m_tileMapInstance.MapSize.x + tilesToCheck[1].m_nCol);
-                        Tile topRightCheckTile = layer.Tiles[nOtherTileKey];
-                        if (topRightCheckTile != null && topRightCheckTile.isSameKind(tilesToCheck[1]))
+                        Tile downCheckTile = layer.Tiles[nOtherTileKey];
+                        if (downCheckTile != null && downCheckTile.isSameKind(tilesToCheck[1]))
                         {
-                            chain.Add(topRightCheckTile);
+                            chain.Add(downCheckTile);
                         }
                     }
                     //search left of and above the top left tile
                     if (nLeftTileCol >= 0)
                     {
                         int nOtherTileKey = (int)(tilesToCheck[2].m_nRow * m_tileMapInstance.MapSize.x + nLeftTileCol);
-                        Tile topLeftCheckTile = layer.Tiles[nOtherTileKey];
-                        if (topLeftCheckTile != null && topLeftCheckTile.isSameKind(tilesToCheck[2]))
+                        Tile leftCheckTile = layer.Tiles[nOtherTileKey];
+                        if (leftCheckTile != null && leftCheckTile.isSameKind(tilesToCheck[2]))
                         {
-                            chain.Add(topLeftCheckTile);
+                            chain.Add(leftCheckTile);
                         }
                     }
                     if (nTopTileRow < m_tileMapInstance.MapSize.y)
                     {
                         int nOtherTileKey = (int)(nTopTileRow * m_tileMapInstance.MapSize.x + tilesToCheck[2].m_nCol);
-                        Tile bottomLeftCheckTile = layer.Tiles[nOtherTileKey];
-                        if (bottomLeftCheckTile != null && bottomLeftCheckTile.isSameKind(tilesToCheck[2]))
+                        Tile topCheckTile = layer.Tiles[nOtherTileKey];
+                        if (topCheckTile != null && topCheckTile.isSameKind(tilesToCheck[2]))
                         {
-                            chain.Add(bottomLeftCheckTile);
+                            chain.Add(topCheckTile);
                         }
                     }
                     //search right of and above the top right tile
                     if (nRightTileCol < m_tileMapInstance.MapSize.x)
                     {
                         int nOtherTileKey = (int)(tilesToCheck[3].m_nRow * m_tileMapInstance.MapSize.x + nRightTileCol);
-                        Tile topLeftCheckTile = layer.Tiles[nOtherTileKey];
-                        if (topLeftCheckTile != null && topLeftCheckTile.isSameKind(tilesToCheck[3]))
+                        Tile rightCheckTile = layer.Tiles[nOtherTileKey];
+                        if (rightCheckTile != null && rightCheckTile.isSameKind(tilesToCheck[3]))
                         {
-                            chain.Add(topLeftCheckTile);
+                            chain.Add(rightCheckTile);
                         }
                     }
                     if (nTopTileRow < m_tileMapInstance.MapSize.y)
                     {
                         int nOtherTileKey = (int)(nTopTileRow * m_tileMapInstance.MapSize.x + tilesToCheck[3].m_nCol);
-                        Tile topRightCheckTile = layer.Tiles[nOtherTileKey];
-                        if (topRightCheckTile != null && topRightCheckTile.isSameKind(tilesToCheck[3]))
+                        Tile topCheckTile = layer.Tiles[nOtherTileKey];
+                        if (topCheckTile != null && topCheckTile.isSameKind(tilesToCheck[3]))
                         {
-                            chain.Add(topRightCheckTile);
+                            chain.Add(topCheckTile);
                         }
                     }
                     //select T tile to exchange
-                    Tile dT = chain[0];
-                    if (dT.m_enumPropType == enumPROPTYPE.PropType_T)
+                    Tile firstTile = chain[0];
+                    if (firstTile.m_enumPropType == enumPROPTYPE.PropType_T)
                     {
                         //prop square 
                         Tile dT2 = chain[1];
                         chain[0] = dT2;
-                        chain[1] = dT;
+                        chain[1] = firstTile;
                     }
                     return true;
                 }
