@@ -837,8 +837,7 @@ namespace SODA
                     if (firstTile.m_enumPropType == enumPROPTYPE.PropType_T)
                     {
                         //prop square 
-                        Tile dT2 = chain[1];
-                        chain[0] = dT2;
+                        chain[0] = chain[1];
                         chain[1] = firstTile;
                     }
                     return true;
@@ -882,8 +881,7 @@ namespace SODA
             if (tile.m_enumPropType == enumPROPTYPE.PropType_T)
             {
                 //prop square 
-                Tile tile2 = chain[1];
-                chain[0] = tile2;
+                chain[0] = chain[1];
                 chain[1] = tile;
             }
             return true;
