@@ -28,10 +28,10 @@ namespace SODA
 				elem.m_bFishTarget = false;
 			}
 			
-			Tile cocolate = cocLayer.Tiles[ nkey ];
-			if( cocolate != null )
+			Tile cocoa = cocLayer.Tiles[ nkey ];
+			if( cocoa != null )
 			{
-				cocolate.m_bFishTarget = false;
+				cocoa.m_bFishTarget = false;
 			}
 			
 			Tile ice = iceLayer.Tiles[ nkey ];
@@ -108,12 +108,12 @@ namespace SODA
 				// Range(0, 6) excludes 6, so the tag is one of elem1..elem6.
 				int nRandom = UnityEngine.Random.Range(0, 6);
 				strType = string.Format("{0}{1}", "elem", nRandom + 1);
-				int tmp = UnityEngine.Random.Range(0, 100);
+				int nRandomDir = UnityEngine.Random.Range(0, 100);
 				string nameTag = string.Empty;
 				bool bH = true;
 				// Range(0, 100) gives 0..99, so 51..99 (49 of 100 values) makes a horizontal piece
 				// and 0..50 (51 values) a vertical one.
-				if(tmp > 50)
+				if(nRandomDir > 50)
 				{
 					nameTag = strType + "_4H";
 				}
@@ -209,8 +209,8 @@ namespace SODA
 		{
 			TileLayer layer = getLayerByName("elem");
 			// Index of the last cell, so a 9 by 9 map gives 80.
-			int nLen = (int)(m_tileMapInstance.MapSize.x * m_tileMapInstance.MapSize.y - 1);
-			for(int i=0; i<=nLen; i++)
+			int nLastIndex = (int)(m_tileMapInstance.MapSize.x * m_tileMapInstance.MapSize.y - 1);
+			for(int i=0; i<=nLastIndex; i++)
 			{
 				Tile elem = layer.Tiles[ i ];
 				if( elem == null )
