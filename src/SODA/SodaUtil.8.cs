@@ -218,8 +218,7 @@ namespace SODA
 					continue;
 				}
 				
-				bool effect = elem.isCanMoveProp();
-				if( !effect )
+				if( !elem.isCanMoveProp() )
 				{
 					continue;
 				}
@@ -254,7 +253,6 @@ namespace SODA
 			{//普通元素块:+8
 				nScore = 8;
 			}
-			int nLevel = RamData.level;
 			bool bTargetElem = TileMap.GetInstance().isTargetType(strTag);
 			if(bTargetElem)
 			{
