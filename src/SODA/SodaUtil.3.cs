@@ -494,8 +494,6 @@ namespace SODA
             // 进行坠落的元素表清空
             m_tileMapInstance.m_acrossVector.Clear();
 
-            int dropRow = 0;
-
             TileLayer layer = getLayerByName("elem");
             foreach (string direct in m_tileMapInstance.m_dictTilesDir.Keys)
             {
@@ -655,7 +653,6 @@ namespace SODA
                             newtile = getRandomTile(out tilename);
                         }
 
-                        int bgnkey = (int)(m_tileMapInstance.MapSize.x * row + col);
                         // The new tile is entered into the layer at its final cell right away, so
                         // the next pass sees the cell as filled even while the tile is still
                         // moving.
@@ -663,7 +660,7 @@ namespace SODA
 
                         Vector2 bgnpos = GetGridIndexPosInWorldSpace(new Vector2(col + nRoundx, row + nRoundy));
                         newtile.gameObject.transform.position = bgnpos;
-                        layerElemBG.Tiles[bgnkey] = newtile;
+                        layerElemBG.Tiles[nkey] = newtile;
 
                         Vector2 lastpos = GetGridIndexPosInWorldSpace(new Vector2(col, row));
                         // The drop path has just two points: the offset start position and the
@@ -704,7 +701,6 @@ namespace SODA
             }
 
             int sodaMoveRow = 1;
-            bool stable = true;
 
 
             foreach (string drict in m_tileMapInstance.m_dictTilesDir.Keys)
@@ -731,19 +727,17 @@ namespace SODA
                     string tilename;
                     Tile newtile = getRandomTile(out tilename);
 
-                    int bgnkey = (int)(m_tileMapInstance.MapSize.x * row + col);
                     newtile.m_nRow = row; newtile.m_nCol = col; newtile.m_dirTag = drict;
 
                     Vector2 bgnpos = GetGridIndexPosInWorldSpace(new Vector2(col, row - sodaMoveRow));
                     newtile.gameObject.transform.position = bgnpos;
-                    layerElemBG.Tiles[bgnkey] = newtile;
+                    layerElemBG.Tiles[nkey] = newtile;
 
                     Vector2 lastpos = GetGridIndexPosInWorldSpace(new Vector2(col, row));
                     newtile.m_dropPath.Add(bgnpos);
                     newtile.m_dropPath.Add(lastpos);
 
                     newtile.drop();
-                    stable = false;
                     // The loop stops after the first spawn, so at most one tile is created per
                     // call.
                     break;
@@ -1098,10 +1092,8 @@ namespace SODA
             // Control points sit on the perpendicular through the midpoint, one on each side. From
             // (0,0) to (2,0) the midpoint is (1,0), so the candidates are (1,1) and (1,-1).
             Vector3 posm = (strtPos + endPos) / 2;
-            Vector3 bgnPos = strtPos;
-            Vector3 endPOs = endPos;
 
-            Vector3 vector = endPOs - posm;
+            Vector3 vector = endPos - posm;
             Vector3 posa = new Vector3(-1 * vector.y, vector.x, vector.z);
             Vector3 posb = new Vector3(vector.y, -1 * vector.x, vector.z);
             Vector3 ptone = posa + posm;
