@@ -863,8 +863,7 @@ namespace SODA
 			for(int i = 0; i < nCount; i++) {
 				BEAR b = m_tileMapInstance.m_bears[i];
 				// Bears already found are skipped, so each is reported once.
-				bool bFindFlag = b.bFindFlag;
-				if(bFindFlag) {
+				if(b.bFindFlag) {
 					continue;
 				}
 				
@@ -969,8 +968,7 @@ namespace SODA
 			}
 
 			// Remove-all tiles break the ice under them but not neighbouring obstacles.
-			bool bIsRemoveAllFlag = tile.m_bRemoveAll;
-			if(bIsRemoveAllFlag) {
+			if(tile.m_bRemoveAll) {
 				tile.m_bMatch3RemoveFlag = false;
 				return;
 			}
@@ -1107,8 +1105,7 @@ namespace SODA
 				if(tileNet != null && !tileNet.m_bIsNeedRemove) {
 					tileNet.m_bIsNeedRemove = true;
 							
-					bool bIsRemoveFlag = tileNet.m_bRemoveAll;
-					if(!bIsRemoveFlag) {
+					if(!tileNet.m_bRemoveAll) {
 						//explode down grid
 						//remove the center grid, not destory the table cloth
 						return true;
@@ -1123,8 +1120,7 @@ namespace SODA
 				if(tileNetTerrain != null && !tileNetTerrain.m_bIsNeedRemove) {
 					tileNetTerrain.m_bIsNeedRemove = true;
 					
-					bool bIsRemoveFlag = tileNetTerrain.m_bRemoveAll;
-					if(!bIsRemoveFlag) {
+					if(!tileNetTerrain.m_bRemoveAll) {
 						//explode down grid
 						//remove the center grid, not destory the table cloth
 						return true;
