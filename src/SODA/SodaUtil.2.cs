@@ -22,17 +22,17 @@ namespace SODA
 			TileLayer tlBear = getLayerByName("elemBear");
 			
 			if(tlMeta != null) {
-				Tile tileMtea = tlMeta.Tiles[key];
-				if(tileMtea != null) {
+				Tile tileMeta = tlMeta.Tiles[key];
+				if(tileMeta != null) {
 					//大Meta
-					if(tileMtea.m_strTag == "meta") {
+					if(tileMeta.m_strTag == "meta") {
 						return true;
 					}
 					
 					// A meta2 cell is blank when the cell it leads to (row + 1 for TB, row - 1 for
 					// BT, col - 1 for LR, col + 1 for RL) holds a coc, cookie, net, netTerrain,
 					// trans or elemBear tile. This branch expects all six layers to exist.
-					if(tileMtea.m_strTag == "meta2") {
+					if(tileMeta.m_strTag == "meta2") {
 						enumDropDir enumDropDir = getGridDropDir(row, col);
 						
 						int nCanDropRow = -1;
@@ -100,8 +100,8 @@ namespace SODA
 			// Whatever the meta layer says, a coc, elemBear or cookie tile on the cell itself
 			// blocks it. Net, netTerrain and trans here do not.
 			if(tlCoc != null) {
-				Tile tileMtea = tlCoc.Tiles[key];
-				if(tileMtea != null) {
+				Tile tileCoc = tlCoc.Tiles[key];
+				if(tileCoc != null) {
 					return true;
 				}
 			}
@@ -227,8 +227,8 @@ namespace SODA
 					
 					int nNextKey = (int)(m_tileMapInstance.MapSize.x * nextRow + nextCol);
 					
-					Tile tilePre = tlElem.Tiles[nNextKey];
-					if(tilePre != null && tilePre.canDrop()) {
+					Tile tileNext = tlElem.Tiles[nNextKey];
+					if(tileNext != null && tileNext.canDrop()) {
 						return false;
 					}
 					
@@ -867,9 +867,9 @@ namespace SODA
 					continue;
 				}
 				
-				// bAllEmpty is set true when any cell of the bear still has an ice, coc or cookie
+				// bCovered is set true when any cell of the bear still has an ice, coc or cookie
 				// tile. The bear is found only when it stays false.
-				bool bAllEmpty = false;
+				bool bCovered = false;
 				foreach(Grid gd in b.useGrids) {
 					
 					int key = (int)(m_tileMapInstance.MapSize.x * gd.nRow + gd.nCol);
@@ -891,12 +891,12 @@ namespace SODA
 					}
 					
 					if(tileIce != null || tileCoc != null || tileCookie != null) {
-						bAllEmpty = true;
+						bCovered = true;
 						break;
 					}
 				}
 				
-				if(!bAllEmpty) {
+				if(!bCovered) {
 					//顺序不要反了
 					m_tileMapInstance.m_fStableTime = 0.0f;
 					b.bFindFlag = true;

@@ -1048,16 +1048,16 @@ namespace SODA
             // obj is the one-element array set up by useFish. Its first entry is the fish target.
             object[] tempobj = obj as object[];
             Tile fishTarget = tempobj[0] as Tile;
-            bool bNullFlag = false;
+            bool bTargetFlag = false;
             if (fishTarget == null)
             {
             }
             else
             {
-                bNullFlag = true;
+                bTargetFlag = true;
             }
             // With no target, only the fish timing flags below are reset.
-            if (bNullFlag == true)
+            if (bTargetFlag == true)
             {
                 fishTarget.m_bStableFlag = true;
                 fishTarget.m_bFishTarget = false;
