@@ -22,17 +22,17 @@ namespace SODA
 			TileLayer tlBear = getLayerByName("elemBear");
 			
 			if(tlMeta != null) {
-				Tile tileMtea = tlMeta.Tiles[key];
-				if(tileMtea != null) {
+				Tile tileMeta = tlMeta.Tiles[key];
+				if(tileMeta != null) {
 					//大Meta
-					if(tileMtea.m_strTag == "meta") {
+					if(tileMeta.m_strTag == "meta") {
 						return true;
 					}
 					
 					// A meta2 cell is blank when the cell it leads to (row + 1 for TB, row - 1 for
 					// BT, col - 1 for LR, col + 1 for RL) holds a coc, cookie, net, netTerrain,
 					// trans or elemBear tile. This branch expects all six layers to exist.
-					if(tileMtea.m_strTag == "meta2") {
+					if(tileMeta.m_strTag == "meta2") {
 						enumDropDir enumDropDir = getGridDropDir(row, col);
 						
 						int nCanDropRow = -1;
@@ -100,8 +100,8 @@ namespace SODA
 			// Whatever the meta layer says, a coc, elemBear or cookie tile on the cell itself
 			// blocks it. Net, netTerrain and trans here do not.
 			if(tlCoc != null) {
-				Tile tileMtea = tlCoc.Tiles[key];
-				if(tileMtea != null) {
+				Tile tileCoc = tlCoc.Tiles[key];
+				if(tileCoc != null) {
 					return true;
 				}
 			}
@@ -227,8 +227,8 @@ namespace SODA
 					
 					int nNextKey = (int)(m_tileMapInstance.MapSize.x * nextRow + nextCol);
 					
-					Tile tilePre = tlElem.Tiles[nNextKey];
-					if(tilePre != null && tilePre.canDrop()) {
+					Tile tileNext = tlElem.Tiles[nNextKey];
+					if(tileNext != null && tileNext.canDrop()) {
 						return false;
 					}
 					
@@ -863,14 +863,13 @@ namespace SODA
 			for(int i = 0; i < nCount; i++) {
 				BEAR b = m_tileMapInstance.m_bears[i];
 				// Bears already found are skipped, so each is reported once.
-				bool bFindFlag = b.bFindFlag;
-				if(bFindFlag) {
+				if(b.bFindFlag) {
 					continue;
 				}
 				
-				// bAllEmpty is set true when any cell of the bear still has an ice, coc or cookie
+				// bCovered is set true when any cell of the bear still has an ice, coc or cookie
 				// tile. The bear is found only when it stays false.
-				bool bAllEmpty = false;
+				bool bCovered = false;
 				foreach(Grid gd in b.useGrids) {
 					
 					int key = (int)(m_tileMapInstance.MapSize.x * gd.nRow + gd.nCol);
@@ -892,12 +891,12 @@ namespace SODA
 					}
 					
 					if(tileIce != null || tileCoc != null || tileCookie != null) {
-						bAllEmpty = true;
+						bCovered = true;
 						break;
 					}
 				}
 				
-				if(!bAllEmpty) {
+				if(!bCovered) {
 					//顺序不要反了
 					m_tileMapInstance.m_fStableTime = 0.0f;
 					b.bFindFlag = true;
@@ -969,8 +968,7 @@ namespace SODA
 			}
 
 			// Remove-all tiles break the ice under them but not neighbouring obstacles.
-			bool bIsRemoveAllFlag = tile.m_bRemoveAll;
-			if(bIsRemoveAllFlag) {
+			if(tile.m_bRemoveAll) {
 				tile.m_bMatch3RemoveFlag = false;
 				return;
 			}
@@ -1107,8 +1105,7 @@ namespace SODA
 				if(tileNet != null && !tileNet.m_bIsNeedRemove) {
 					tileNet.m_bIsNeedRemove = true;
 							
-					bool bIsRemoveFlag = tileNet.m_bRemoveAll;
-					if(!bIsRemoveFlag) {
+					if(!tileNet.m_bRemoveAll) {
 						//explode down grid
 						//remove the center grid, not destory the table cloth
 						return true;
@@ -1123,8 +1120,7 @@ namespace SODA
 				if(tileNetTerrain != null && !tileNetTerrain.m_bIsNeedRemove) {
 					tileNetTerrain.m_bIsNeedRemove = true;
 					
-					bool bIsRemoveFlag = tileNetTerrain.m_bRemoveAll;
-					if(!bIsRemoveFlag) {
+					if(!tileNetTerrain.m_bRemoveAll) {
 						//explode down grid
 						//remove the center grid, not destory the table cloth
 						return true;
