@@ -435,7 +435,7 @@ namespace SODA
 			// netTerrain, trans or cookie is only removed in place and not fired.
 			for(int i = 0, iMax = lt_deltiles.Count; i < iMax; i++)
 			{
-				Tile tile = lt_deltiles[i] as Tile;
+				Tile tile = lt_deltiles[i];
 				if(tile.m_bIsNeedRemove)
 					continue;
 				
@@ -1087,7 +1087,7 @@ namespace SODA
 			Tile newElem = getTileByTag(strTag);
 			newElem.m_bGridElemFlag = false;
 			
-			Vector2 vc2Pos = GetGridIndexPosInWorldSpace(new Vector2((float)desTile.m_nCol, (float)desTile.m_nRow));
+			Vector2 vc2Pos = GetGridIndexPosInWorldSpace(new Vector2(desTile.m_nCol, desTile.m_nRow));
 			newElem.gameObject.transform.position = new Vector3(vc2Pos.x, vc2Pos.y, 0);
 
 			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
@@ -1169,7 +1169,7 @@ namespace SODA
 			int col = desTile.m_nCol;
 			int row = desTile.m_nRow;
 			
-			Vector2 vc2 = GetGridIndexPosInWorldSpace(new Vector2((float)col, (float)row));
+			Vector2 vc2 = GetGridIndexPosInWorldSpace(new Vector2(col, row));
 			
 			useEffect(vc2, enumParticleEffectType.EnumPSEffectType_EFFECT4HV_T);
 			
