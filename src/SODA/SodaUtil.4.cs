@@ -60,7 +60,7 @@ namespace SODA
 				del_tile = nutterrain_tile;
 			}
 			
-			ParticleEffectObj ps_effect = ParticleEffectObj.CreateAndShow(del_tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
+			ParticleEffectObj.CreateAndShow(del_tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
 		}
 		
 		/// <summary>
@@ -235,8 +235,7 @@ namespace SODA
 						}
 					}
 					
-					enumParticleEffectType enumEffectType = enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY;
-					ParticleEffectObj ps_effect = ParticleEffectObj.CreateAndShow(proptile, enumEffectType);
+					ParticleEffectObj.CreateAndShow(proptile, enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY);
 					
 					proptile.m_bStableFlag = false;
 					
@@ -385,8 +384,6 @@ namespace SODA
 					
 					// Cells go through the same 3x3 scan as a single T. The firing 2T itself falls
 					// through to useRemovePropInKey, while other 2T tiles are skipped.
-					string strTag = proptile.tag;
-					
 					proptile.m_bStableFlag = true;
 					
 					for(int offsetR = -1; offsetR <= 1; offsetR++)
@@ -541,8 +538,6 @@ namespace SODA
 			
 			
 			bool bExistNutGrid = false;
-			
-			int nLevelID = TileMap.GetInstance().m_nLevelID;
 			
 			bExistNutGrid = TileMap.GetInstance().isTargetType("nut1");
 			bExistNutGrid |= TileMap.GetInstance().isTargetType("nut2");
@@ -1173,11 +1168,6 @@ namespace SODA
 			
 			useEffect(vc2, enumParticleEffectType.EnumPSEffectType_EFFECT4HV_T);
 			
-			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
-			Vector3 desTilePosition = desTile.gameObject.transform.position;
-			
-			Vector3 averagePosition = (srcTilePosition+desTilePosition)/2;
-			
 			// Both types are cleared before the scan, so neither swapped piece is fired again. The
 			// scan also excludes them by reference.
 			srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
@@ -1261,11 +1251,6 @@ namespace SODA
 			AudioManager.instance.PlayCrossLineBlastSound();
 			
 			useEffect(desTile, enumParticleEffectType.EnumPSEffectType_EFFECT4HV);
-			
-			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
-			Vector3 desTilePosition = desTile.gameObject.transform.position;
-			
-			Vector3 averagePosition = (srcTilePosition+desTilePosition)/2;
 			
 			srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
 			desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
