@@ -39,8 +39,8 @@ namespace SODA
 			Tile del_tile = default_tile;
 			int nRow = default_tile.m_nRow, nCol = default_tile.m_nCol;
 			
-			TileLayer layer_nut_grid = getLayerByName("net");
-			TileLayer layer_nutterrain_grid = getLayerByName("netTerrain");
+			TileLayer layer_net_grid = getLayerByName("net");
+			TileLayer layer_netterrain_grid = getLayerByName("netTerrain");
 			
 			// Cell index is row-major: width*row+col. On a 9-wide board, row 2 col 3 gives 9*2+3 =
 			// 21. The same formula is used on every layer in this file.
@@ -48,16 +48,16 @@ namespace SODA
 			
 			// The effect is anchored to the topmost covering tile: a netTerrain tile wins over a
 			// net tile, and either wins over the element itself.
-			Tile nut_tile = layer_nut_grid.Tiles[del_idx];
-			if(nut_tile != null)
+			Tile net_tile = layer_net_grid.Tiles[del_idx];
+			if(net_tile != null)
 			{
-				del_tile = nut_tile;
+				del_tile = net_tile;
 			}
 			
-			Tile nutterrain_tile = layer_nutterrain_grid.Tiles[del_idx];
-			if(nutterrain_tile != null)
+			Tile netterrain_tile = layer_netterrain_grid.Tiles[del_idx];
+			if(netterrain_tile != null)
 			{
-				del_tile = nutterrain_tile;
+				del_tile = netterrain_tile;
 			}
 			
 			ParticleEffectObj.CreateAndShow(del_tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
