@@ -510,12 +510,12 @@ namespace SODA
 		/// </summary>
 		private static void sortFishTargetList(ref Tile fishProp, ref List<Tile> tiles)
 		{
-			Vector2 default_pos = fishProp.transform.position;
+			Vector2 fish_pos = fishProp.transform.position;
 			int nCount = tiles.Count;
 			for(int i = 0; i < nCount; i++)
 			{
 				Vector2 tile_pos = tiles[i].transform.position;
-				float fDis = Vector2.Distance(default_pos, tile_pos);
+				float fDis = Vector2.Distance(fish_pos, tile_pos);
 				float fRan = UnityEngine.Random.Range(-0.25f*fDis, 0.25f*fDis);
 				fDis = fDis + fRan;
 				tiles[i].m_fSortValue = fDis;
@@ -1176,9 +1176,9 @@ namespace SODA
 			TileLayer layer_elem = getLayerByName("elem");
 			
 			List<Tile> deltile = new List<Tile>();
-			for(int r = -1; r <= 1; r++)
+			for(int offsetC = -1; offsetC <= 1; offsetC++)
 			{
-				int c = desTile.m_nCol + r;
+				int c = desTile.m_nCol + offsetC;
 				if(c < 0 || c > (m_tileMapInstance.MapSize.x-1))
 				{
 					continue;
@@ -1212,10 +1212,10 @@ namespace SODA
 				
 				for(int c = 0; c < m_tileMapInstance.MapSize.x; c++)
 				{
-					bool b1 = (c < desTile.m_nCol-1);
-					bool b2 = (c > desTile.m_nCol+1);
+					bool bLeft = (c < desTile.m_nCol-1);
+					bool bRight = (c > desTile.m_nCol+1);
 					
-					if(!b1 && !b2)
+					if(!bLeft && !bRight)
 					{
 						continue;
 					}
