@@ -247,10 +247,6 @@ namespace SODA
 		// use prop 5 and prop 6
 		public static void swap5and6 (ref Tile srcTile, ref Tile desTile)
 		{
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
-
 			TileLayer elemLayer = getLayerByName ("elem");
 			TileLayer cocLayer = getLayerByName ("coc");
 			TileLayer iceLayer = getLayerByName ("ice");
@@ -443,20 +439,15 @@ namespace SODA
 		public static void fishAnd5Swap (ref Tile srcTile, ref Tile desTile)
 		{
 			m_tileMapInstance.m_bCheckUseProp5 = true;
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 
 			
 			bool bSrcIsFish = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_fish")) {
 				bSrcIsFish = false;
 			}
 			
 			
-			Tile tfish = null;
 			Tile prop5 = null;
 			
 			string tag = string.Empty;
@@ -466,12 +457,10 @@ namespace SODA
 			
 			if (bSrcIsFish) {
 				tag = srcTile.m_strTag;
-				tfish = srcTile;
 				prop5 = desTile;
 				
 			} else {
 				tag = desTile.m_strTag;
-				tfish = desTile;
 				prop5 = srcTile;
 			}
 			
@@ -544,12 +533,8 @@ namespace SODA
 		{
 			
 			m_tileMapInstance.m_bCheckUseProp5 = true;
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 			
 			bool bPropIsT = true;
-			string srcTag = srcTile.m_strTag;
 			string desTag = desTile.m_strTag;
 			if (desTag.Contains ("_T")) {
 				bPropIsT = false;
@@ -648,7 +633,6 @@ namespace SODA
 			
 			
 			bool bPropIsT = true;
-			string srcTag = srcTile.m_strTag;
 			string desTag = desTile.m_strTag;
 			if (desTag.Contains ("_4V") || desTag.Contains ("_4H")) {
 				bPropIsT = false;
@@ -748,11 +732,7 @@ namespace SODA
 		public static void swapTand6 (ref Tile srcTile, ref Tile desTile)
 		{
 			
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 			bool bPropIsT = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_T")) {
 				bPropIsT = false;
@@ -807,11 +787,7 @@ namespace SODA
 		// 普通4隨機 sep30
 		public static void swap4Hand6 (ref Tile srcTile, ref Tile desTile)
 		{
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 			bool bPropIsT = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_4H")) {
 				bPropIsT = false;
@@ -882,7 +858,6 @@ namespace SODA
 			
 			
 			bool bPropIs4V = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_4V")) {
 				bPropIs4V = false;
@@ -956,11 +931,8 @@ namespace SODA
 			Tile tileFish = srcTile;
 			
 			
-			bool bExchagenFish = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_fish")) {
-				bExchagenFish = false;
 				tileFish = desTile;
 			}
 			
