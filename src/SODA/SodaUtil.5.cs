@@ -341,12 +341,12 @@ namespace SODA
 					int key = (int)(m_tileMapInstance.MapSize.x * i + j);
 					Tile netObj = netLayer.Tiles[key];
 					if(netObj != null){
-						netLayer.Tiles[key].m_bRemoveAll = true;
+						netObj.m_bRemoveAll = true;
 						markTileNeedRemove (ref netObj);
 					}
 					Tile netTerrainObj = netterrainLayer.Tiles[key];
 					if(netTerrainObj != null){
-						netterrainLayer.Tiles[key].m_bRemoveAll = true;
+						netTerrainObj.m_bRemoveAll = true;
 						markTileNeedRemove (ref netTerrainObj);
 
 					}
