@@ -58,20 +58,18 @@ namespace SODA
 			
 			TileLayer elemLayer = getLayerByName ("elem");
 			List<Tile> mayUseProp = new List<Tile> ();
-			// The offset is added to m_nRow and checked against MapSize.y, so "col" here is really
-			// the y index and "row" is the x index; the key is MapSize.x * y + x. The area is 5 x
-			// 5 around desTile, and cells off the board are skipped.
+			// The area is 5 x 5 around desTile, and cells off the board are skipped.
 			for (int i = -2; i <= 2; ++i) {
-				int col = desTile.m_nRow + i;
-				if (col < 0 || col > m_tileMapInstance.MapSize.y - 1) {
+				int row = desTile.m_nRow + i;
+				if (row < 0 || row > m_tileMapInstance.MapSize.y - 1) {
 					continue;
 				}
 				for (int j = -2; j <= 2; ++j) {
-					int row = desTile.m_nCol + j;
-					if (row < 0 || row > m_tileMapInstance.MapSize.x - 1) {
+					int col = desTile.m_nCol + j;
+					if (col < 0 || col > m_tileMapInstance.MapSize.x - 1) {
 						continue;
 					}
-					int key = (int)(m_tileMapInstance.MapSize.x * col + row);
+					int key = (int)(m_tileMapInstance.MapSize.x * row + col);
 
 					Tile elemTileObj = elemLayer.Tiles [key];
 					if (elemTileObj != null) {
