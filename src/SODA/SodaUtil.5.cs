@@ -630,10 +630,10 @@ namespace SODA
 			m_tileMapInstance.m_bCheckUseProp5 = true;
 			
 			
-			bool bPropIsT = true;
+			bool bPropIs4HV = true;
 			string desTag = desTile.m_strTag;
 			if (desTag.Contains ("_4V") || desTag.Contains ("_4H")) {
-				bPropIsT = false;
+				bPropIs4HV = false;
 			}
 			
 			
@@ -643,7 +643,7 @@ namespace SODA
 			int index = -1;
 			
 			
-			if (bPropIsT) {
+			if (bPropIs4HV) {
 				tag = srcTile.m_strTag;
 				prop5 = desTile;
 				
@@ -695,8 +695,8 @@ namespace SODA
 					if (elemTile.m_strTag == subTag && netTile == null && netterrainTile == null) {
 						// 生成4h4V
 						Tile replaceTile = null;
-						int ran2 = UnityEngine.Random.Range (0, 100);
-						if (ran2 < 50) {
+						int nRan = UnityEngine.Random.Range (0, 100);
+						if (nRan < 50) {
 							string fourh = subTag + "_4H";
 							replaceTile = getTileByTag (fourh);
 							
@@ -772,10 +772,10 @@ namespace SODA
 						// Pieces of both swapped colours become T specials, each one a new tile
 						// with the T's full tag.
 						if (tileObj.gameObject.tag == subTag || tileObj.gameObject.tag == prop6tag) {
-							Tile prop5tile = getTileByTag (tag);
-							prop5tile.m_enumPropType = enumPROPTYPE.PropType_T;
+							Tile replaceTile = getTileByTag (tag);
+							replaceTile.m_enumPropType = enumPROPTYPE.PropType_T;
 							
-							replaceTileSrcToDes (tileObj, ref prop5tile);
+							replaceTileSrcToDes (tileObj, ref replaceTile);
 						}
 					}
 				}
@@ -785,10 +785,10 @@ namespace SODA
 		// 普通4隨機 sep30
 		public static void swap4Hand6 (ref Tile srcTile, ref Tile desTile)
 		{
-			bool bPropIsT = true;
+			bool bPropIs4H = true;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_4H")) {
-				bPropIsT = false;
+				bPropIs4H = false;
 			}
 			
 			markTileNeedRemove (ref srcTile);
@@ -799,7 +799,7 @@ namespace SODA
 			int index = -1;
 			
 			
-			if (bPropIsT) {
+			if (bPropIs4H) {
 				tag = srcTile.gameObject.tag;
 				proptag = desTile.gameObject.tag;
 			} else {
@@ -828,10 +828,10 @@ namespace SODA
 							Tile replaceTile = null;
 							
 							// 生成4h4V
-							int ran2 = UnityEngine.Random.Range (0, 100);
+							int nRan = UnityEngine.Random.Range (0, 100);
 							// Half take the 4H's own tag, half a 4V made from the colour, each
 							// drawn separately.
-							if (ran2 < 50) {
+							if (nRan < 50) {
 								
 								replaceTile = getTileByTag (tag);
 								
@@ -898,9 +898,9 @@ namespace SODA
 							Tile replaceTile = null;
 							
 							// 生成4h4V
-							int ran2 = UnityEngine.Random.Range (0, 100);
+							int nRan = UnityEngine.Random.Range (0, 100);
 							// Mirror of the 4H case: half keep the 4V's own tag, half become 4H.
-							if (ran2 < 50) {
+							if (nRan < 50) {
 								
 								replaceTile = getTileByTag (tag);
 								
@@ -966,12 +966,12 @@ namespace SODA
 			selEffect.delayRemoveEffect (disT);
 
 			
-			ParticleEffectObj ppp = ParticleEffectObj.CreateAndShow (tileFish, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
+			ParticleEffectObj flyEffect = ParticleEffectObj.CreateAndShow (tileFish, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
 
 
-			ppp.delayRemoveEffect (disT);
+			flyEffect.delayRemoveEffect (disT);
 			
-			GameObject cookie_go = ppp.getEffectGO ();
+			GameObject flyGO = flyEffect.getEffectGO ();
 			
 			// remove tile
 			srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
@@ -983,7 +983,7 @@ namespace SODA
 			LTBezierPath flyPath = getFishFlyPath (srcPos, desPos);
 			// The flight ends at the target's position as read at the start; the column cleared
 			// later is taken from that saved position, not from the tile.
-			LTDescr d = LeanTween.move (cookie_go, flyPath.pts, disT).setOrientToPath2d (true);
+			LTDescr d = LeanTween.move (flyGO, flyPath.pts, disT).setOrientToPath2d (true);
 	
 
 
@@ -1013,8 +1013,8 @@ namespace SODA
 
 			int nRow = (int)pos.y;
 			int nCol = (int)pos.x;
-			Vector2 vvv = new Vector2(tp.pos.x, tp.pos.y);
-			useEffect(vvv, enumParticleEffectType.EnumPSEffectType_EFFECT4V);
+			Vector2 effectPos = new Vector2(tp.pos.x, tp.pos.y);
+			useEffect(effectPos, enumParticleEffectType.EnumPSEffectType_EFFECT4V);
 			
 			
 			int key = (int)(m_tileMapInstance.MapSize.x * nRow + nCol);
