@@ -39,8 +39,8 @@ namespace SODA
 			Tile del_tile = default_tile;
 			int nRow = default_tile.m_nRow, nCol = default_tile.m_nCol;
 			
-			TileLayer layer_nut_grid = getLayerByName("net");
-			TileLayer layer_nutterrain_grid = getLayerByName("netTerrain");
+			TileLayer layer_net_grid = getLayerByName("net");
+			TileLayer layer_netterrain_grid = getLayerByName("netTerrain");
 			
 			// Cell index is row-major: width*row+col. On a 9-wide board, row 2 col 3 gives 9*2+3 =
 			// 21. The same formula is used on every layer in this file.
@@ -48,19 +48,19 @@ namespace SODA
 			
 			// The effect is anchored to the topmost covering tile: a netTerrain tile wins over a
 			// net tile, and either wins over the element itself.
-			Tile nut_tile = layer_nut_grid.Tiles[del_idx];
-			if(nut_tile != null)
+			Tile net_tile = layer_net_grid.Tiles[del_idx];
+			if(net_tile != null)
 			{
-				del_tile = nut_tile;
+				del_tile = net_tile;
 			}
 			
-			Tile nutterrain_tile = layer_nutterrain_grid.Tiles[del_idx];
-			if(nutterrain_tile != null)
+			Tile netterrain_tile = layer_netterrain_grid.Tiles[del_idx];
+			if(netterrain_tile != null)
 			{
-				del_tile = nutterrain_tile;
+				del_tile = netterrain_tile;
 			}
 			
-			ParticleEffectObj ps_effect = ParticleEffectObj.CreateAndShow(del_tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
+			ParticleEffectObj.CreateAndShow(del_tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
 		}
 		
 		/// <summary>
@@ -235,8 +235,7 @@ namespace SODA
 						}
 					}
 					
-					enumParticleEffectType enumEffectType = enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY;
-					ParticleEffectObj ps_effect = ParticleEffectObj.CreateAndShow(proptile, enumEffectType);
+					ParticleEffectObj.CreateAndShow(proptile, enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY);
 					
 					proptile.m_bStableFlag = false;
 					
@@ -385,8 +384,6 @@ namespace SODA
 					
 					// Cells go through the same 3x3 scan as a single T. The firing 2T itself falls
 					// through to useRemovePropInKey, while other 2T tiles are skipped.
-					string strTag = proptile.tag;
-					
 					proptile.m_bStableFlag = true;
 					
 					for(int offsetR = -1; offsetR <= 1; offsetR++)
@@ -435,7 +432,7 @@ namespace SODA
 			// netTerrain, trans or cookie is only removed in place and not fired.
 			for(int i = 0, iMax = lt_deltiles.Count; i < iMax; i++)
 			{
-				Tile tile = lt_deltiles[i] as Tile;
+				Tile tile = lt_deltiles[i];
 				if(tile.m_bIsNeedRemove)
 					continue;
 				
@@ -513,12 +510,12 @@ namespace SODA
 		/// </summary>
 		private static void sortFishTargetList(ref Tile fishProp, ref List<Tile> tiles)
 		{
-			Vector2 default_pos = fishProp.transform.position;
+			Vector2 fish_pos = fishProp.transform.position;
 			int nCount = tiles.Count;
 			for(int i = 0; i < nCount; i++)
 			{
 				Vector2 tile_pos = tiles[i].transform.position;
-				float fDis = Vector2.Distance(default_pos, tile_pos);
+				float fDis = Vector2.Distance(fish_pos, tile_pos);
 				float fRan = UnityEngine.Random.Range(-0.25f*fDis, 0.25f*fDis);
 				fDis = fDis + fRan;
 				tiles[i].m_fSortValue = fDis;
@@ -541,8 +538,6 @@ namespace SODA
 			
 			
 			bool bExistNutGrid = false;
-			
-			int nLevelID = TileMap.GetInstance().m_nLevelID;
 			
 			bExistNutGrid = TileMap.GetInstance().isTargetType("nut1");
 			bExistNutGrid |= TileMap.GetInstance().isTargetType("nut2");
@@ -1087,7 +1082,7 @@ namespace SODA
 			Tile newElem = getTileByTag(strTag);
 			newElem.m_bGridElemFlag = false;
 			
-			Vector2 vc2Pos = GetGridIndexPosInWorldSpace(new Vector2((float)desTile.m_nCol, (float)desTile.m_nRow));
+			Vector2 vc2Pos = GetGridIndexPosInWorldSpace(new Vector2(desTile.m_nCol, desTile.m_nRow));
 			newElem.gameObject.transform.position = new Vector3(vc2Pos.x, vc2Pos.y, 0);
 
 			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
@@ -1169,14 +1164,9 @@ namespace SODA
 			int col = desTile.m_nCol;
 			int row = desTile.m_nRow;
 			
-			Vector2 vc2 = GetGridIndexPosInWorldSpace(new Vector2((float)col, (float)row));
+			Vector2 vc2 = GetGridIndexPosInWorldSpace(new Vector2(col, row));
 			
 			useEffect(vc2, enumParticleEffectType.EnumPSEffectType_EFFECT4HV_T);
-			
-			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
-			Vector3 desTilePosition = desTile.gameObject.transform.position;
-			
-			Vector3 averagePosition = (srcTilePosition+desTilePosition)/2;
 			
 			// Both types are cleared before the scan, so neither swapped piece is fired again. The
 			// scan also excludes them by reference.
@@ -1186,9 +1176,9 @@ namespace SODA
 			TileLayer layer_elem = getLayerByName("elem");
 			
 			List<Tile> deltile = new List<Tile>();
-			for(int r = -1; r <= 1; r++)
+			for(int offsetC = -1; offsetC <= 1; offsetC++)
 			{
-				int c = desTile.m_nCol + r;
+				int c = desTile.m_nCol + offsetC;
 				if(c < 0 || c > (m_tileMapInstance.MapSize.x-1))
 				{
 					continue;
@@ -1222,10 +1212,10 @@ namespace SODA
 				
 				for(int c = 0; c < m_tileMapInstance.MapSize.x; c++)
 				{
-					bool b1 = (c < desTile.m_nCol-1);
-					bool b2 = (c > desTile.m_nCol+1);
+					bool bLeft = (c < desTile.m_nCol-1);
+					bool bRight = (c > desTile.m_nCol+1);
 					
-					if(!b1 && !b2)
+					if(!bLeft && !bRight)
 					{
 						continue;
 					}
@@ -1261,11 +1251,6 @@ namespace SODA
 			AudioManager.instance.PlayCrossLineBlastSound();
 			
 			useEffect(desTile, enumParticleEffectType.EnumPSEffectType_EFFECT4HV);
-			
-			Vector3 srcTilePosition = srcTile.gameObject.transform.position;
-			Vector3 desTilePosition = desTile.gameObject.transform.position;
-			
-			Vector3 averagePosition = (srcTilePosition+desTilePosition)/2;
 			
 			srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
 			desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;

@@ -58,20 +58,18 @@ namespace SODA
 			
 			TileLayer elemLayer = getLayerByName ("elem");
 			List<Tile> mayUseProp = new List<Tile> ();
-			// The offset is added to m_nRow and checked against MapSize.y, so "col" here is really
-			// the y index and "row" is the x index; the key is MapSize.x * y + x. The area is 5 x
-			// 5 around desTile, and cells off the board are skipped.
+			// The area is 5 x 5 around desTile, and cells off the board are skipped.
 			for (int i = -2; i <= 2; ++i) {
-				int col = desTile.m_nRow + i;
-				if (col < 0 || col > m_tileMapInstance.MapSize.y - 1) {
+				int row = desTile.m_nRow + i;
+				if (row < 0 || row > m_tileMapInstance.MapSize.y - 1) {
 					continue;
 				}
 				for (int j = -2; j <= 2; ++j) {
-					int row = desTile.m_nCol + j;
-					if (row < 0 || row > m_tileMapInstance.MapSize.x - 1) {
+					int col = desTile.m_nCol + j;
+					if (col < 0 || col > m_tileMapInstance.MapSize.x - 1) {
 						continue;
 					}
-					int key = (int)(m_tileMapInstance.MapSize.x * col + row);
+					int key = (int)(m_tileMapInstance.MapSize.x * row + col);
 
 					Tile elemTileObj = elemLayer.Tiles [key];
 					if (elemTileObj != null) {
@@ -247,10 +245,6 @@ namespace SODA
 		// use prop 5 and prop 6
 		public static void swap5and6 (ref Tile srcTile, ref Tile desTile)
 		{
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
-
 			TileLayer elemLayer = getLayerByName ("elem");
 			TileLayer cocLayer = getLayerByName ("coc");
 			TileLayer iceLayer = getLayerByName ("ice");
@@ -345,12 +339,12 @@ namespace SODA
 					int key = (int)(m_tileMapInstance.MapSize.x * i + j);
 					Tile netObj = netLayer.Tiles[key];
 					if(netObj != null){
-						netLayer.Tiles[key].m_bRemoveAll = true;
+						netObj.m_bRemoveAll = true;
 						markTileNeedRemove (ref netObj);
 					}
 					Tile netTerrainObj = netterrainLayer.Tiles[key];
 					if(netTerrainObj != null){
-						netterrainLayer.Tiles[key].m_bRemoveAll = true;
+						netTerrainObj.m_bRemoveAll = true;
 						markTileNeedRemove (ref netTerrainObj);
 
 					}
@@ -443,20 +437,15 @@ namespace SODA
 		public static void fishAnd5Swap (ref Tile srcTile, ref Tile desTile)
 		{
 			m_tileMapInstance.m_bCheckUseProp5 = true;
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 
 			
 			bool bSrcIsFish = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_fish")) {
 				bSrcIsFish = false;
 			}
 			
 			
-			Tile tfish = null;
 			Tile prop5 = null;
 			
 			string tag = string.Empty;
@@ -466,12 +455,10 @@ namespace SODA
 			
 			if (bSrcIsFish) {
 				tag = srcTile.m_strTag;
-				tfish = srcTile;
 				prop5 = desTile;
 				
 			} else {
 				tag = desTile.m_strTag;
-				tfish = desTile;
 				prop5 = srcTile;
 			}
 			
@@ -544,12 +531,8 @@ namespace SODA
 		{
 			
 			m_tileMapInstance.m_bCheckUseProp5 = true;
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 			
 			bool bPropIsT = true;
-			string srcTag = srcTile.m_strTag;
 			string desTag = desTile.m_strTag;
 			if (desTag.Contains ("_T")) {
 				bPropIsT = false;
@@ -647,11 +630,10 @@ namespace SODA
 			m_tileMapInstance.m_bCheckUseProp5 = true;
 			
 			
-			bool bPropIsT = true;
-			string srcTag = srcTile.m_strTag;
+			bool bPropIs4HV = true;
 			string desTag = desTile.m_strTag;
 			if (desTag.Contains ("_4V") || desTag.Contains ("_4H")) {
-				bPropIsT = false;
+				bPropIs4HV = false;
 			}
 			
 			
@@ -661,7 +643,7 @@ namespace SODA
 			int index = -1;
 			
 			
-			if (bPropIsT) {
+			if (bPropIs4HV) {
 				tag = srcTile.m_strTag;
 				prop5 = desTile;
 				
@@ -713,8 +695,8 @@ namespace SODA
 					if (elemTile.m_strTag == subTag && netTile == null && netterrainTile == null) {
 						// 生成4h4V
 						Tile replaceTile = null;
-						int ran2 = UnityEngine.Random.Range (0, 100);
-						if (ran2 < 50) {
+						int nRan = UnityEngine.Random.Range (0, 100);
+						if (nRan < 50) {
 							string fourh = subTag + "_4H";
 							replaceTile = getTileByTag (fourh);
 							
@@ -748,11 +730,7 @@ namespace SODA
 		public static void swapTand6 (ref Tile srcTile, ref Tile desTile)
 		{
 			
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
 			bool bPropIsT = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_T")) {
 				bPropIsT = false;
@@ -794,10 +772,10 @@ namespace SODA
 						// Pieces of both swapped colours become T specials, each one a new tile
 						// with the T's full tag.
 						if (tileObj.gameObject.tag == subTag || tileObj.gameObject.tag == prop6tag) {
-							Tile prop5tile = getTileByTag (tag);
-							prop5tile.m_enumPropType = enumPROPTYPE.PropType_T;
+							Tile replaceTile = getTileByTag (tag);
+							replaceTile.m_enumPropType = enumPROPTYPE.PropType_T;
 							
-							replaceTileSrcToDes (tileObj, ref prop5tile);
+							replaceTileSrcToDes (tileObj, ref replaceTile);
 						}
 					}
 				}
@@ -807,14 +785,10 @@ namespace SODA
 		// 普通4隨機 sep30
 		public static void swap4Hand6 (ref Tile srcTile, ref Tile desTile)
 		{
-			Vector3 srcV = srcTile.gameObject.transform.position;
-			Vector3 desV = desTile.gameObject.transform.position;
-			Vector3 centerV = (srcV + desV) / 2;
-			bool bPropIsT = true;
-			string srcTag = srcTile.gameObject.tag;
+			bool bPropIs4H = true;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_4H")) {
-				bPropIsT = false;
+				bPropIs4H = false;
 			}
 			
 			markTileNeedRemove (ref srcTile);
@@ -825,7 +799,7 @@ namespace SODA
 			int index = -1;
 			
 			
-			if (bPropIsT) {
+			if (bPropIs4H) {
 				tag = srcTile.gameObject.tag;
 				proptag = desTile.gameObject.tag;
 			} else {
@@ -854,10 +828,10 @@ namespace SODA
 							Tile replaceTile = null;
 							
 							// 生成4h4V
-							int ran2 = UnityEngine.Random.Range (0, 100);
+							int nRan = UnityEngine.Random.Range (0, 100);
 							// Half take the 4H's own tag, half a 4V made from the colour, each
 							// drawn separately.
-							if (ran2 < 50) {
+							if (nRan < 50) {
 								
 								replaceTile = getTileByTag (tag);
 								
@@ -882,7 +856,6 @@ namespace SODA
 			
 			
 			bool bPropIs4V = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_4V")) {
 				bPropIs4V = false;
@@ -925,9 +898,9 @@ namespace SODA
 							Tile replaceTile = null;
 							
 							// 生成4h4V
-							int ran2 = UnityEngine.Random.Range (0, 100);
+							int nRan = UnityEngine.Random.Range (0, 100);
 							// Mirror of the 4H case: half keep the 4V's own tag, half become 4H.
-							if (ran2 < 50) {
+							if (nRan < 50) {
 								
 								replaceTile = getTileByTag (tag);
 								
@@ -956,11 +929,8 @@ namespace SODA
 			Tile tileFish = srcTile;
 			
 			
-			bool bExchagenFish = true;
-			string srcTag = srcTile.gameObject.tag;
 			string desTag = desTile.gameObject.tag;
 			if (desTag.Contains ("_fish")) {
-				bExchagenFish = false;
 				tileFish = desTile;
 			}
 			
@@ -996,12 +966,12 @@ namespace SODA
 			selEffect.delayRemoveEffect (disT);
 
 			
-			ParticleEffectObj ppp = ParticleEffectObj.CreateAndShow (tileFish, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
+			ParticleEffectObj flyEffect = ParticleEffectObj.CreateAndShow (tileFish, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
 
 
-			ppp.delayRemoveEffect (disT);
+			flyEffect.delayRemoveEffect (disT);
 			
-			GameObject cookie_go = ppp.getEffectGO ();
+			GameObject flyGO = flyEffect.getEffectGO ();
 			
 			// remove tile
 			srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
@@ -1013,7 +983,7 @@ namespace SODA
 			LTBezierPath flyPath = getFishFlyPath (srcPos, desPos);
 			// The flight ends at the target's position as read at the start; the column cleared
 			// later is taken from that saved position, not from the tile.
-			LTDescr d = LeanTween.move (cookie_go, flyPath.pts, disT).setOrientToPath2d (true);
+			LTDescr d = LeanTween.move (flyGO, flyPath.pts, disT).setOrientToPath2d (true);
 	
 
 
@@ -1043,8 +1013,8 @@ namespace SODA
 
 			int nRow = (int)pos.y;
 			int nCol = (int)pos.x;
-			Vector2 vvv = new Vector2(tp.pos.x, tp.pos.y);
-			useEffect(vvv, enumParticleEffectType.EnumPSEffectType_EFFECT4V);
+			Vector2 effectPos = new Vector2(tp.pos.x, tp.pos.y);
+			useEffect(effectPos, enumParticleEffectType.EnumPSEffectType_EFFECT4V);
 			
 			
 			int key = (int)(m_tileMapInstance.MapSize.x * nRow + nCol);
