@@ -798,7 +798,7 @@ namespace SODA
             desTile.m_dirTag = szde_dirTag;
 
             Vector2 temppos = GetGridIndexPosInWorldSpace(new Vector2(ncol, nrow));
-            desTile.gameObject.transform.position = (Vector3)temppos;
+            desTile.gameObject.transform.position = temppos;
 
             elemLayer.Tiles[key] = desTile;
         }

@@ -22,9 +22,9 @@ namespace SODA
 			int[] arr = new int[]{-1,-1,-1,-1};
 			
 			// left
-			if(nCol > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+			if(nCol > 0)
 			{
-				arr[0] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol -(int)1.0f);
+				arr[0] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol - 1);
 				Tile tmpTile = netLayer.Tiles[arr[0]];
 				if(tmpTile != null)
 				{
@@ -35,7 +35,7 @@ namespace SODA
 			// right
 			if(nCol < (int)m_tileMapInstance.MapSize.x -1 )
 			{
-				arr[1] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + (int)1.0f);
+				arr[1] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + 1);
 				Tile tmpTile = netLayer.Tiles[arr[1]];
 				if(tmpTile != null)
 				{
@@ -44,7 +44,7 @@ namespace SODA
 			}
 			
 			// bottom
-			if(nRow > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+			if(nRow > 0)
 			{
 				arr[2] = (int)(m_tileMapInstance.MapSize.x*(nRow-1) + nCol );
 				Tile tmpTile = netLayer.Tiles[arr[2]];
@@ -309,8 +309,8 @@ namespace SODA
 			
 			int nPointKey = keys[nIndex];
 			// Turns a key back into a cell: key 23 on a 9-wide map gives row 2, col 5.
-			int nRow = (int)((float)nPointKey /(float)m_tileMapInstance.MapSize.x);
-			int nCol = (int)((float)nPointKey % (float)m_tileMapInstance.MapSize.x);
+			int nRow = (int)(nPointKey / m_tileMapInstance.MapSize.x);
+			int nCol = (int)(nPointKey % m_tileMapInstance.MapSize.x);
 			
 			string sGingerTag = SodaUtil.getRandomGingermanTag();
 			// getTileByTag is expected to return a Tile that is not null, because it is used
@@ -534,13 +534,13 @@ namespace SODA
 				
 				Tile leftTailTile = null;
 				Tile rightTailTile = null;
-				int nLeftTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i - (int)1.0f);
+				int nLeftTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i - 1);
 				if(i > 0)
 				{
 					leftTailTile = eleLayer.Tiles[nLeftTileKey];
 				}
 				
-				int nRightTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i + (int)1.0f);
+				int nRightTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i + 1);
 				if(i < (int)(m_tileMapInstance.MapSize.x - 1.0f))
 				{
 					rightTailTile = eleLayer.Tiles[nRightTileKey];
@@ -564,13 +564,13 @@ namespace SODA
 				Tile leftTile = null;
 				Tile rightTile = null;
 				
-				int leftkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i - (int)1.0f);
+				int leftkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i - 1);
 				if(i > 0)
 				{
 					leftTile = eleLayer.Tiles[leftkey];
 				}
 				
-				int rightkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i + (int)1.0f);
+				int rightkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i + 1);
 				if(i < (int)(m_tileMapInstance.MapSize.x - 1.0f))
 				{
 					rightTile = eleLayer.Tiles[rightkey];
@@ -1030,19 +1030,19 @@ namespace SODA
 				int[] p5NeigArr = new int[]{-1,-1,-1,-1};
 				
 				// left
-				if(p5Col > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+				if(p5Col > 0)
 				{
-					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col -(int)1.0f);
+					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col - 1);
 				}
 				
 				// right
 				if(p5Col < (int)m_tileMapInstance.MapSize.x -1 )
 				{
-					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + (int)1.0f);
+					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + 1);
 				}
 				
 				// bottom
-				if(p5Row > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+				if(p5Row > 0)
 				{
 					p5NeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(p5Row-1) + p5Col );
 				}
@@ -1084,19 +1084,19 @@ namespace SODA
 				int[] p5NeigArr = new int[]{-1,-1,-1,-1};
 				
 				// left
-				if(p5Col > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+				if(p5Col > 0)
 				{
-					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col -(int)1.0f);
+					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col - 1);
 				}
 				
 				// right
 				if(p5Col < (int)m_tileMapInstance.MapSize.x -1 )
 				{
-					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + (int)1.0f);
+					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + 1);
 				}
 				
 				// bottom
-				if(p5Row > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+				if(p5Row > 0)
 				{
 					p5NeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(p5Row-1) + p5Col );
 				}
@@ -1159,19 +1159,19 @@ namespace SODA
 			Tile[] arr = new Tile[4];
 			TileLayer Layer = SodaUtil.getLayerByName("elem");
 			
-			if(nCol > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+			if(nCol > 0)
 			{
-				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol -(int)1.0f);
+				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol - 1);
 				arr[0] = Layer.Tiles[key];
 			}
 			
 			if(nCol < (int)m_tileMapInstance.MapSize.x -1 )
 			{
-				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + (int)1.0f);
+				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + 1);
 				arr[1] = Layer.Tiles[key];
 			}
 			
-			if(nRow > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+			if(nRow > 0)
 			{
 				int key = (int)(m_tileMapInstance.MapSize.x*(nRow-1) + nCol );
 				arr[2] = Layer.Tiles[key];
