@@ -658,7 +658,7 @@ namespace SODA
 			// Shuffle time is 0.15 * distance^0.6, so a distance of 1 gives 0.15 s and a distance
 			// of 32 gives 0.15 * 8 = 1.2 s.
 			float fPowVal = (float)(System.Math.Pow(fDis,0.6));
-			float swapTime = 0.15f*fPowVal/1.0f;
+			float swapTime = 0.15f*fPowVal;
 			return swapTime;
 		}
 		public static float getShuffleTime2(float fDis)
@@ -827,7 +827,7 @@ namespace SODA
 			
 			float fDis = Vector3.Distance(aPos,bPos);
 			float fPowVal = (float)(System.Math.Pow(fDis,0.5));
-			float swapTime = 0.25f*fPowVal/1.0f;
+			float swapTime = 0.25f*fPowVal;
 			
 			
 			LTDescr InstA = LeanTween.move(tile1.gameObject,aPos,swapTime);
