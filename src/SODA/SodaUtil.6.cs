@@ -668,8 +668,8 @@ namespace SODA
         /// </summary>
         public static bool swapOperatePropAndElem(ref Tile srcTile, ref Tile desTile)
         {
-            string szsTag = srcTile.gameObject.tag; ;
-            string szdTag = desTile.gameObject.tag; ;
+            string szsTag = srcTile.gameObject.tag;
+            string szdTag = desTile.gameObject.tag;
             enumPROPTYPE propType;
             if (szsTag.Contains("_5") || szdTag.Contains("_5"))
             {
