@@ -16,12 +16,9 @@ namespace SODA
             // operationTile is whichever of the two tiles carries the "_fish" tag. The fly effect
             // starts from it.
             Tile operationTile = srcTile;
-            bool temp = true;
-            string srcTag = srcTile.gameObject.tag;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
-                temp = false;
                 operationTile = desTile;
             }
 
@@ -188,12 +185,9 @@ namespace SODA
             m_tileMapInstance.m_bUseFishPropTime = true;
 
             Tile operationTile = srcTile;
-            bool temp = true;
-            string srcTag = srcTile.gameObject.tag;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
-                temp = false;
                 operationTile = desTile;
             }
 
@@ -288,7 +282,6 @@ namespace SODA
             // temp is true when the source tile is the fish. resultStr1 always ends up holding the
             // fish tile's tag.
             bool temp = true;
-            string srcTag = srcTile.gameObject.tag;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
@@ -355,7 +348,6 @@ namespace SODA
             string szsTag = srcTile.gameObject.tag;
             string szdTag = desTile.gameObject.tag;
 
-            Tile fishPropTarget = null;
             if (szsTag.Contains("_fish"))
             {
                 if (szdTag.Contains("_fish"))
@@ -386,7 +378,6 @@ namespace SODA
                 {
                     // For fish with 5, only the 5 tile's prop type is cleared here. The fish keeps
                     // its type until fishAnd5Swap handles it.
-                    fishPropTarget = desTile;
                     desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     fishAnd5Swap(ref srcTile, ref desTile);
                 }
@@ -427,7 +418,6 @@ namespace SODA
                 }
                 else if (szdTag.Contains("_5"))
                 {
-                    fishPropTarget = desTile;
                     desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     swap4Vand5(ref srcTile, ref desTile);
                 }
@@ -469,7 +459,6 @@ namespace SODA
                 }
                 else if (szdTag.Contains("_5"))
                 {
-                    fishPropTarget = desTile;
                     desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     swap4Hand5(ref srcTile, ref desTile);
                 }
@@ -511,7 +500,6 @@ namespace SODA
                 }
                 else if (szdTag.Contains("_5"))
                 {
-                    fishPropTarget = desTile;
                     desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     swapTand5(ref srcTile, ref desTile);
                 }
@@ -527,7 +515,6 @@ namespace SODA
             }
             else if (szsTag.Contains("_5"))
             {
-                fishPropTarget = srcTile;
                 if (szdTag.Contains("_fish"))
                 {
                     srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
@@ -592,7 +579,6 @@ namespace SODA
                 }
                 else if (szdTag.Contains("_5"))
                 {
-                    fishPropTarget = desTile;
                     srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     desTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
                     swap5and6(ref srcTile, ref desTile);
@@ -688,20 +674,14 @@ namespace SODA
             TileLayer transLayer = getLayerByName("trans");
             TileLayer netTerrainLayer = getLayerByName("netTerrain");
 
-            bool propFlag = true;
             Tile propTile = srcTile;
             Tile eleTile = desTile;
-            string srcDistagStr = szsTag;
-            string desDistagStr = szdTag;
             // The tile whose tag contains '_' is taken as the prop. The destination is checked
             // first, so if both tags contain '_', the destination is the prop.
             if (szdTag.Contains("_"))
             {
-                srcDistagStr = szdTag;
-                propFlag = false;
                 propTile = desTile;
                 eleTile = srcTile;
-                desDistagStr = szsTag;
             }
 
             if (propType == enumPROPTYPE.PropType_5)
@@ -778,7 +758,6 @@ namespace SODA
             TileLayer elemLayer = getLayerByName("elem");
 
             string szde_dirTag = srcTile.m_dirTag;
-            string beforeTag = srcTile.gameObject.tag;
 
             // Row and column are read before the destroy, because they are needed to rebuild the
             // key and position.
