@@ -926,8 +926,7 @@ namespace SODA
             // is unspecified.
             listJointInfos.Sort(delegate(JOINTINFO p1, JOINTINFO p2)
             {
-                int nRes = p2.nJointValue.CompareTo(p1.nJointValue);
-                return nRes;
+                return p2.nJointValue.CompareTo(p1.nJointValue);
             }
             );
         }

@@ -322,8 +322,7 @@ namespace SODA
 			Tile emptyTile = tmpLayer.Tiles[nPointKey];
 			if(emptyTile != null)
 			{
-				GameObject curGameObj = emptyTile.gameObject;
-				Object.DestroyObject(curGameObj);
+				Object.DestroyObject(emptyTile.gameObject);
 				tmpLayer.Tiles[nPointKey] = null;
 				
 			}
@@ -488,8 +487,7 @@ namespace SODA
 						bSoundFlag = true;
 						AudioManager.instance.PlayMiceHappySound();
 					}
-					GameObject curGameObj = gingerTile.gameObject;
-					Object.DestroyObject(curGameObj);
+					Object.DestroyObject(gingerTile.gameObject);
 					eleLayer.Tiles[tmpIndex] = null;
 					
 					m_tileMapInstance.m_enumGameStatus = enumGameStatus.STATUS_OVER_MICERUNAWAY;
@@ -663,8 +661,7 @@ namespace SODA
 		}
 		public static float getShuffleTime2(float fDis)
 		{
-			float fPowVal = fDis;
-			float swapTime = 0.1f*fPowVal;
+			float swapTime = 0.1f*fDis;
 			return swapTime;
 		}
 		
@@ -1002,8 +999,7 @@ namespace SODA
 					continue;
 				}
 				
-				bool bFlag = tmpTile.isCanMoveProp();
-				if(bFlag == false)
+				if(tmpTile.isCanMoveProp() == false)
 				{
 					continue;
 				}
