@@ -271,10 +271,10 @@ namespace SODA
 					if(tmpTile == null) continue;
 										
 					
-					// Despite its name, the flag is true when the column already holds a
+					// The flag is true when the column already holds a
 					// gingerman. Only spawn cells in columns with no gingerman are kept, so a
 					// column never gets a second one from here.
-					bool bFindEmptyLine = false;
+					bool bColumnHasGingerman = false;
 					for(int k=0;k<m_tileMapInstance.MapSize.y;k++)
 					{
 						int key2 = (int)(m_tileMapInstance.MapSize.x*k + i);
@@ -283,13 +283,13 @@ namespace SODA
 					
 						if(tmpTile2.isGingerman())
 						{
-							bFindEmptyLine = true;
+							bColumnHasGingerman = true;
 							break;
 						}
 					
 					}
 					
-					if(bFindEmptyLine == false)
+					if(bColumnHasGingerman == false)
 					{
 						keys.Add(key);
 					}
@@ -1073,46 +1073,46 @@ namespace SODA
 			
 			foreach(Tile propTile in propLst)
 			{
-				int p5Row = propTile.m_nRow;
-				int p5Col = propTile.m_nCol;
+				int propRow = propTile.m_nRow;
+				int propCol = propTile.m_nCol;
 				
 				// l,r,t,b
-				int[] p5NeigArr = new int[]{-1,-1,-1,-1};
+				int[] propNeigArr = new int[]{-1,-1,-1,-1};
 				
 				// left
-				if(p5Col > 0)
+				if(propCol > 0)
 				{
-					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col - 1);
+					propNeigArr[0] = (int)(m_tileMapInstance.MapSize.x*propRow + propCol - 1);
 				}
 				
 				// right
-				if(p5Col < (int)m_tileMapInstance.MapSize.x -1 )
+				if(propCol < (int)m_tileMapInstance.MapSize.x -1 )
 				{
-					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + 1);
+					propNeigArr[1] = (int)(m_tileMapInstance.MapSize.x*propRow + propCol + 1);
 				}
 				
 				// bottom
-				if(p5Row > 0)
+				if(propRow > 0)
 				{
-					p5NeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(p5Row-1) + p5Col );
+					propNeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(propRow-1) + propCol );
 				}
 				
 				// top
-				if(p5Row < (int)m_tileMapInstance.MapSize.y - 1 )
+				if(propRow < (int)m_tileMapInstance.MapSize.y - 1 )
 				{
-					p5NeigArr[3] = (int)(m_tileMapInstance.MapSize.x*(p5Row+1) + p5Col );
+					propNeigArr[3] = (int)(m_tileMapInstance.MapSize.x*(propRow+1) + propCol );
 				}
 				
 				for(int j=0;j<4;j++)
 				{
-					if(p5NeigArr[j] == -1) continue;
+					if(propNeigArr[j] == -1) continue;
 					
-					Tile tmpTile = Layer.Tiles[p5NeigArr[j]];
+					Tile tmpTile = Layer.Tiles[propNeigArr[j]];
 										
 					if(tmpTile == null) continue;
 					
-					bool baseElem = tmpTile.isCanMoveProp();
-					if(baseElem == true)
+					bool bCanMoveProp = tmpTile.isCanMoveProp();
+					if(bCanMoveProp == true)
 					{
 						tile1 = propTile;
 						tile2 = tmpTile;
@@ -1198,18 +1198,18 @@ namespace SODA
 				// form a chain; the second swap undoes it, so the board is left as found whichever
 				// way the test comes out.
 				swapTileInMemory(ref tile0, ref tmpTile);
-				List<Tile> tmpTile0 = new List<Tile>();
-				int nTmp0 = getHorizontalChain(tile0,tmpTile0);
+				List<Tile> chainH = new List<Tile>();
+				int numInHor = getHorizontalChain(tile0,chainH);
 				
-				List<Tile> tmpTile1 = new List<Tile>();
-				int nTmp1 = getVerticalChain(tile0,tmpTile1);
+				List<Tile> chainV = new List<Tile>();
+				int numInVer = getVerticalChain(tile0,chainV);
 				
 				swapTileInMemory(ref tile0, ref tmpTile);
 				
 				// A move counts when either the row or the column chain through tile0 reaches 3
 				// after the trial swap. tile1 is tile0 and tile2 is the neighbour it would trade
 				// places with.
-				if(nTmp0 >= 3 || nTmp1 >= 3)
+				if(numInHor >= 3 || numInVer >= 3)
 				{
 					tile1 = tile0;
 					tile2 = tmpTile;
@@ -1230,17 +1230,17 @@ namespace SODA
 		{
 			if(tile == null) return false;
 			
-			List<Tile> tmpTile0 = new List<Tile>();
-			int nTmp0 = getHorizontalChain(tile,tmpTile0);
+			List<Tile> chainH = new List<Tile>();
+			int numInHor = getHorizontalChain(tile,chainH);
 			
-			List<Tile> tmpTile1 = new List<Tile>();
-			int nTmp1 = getVerticalChain(tile,tmpTile1);
+			List<Tile> chainV = new List<Tile>();
+			int numInVer = getVerticalChain(tile,chainV);
 			
 			// True when the tile already lies in a horizontal or vertical chain of 3 or more at
 			// its current place.
-			bool bFlag = (nTmp0 >= 3) || (nTmp1 >= 3);
+			bool bHasMatch = (numInHor >= 3) || (numInVer >= 3);
 				
-			if(bFlag == true)
+			if(bHasMatch == true)
 			{
 				return true;
 			}
