@@ -279,13 +279,13 @@ namespace SODA
             Vector3 desTilePos = desTile.gameObject.transform.position;
             Vector3 midTilePos = (srcTilePos + desTilePos) / 2.0f;
 
-            // temp is true when the source tile is the fish. resultStr1 always ends up holding the
+            // bSrcIsFish is true when the source tile is the fish. fishTag always ends up holding the
             // fish tile's tag.
-            bool temp = true;
+            bool bSrcIsFish = true;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
-                temp = false;
+                bSrcIsFish = false;
             }
 
             // Both swapped tiles are marked for removal first, so they are not rescanned as colour
@@ -293,28 +293,28 @@ namespace SODA
             markTileNeedRemove(ref srcTile);
             markTileNeedRemove(ref desTile);
 
-            string resultStr1 = string.Empty;
-            string resultStr2 = string.Empty;
+            string fishTag = string.Empty;
+            string otherTag = string.Empty;
             int index = -1;
-            if (temp)
+            if (bSrcIsFish)
             {
-                resultStr1 = srcTile.gameObject.tag;
-                resultStr2 = desTile.gameObject.tag;
+                fishTag = srcTile.gameObject.tag;
+                otherTag = desTile.gameObject.tag;
             }
             else
             {
-                resultStr1 = desTile.gameObject.tag;
-                resultStr2 = srcTile.gameObject.tag;
+                fishTag = desTile.gameObject.tag;
+                otherTag = srcTile.gameObject.tag;
             }
-            string res1 = string.Empty;
-            string res2 = string.Empty;
+            string fishColor = string.Empty;
+            string otherColor = string.Empty;
             // Each tag must contain '_'. The prefix is the text before the first underscore, so
             // "red_fish" gives "red". Without an underscore, IndexOf returns -1 and Substring
             // throws.
-            index = resultStr1.IndexOf('_');
-            res1 = resultStr1.Substring(0, index);
-            index = resultStr2.IndexOf('_');
-            res2 = resultStr2.Substring(0, index);
+            index = fishTag.IndexOf('_');
+            fishColor = fishTag.Substring(0, index);
+            index = otherTag.IndexOf('_');
+            otherColor = otherTag.Substring(0, index);
 
             TileLayer elemLayer = getLayerByName("elem");
             // remove all related ele
@@ -328,11 +328,11 @@ namespace SODA
                     {
                         // Only exact matches with the bare prefix count. Other props of that
                         // colour carry a suffix and are left alone.
-                        if (t.gameObject.tag == res1 || t.gameObject.tag == res2)
+                        if (t.gameObject.tag == fishColor || t.gameObject.tag == otherColor)
                         {
                             // A new tile is fetched for every match, so each replaced cell gets
                             // its own object.
-                            Tile tile = getTileByTag(resultStr1);
+                            Tile tile = getTileByTag(fishTag);
                             tile.m_enumPropType = enumPROPTYPE.PropType_FISH;
 
                             replaceTileSrcToDes(t, ref tile);
@@ -667,9 +667,9 @@ namespace SODA
             }
 
             TileLayer elemLayer = getLayerByName("elem");
-            TileLayer cocLayer = getLayerByName("cookie");
-            TileLayer iceLayer = getLayerByName("coc");
-            TileLayer frzLayer = getLayerByName("ice");
+            TileLayer cookieLayer = getLayerByName("cookie");
+            TileLayer cocLayer = getLayerByName("coc");
+            TileLayer iceLayer = getLayerByName("ice");
             TileLayer netLayer = getLayerByName("net");
             TileLayer transLayer = getLayerByName("trans");
             TileLayer netTerrainLayer = getLayerByName("netTerrain");
@@ -708,12 +708,12 @@ namespace SODA
                             {
                                 // Cells holding a tile in the "cookie", "coc" or "trans" layer are
                                 // skipped, so covered elements are not hit.
-                                Tile t2 = cocLayer.Tiles[key];
+                                Tile t2 = cookieLayer.Tiles[key];
                                 if (t2 != null)
                                 {
                                     continue;
                                 }
-                                Tile t3 = iceLayer.Tiles[key];
+                                Tile t3 = cocLayer.Tiles[key];
                                 if (t3 != null)
                                 {
                                     continue;
@@ -757,7 +757,7 @@ namespace SODA
             desTile.m_bUseProp5Complete = true;
             TileLayer elemLayer = getLayerByName("elem");
 
-            string szde_dirTag = srcTile.m_dirTag;
+            string srcDirTag = srcTile.m_dirTag;
 
             // Row and column are read before the destroy, because they are needed to rebuild the
             // key and position.
@@ -774,10 +774,10 @@ namespace SODA
             desTile.m_nRow = nrow;
             desTile.m_nCol = ncol;
 
-            desTile.m_dirTag = szde_dirTag;
+            desTile.m_dirTag = srcDirTag;
 
-            Vector2 temppos = GetGridIndexPosInWorldSpace(new Vector2(ncol, nrow));
-            desTile.gameObject.transform.position = temppos;
+            Vector2 worldPos = GetGridIndexPosInWorldSpace(new Vector2(ncol, nrow));
+            desTile.gameObject.transform.position = worldPos;
 
             elemLayer.Tiles[key] = desTile;
         }
@@ -874,8 +874,8 @@ namespace SODA
                             {
                                 continue;
                             }
-                            Tile temp = elemLayer.Tiles[sideKeyAry[i]];
-                            if (temp == null)
+                            Tile sideTile = elemLayer.Tiles[sideKeyAry[i]];
+                            if (sideTile == null)
                             {
                                 continue;
                             }
@@ -899,7 +899,7 @@ namespace SODA
                             }
 
                             // A neighbour whose tag contains '_' is a prop, so it is not counted.
-                            string tag = temp.gameObject.tag;
+                            string tag = sideTile.gameObject.tag;
                             if (tag.Contains("_"))
                             {
                                 continue;
