@@ -22,9 +22,9 @@ namespace SODA
 			int[] arr = new int[]{-1,-1,-1,-1};
 			
 			// left
-			if(nCol > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+			if(nCol > 0)
 			{
-				arr[0] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol -(int)1.0f);
+				arr[0] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol - 1);
 				Tile tmpTile = netLayer.Tiles[arr[0]];
 				if(tmpTile != null)
 				{
@@ -35,7 +35,7 @@ namespace SODA
 			// right
 			if(nCol < (int)m_tileMapInstance.MapSize.x -1 )
 			{
-				arr[1] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + (int)1.0f);
+				arr[1] = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + 1);
 				Tile tmpTile = netLayer.Tiles[arr[1]];
 				if(tmpTile != null)
 				{
@@ -44,7 +44,7 @@ namespace SODA
 			}
 			
 			// bottom
-			if(nRow > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+			if(nRow > 0)
 			{
 				arr[2] = (int)(m_tileMapInstance.MapSize.x*(nRow-1) + nCol );
 				Tile tmpTile = netLayer.Tiles[arr[2]];
@@ -271,10 +271,10 @@ namespace SODA
 					if(tmpTile == null) continue;
 										
 					
-					// Despite its name, the flag is true when the column already holds a
+					// The flag is true when the column already holds a
 					// gingerman. Only spawn cells in columns with no gingerman are kept, so a
 					// column never gets a second one from here.
-					bool bFindEmptyLine = false;
+					bool bColumnHasGingerman = false;
 					for(int k=0;k<m_tileMapInstance.MapSize.y;k++)
 					{
 						int key2 = (int)(m_tileMapInstance.MapSize.x*k + i);
@@ -283,13 +283,13 @@ namespace SODA
 					
 						if(tmpTile2.isGingerman())
 						{
-							bFindEmptyLine = true;
+							bColumnHasGingerman = true;
 							break;
 						}
 					
 					}
 					
-					if(bFindEmptyLine == false)
+					if(bColumnHasGingerman == false)
 					{
 						keys.Add(key);
 					}
@@ -309,8 +309,8 @@ namespace SODA
 			
 			int nPointKey = keys[nIndex];
 			// Turns a key back into a cell: key 23 on a 9-wide map gives row 2, col 5.
-			int nRow = (int)((float)nPointKey /(float)m_tileMapInstance.MapSize.x);
-			int nCol = (int)((float)nPointKey % (float)m_tileMapInstance.MapSize.x);
+			int nRow = (int)(nPointKey / m_tileMapInstance.MapSize.x);
+			int nCol = (int)(nPointKey % m_tileMapInstance.MapSize.x);
 			
 			string sGingerTag = SodaUtil.getRandomGingermanTag();
 			// getTileByTag is expected to return a Tile that is not null, because it is used
@@ -322,8 +322,7 @@ namespace SODA
 			Tile emptyTile = tmpLayer.Tiles[nPointKey];
 			if(emptyTile != null)
 			{
-				GameObject curGameObj = emptyTile.gameObject;
-				Object.DestroyObject(curGameObj);
+				Object.DestroyObject(emptyTile.gameObject);
 				tmpLayer.Tiles[nPointKey] = null;
 				
 			}
@@ -488,8 +487,7 @@ namespace SODA
 						bSoundFlag = true;
 						AudioManager.instance.PlayMiceHappySound();
 					}
-					GameObject curGameObj = gingerTile.gameObject;
-					Object.DestroyObject(curGameObj);
+					Object.DestroyObject(gingerTile.gameObject);
 					eleLayer.Tiles[tmpIndex] = null;
 					
 					m_tileMapInstance.m_enumGameStatus = enumGameStatus.STATUS_OVER_MICERUNAWAY;
@@ -534,13 +532,13 @@ namespace SODA
 				
 				Tile leftTailTile = null;
 				Tile rightTailTile = null;
-				int nLeftTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i - (int)1.0f);
+				int nLeftTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i - 1);
 				if(i > 0)
 				{
 					leftTailTile = eleLayer.Tiles[nLeftTileKey];
 				}
 				
-				int nRightTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i + (int)1.0f);
+				int nRightTileKey = (int)((m_tileMapInstance.MapSize.x)*j + i + 1);
 				if(i < (int)(m_tileMapInstance.MapSize.x - 1.0f))
 				{
 					rightTailTile = eleLayer.Tiles[nRightTileKey];
@@ -564,13 +562,13 @@ namespace SODA
 				Tile leftTile = null;
 				Tile rightTile = null;
 				
-				int leftkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i - (int)1.0f);
+				int leftkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i - 1);
 				if(i > 0)
 				{
 					leftTile = eleLayer.Tiles[leftkey];
 				}
 				
-				int rightkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i + (int)1.0f);
+				int rightkey = (int)((m_tileMapInstance.MapSize.x)*(j+1.0f) + i + 1);
 				if(i < (int)(m_tileMapInstance.MapSize.x - 1.0f))
 				{
 					rightTile = eleLayer.Tiles[rightkey];
@@ -658,13 +656,12 @@ namespace SODA
 			// Shuffle time is 0.15 * distance^0.6, so a distance of 1 gives 0.15 s and a distance
 			// of 32 gives 0.15 * 8 = 1.2 s.
 			float fPowVal = (float)(System.Math.Pow(fDis,0.6));
-			float swapTime = 0.15f*fPowVal/1.0f;
+			float swapTime = 0.15f*fPowVal;
 			return swapTime;
 		}
 		public static float getShuffleTime2(float fDis)
 		{
-			float fPowVal = fDis;
-			float swapTime = 0.1f*fPowVal;
+			float swapTime = 0.1f*fDis;
 			return swapTime;
 		}
 		
@@ -827,7 +824,7 @@ namespace SODA
 			
 			float fDis = Vector3.Distance(aPos,bPos);
 			float fPowVal = (float)(System.Math.Pow(fDis,0.5));
-			float swapTime = 0.25f*fPowVal/1.0f;
+			float swapTime = 0.25f*fPowVal;
 			
 			
 			LTDescr InstA = LeanTween.move(tile1.gameObject,aPos,swapTime);
@@ -1002,8 +999,7 @@ namespace SODA
 					continue;
 				}
 				
-				bool bFlag = tmpTile.isCanMoveProp();
-				if(bFlag == false)
+				if(tmpTile.isCanMoveProp() == false)
 				{
 					continue;
 				}
@@ -1030,19 +1026,19 @@ namespace SODA
 				int[] p5NeigArr = new int[]{-1,-1,-1,-1};
 				
 				// left
-				if(p5Col > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+				if(p5Col > 0)
 				{
-					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col -(int)1.0f);
+					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col - 1);
 				}
 				
 				// right
 				if(p5Col < (int)m_tileMapInstance.MapSize.x -1 )
 				{
-					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + (int)1.0f);
+					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + 1);
 				}
 				
 				// bottom
-				if(p5Row > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+				if(p5Row > 0)
 				{
 					p5NeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(p5Row-1) + p5Col );
 				}
@@ -1077,46 +1073,46 @@ namespace SODA
 			
 			foreach(Tile propTile in propLst)
 			{
-				int p5Row = propTile.m_nRow;
-				int p5Col = propTile.m_nCol;
+				int propRow = propTile.m_nRow;
+				int propCol = propTile.m_nCol;
 				
 				// l,r,t,b
-				int[] p5NeigArr = new int[]{-1,-1,-1,-1};
+				int[] propNeigArr = new int[]{-1,-1,-1,-1};
 				
 				// left
-				if(p5Col > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+				if(propCol > 0)
 				{
-					p5NeigArr[0] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col -(int)1.0f);
+					propNeigArr[0] = (int)(m_tileMapInstance.MapSize.x*propRow + propCol - 1);
 				}
 				
 				// right
-				if(p5Col < (int)m_tileMapInstance.MapSize.x -1 )
+				if(propCol < (int)m_tileMapInstance.MapSize.x -1 )
 				{
-					p5NeigArr[1] = (int)(m_tileMapInstance.MapSize.x*p5Row + p5Col + (int)1.0f);
+					propNeigArr[1] = (int)(m_tileMapInstance.MapSize.x*propRow + propCol + 1);
 				}
 				
 				// bottom
-				if(p5Row > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+				if(propRow > 0)
 				{
-					p5NeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(p5Row-1) + p5Col );
+					propNeigArr[2] = (int)(m_tileMapInstance.MapSize.x*(propRow-1) + propCol );
 				}
 				
 				// top
-				if(p5Row < (int)m_tileMapInstance.MapSize.y - 1 )
+				if(propRow < (int)m_tileMapInstance.MapSize.y - 1 )
 				{
-					p5NeigArr[3] = (int)(m_tileMapInstance.MapSize.x*(p5Row+1) + p5Col );
+					propNeigArr[3] = (int)(m_tileMapInstance.MapSize.x*(propRow+1) + propCol );
 				}
 				
 				for(int j=0;j<4;j++)
 				{
-					if(p5NeigArr[j] == -1) continue;
+					if(propNeigArr[j] == -1) continue;
 					
-					Tile tmpTile = Layer.Tiles[p5NeigArr[j]];
+					Tile tmpTile = Layer.Tiles[propNeigArr[j]];
 										
 					if(tmpTile == null) continue;
 					
-					bool baseElem = tmpTile.isCanMoveProp();
-					if(baseElem == true)
+					bool bCanMoveProp = tmpTile.isCanMoveProp();
+					if(bCanMoveProp == true)
 					{
 						tile1 = propTile;
 						tile2 = tmpTile;
@@ -1159,19 +1155,19 @@ namespace SODA
 			Tile[] arr = new Tile[4];
 			TileLayer Layer = SodaUtil.getLayerByName("elem");
 			
-			if(nCol > (int)(m_tileMapInstance.MapSize.x*0 + 0))
+			if(nCol > 0)
 			{
-				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol -(int)1.0f);
+				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol - 1);
 				arr[0] = Layer.Tiles[key];
 			}
 			
 			if(nCol < (int)m_tileMapInstance.MapSize.x -1 )
 			{
-				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + (int)1.0f);
+				int key = (int)(m_tileMapInstance.MapSize.x*nRow + nCol + 1);
 				arr[1] = Layer.Tiles[key];
 			}
 			
-			if(nRow > (int)(m_tileMapInstance.MapSize.y*0 + 0))
+			if(nRow > 0)
 			{
 				int key = (int)(m_tileMapInstance.MapSize.x*(nRow-1) + nCol );
 				arr[2] = Layer.Tiles[key];
@@ -1202,18 +1198,18 @@ namespace SODA
 				// form a chain; the second swap undoes it, so the board is left as found whichever
 				// way the test comes out.
 				swapTileInMemory(ref tile0, ref tmpTile);
-				List<Tile> tmpTile0 = new List<Tile>();
-				int nTmp0 = getHorizontalChain(tile0,tmpTile0);
+				List<Tile> chainH = new List<Tile>();
+				int numInHor = getHorizontalChain(tile0,chainH);
 				
-				List<Tile> tmpTile1 = new List<Tile>();
-				int nTmp1 = getVerticalChain(tile0,tmpTile1);
+				List<Tile> chainV = new List<Tile>();
+				int numInVer = getVerticalChain(tile0,chainV);
 				
 				swapTileInMemory(ref tile0, ref tmpTile);
 				
 				// A move counts when either the row or the column chain through tile0 reaches 3
 				// after the trial swap. tile1 is tile0 and tile2 is the neighbour it would trade
 				// places with.
-				if(nTmp0 >= 3 || nTmp1 >= 3)
+				if(numInHor >= 3 || numInVer >= 3)
 				{
 					tile1 = tile0;
 					tile2 = tmpTile;
@@ -1234,17 +1230,17 @@ namespace SODA
 		{
 			if(tile == null) return false;
 			
-			List<Tile> tmpTile0 = new List<Tile>();
-			int nTmp0 = getHorizontalChain(tile,tmpTile0);
+			List<Tile> chainH = new List<Tile>();
+			int numInHor = getHorizontalChain(tile,chainH);
 			
-			List<Tile> tmpTile1 = new List<Tile>();
-			int nTmp1 = getVerticalChain(tile,tmpTile1);
+			List<Tile> chainV = new List<Tile>();
+			int numInVer = getVerticalChain(tile,chainV);
 			
 			// True when the tile already lies in a horizontal or vertical chain of 3 or more at
 			// its current place.
-			bool bFlag = (nTmp0 >= 3) || (nTmp1 >= 3);
+			bool bHasMatch = (numInHor >= 3) || (numInVer >= 3);
 				
-			if(bFlag == true)
+			if(bHasMatch == true)
 			{
 				return true;
 			}
