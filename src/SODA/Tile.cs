@@ -193,7 +193,7 @@ public class Tile : MonoBehaviour
         // Cell keys are row * MapSize.x + col. Every layer lookup in this class uses this key, so
         // all layers must share the map width.
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
-        Tile tempTile = transLayer.Tiles[key] as Tile;
+        Tile tempTile = transLayer.Tiles[key];
         if(null!=tempTile)
             return true;
         return false;
@@ -298,7 +298,7 @@ public class Tile : MonoBehaviour
 
         TileLayer transLayer = SodaUtil.getLayerByName("trans");
         int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-        Tile tempTile = transLayer.Tiles[key] as Tile;
+        Tile tempTile = transLayer.Tiles[key];
         if(null!=tempTile)
         {
             return false;
@@ -307,7 +307,7 @@ public class Tile : MonoBehaviour
         int nRow2 = tile.m_nRow;
         int nCol2 = tile.m_nCol;
         int key2 = (int)(SodaUtil.m_tileMapInstance.MapSize.x * nRow2 + nCol2);
-        Tile tempTile2 = transLayer.Tiles[key2] as Tile;
+        Tile tempTile2 = transLayer.Tiles[key2];
         if (null != tempTile2)
         {
             return false;
@@ -363,49 +363,49 @@ public class Tile : MonoBehaviour
 
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
      
-        Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+        Tile elemTile = elemTileLayer.Tiles[key];
         if (null != elemTile)
         {
             if (elemTile.m_bFishTarget)
                 return true;
         }
 
-        Tile cocTile = cocTileLayer.Tiles[key] as Tile;
+        Tile cocTile = cocTileLayer.Tiles[key];
         if (null != cocTile)
         {
             if (cocTile.m_bFishTarget)
                 return true;
         }
 
-        Tile fsTile = fsTileLayer.Tiles[key] as Tile;
+        Tile fsTile = fsTileLayer.Tiles[key];
         if (null != fsTile)
         {
             if (fsTile.m_bFishTarget)
                 return true;
         }
 
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
         if (null != netTile)
         {
             if (netTile.m_bFishTarget)
                 return true;
         }
 
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
         if (null != netTerrainTile)
         {
             if (netTerrainTile.m_bFishTarget)
                 return true;
         }
 
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
+        Tile transTile = transTileLayer.Tiles[key];
         if (null != transTile)
         {
             if (transTile.m_bFishTarget)
                 return true;
         }
 
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
+        Tile cookieTile = cookieTileLayer.Tiles[key];
         if (null != cookieTile)
         {
 			if (cookieTile.m_bFishTarget)
@@ -439,16 +439,16 @@ public class Tile : MonoBehaviour
         TileLayer cookieTileLayer = SodaUtil.getLayerByName("cookie");
 
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
         if(null!=netTile)
             return false;
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
         if (null != netTerrainTile)
             return false;
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
+        Tile transTile = transTileLayer.Tiles[key];
         if (null != transTile)
             return false;
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
+        Tile cookieTile = cookieTileLayer.Tiles[key];
         if (null != cookieTile)
             return false;
         return true;
@@ -602,11 +602,11 @@ public class Tile : MonoBehaviour
         TileLayer cookieTileLayer = SodaUtil.getLayerByName("cookie");
         TileLayer elemTileLayer = SodaUtil.getLayerByName("elem");
         int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
-        Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
+        Tile transTile = transTileLayer.Tiles[key];
+        Tile cookieTile = cookieTileLayer.Tiles[key];
+        Tile elemTile = elemTileLayer.Tiles[key];
 
         // elemTile is read from this tile's own cell and dereferenced without a check, so this
         // tile must be registered in the elem layer at its current row and column before drop is
@@ -892,7 +892,7 @@ public class Tile : MonoBehaviour
 
             enumDropDir daction = SodaUtil.getGridDropDir(tempRow, tempCol);
             bool bBreak = true;
-            Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+            Tile elemTile = elemTileLayer.Tiles[key];
             // Keys are row-major with width MapSize.x, so key 17 on a 9-wide map is row 1, column
             // 8.
             int nRow = key / (int)(SodaUtil.m_tileMapInstance.MapSize.x);
