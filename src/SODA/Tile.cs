@@ -89,9 +89,7 @@ public class Tile : MonoBehaviour
         if (true == bTween)
             return;
 
-        Vector3 scaleDefault = new Vector3(1, 1, 1);
         Vector3 scaleVal1 = new Vector3(0.9f, 1.1f, 1);
-        Vector3 scaleVal2 = new Vector3(1.1f, 0.9f, 1);
         LTDescr ltdescr;
         ltdescr = LeanTween.scale(gameObject, scaleVal1, 0.1f);
         ltdescr.setOnComplete(nutAniScale1).setOnCompleteParam(gameObject);
@@ -115,8 +113,7 @@ public class Tile : MonoBehaviour
         if (null == tile)
             return;
         Vector3 scaleDefault = new Vector3(1, 1, 1);
-        LTDescr ltdescr;
-        ltdescr = LeanTween.scale(this.gameObject, scaleDefault, 0.1f);
+        LeanTween.scale(this.gameObject, scaleDefault, 0.1f);
     }
 
     public void playGingermanJump0()
@@ -734,8 +731,6 @@ public class Tile : MonoBehaviour
 
         Vector2 tempPos1 = startPos;
         Vector2 tempPos2 = tempPos1 + new Vector2(width,length);
-        Vector2 tempPos3 = tempPos1 + new Vector2(width/3.0f, length/3.0f);
-        Vector2 tempPos4 = tempPos1;
 
         pathIndex.Add(tempPos1);
         pathIndex.Add(tempPos2);
@@ -753,7 +748,7 @@ public class Tile : MonoBehaviour
         }
 
         LTBezierPath cardinalSpline = new LTBezierPath(pathArray);
-        LTDescr lt = LeanTween.move(this.gameObject, cardinalSpline.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
+        LeanTween.move(this.gameObject, cardinalSpline.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
         LTDescr ltdescr = LeanTween.scale(this.gameObject, new Vector3(1.04f, 0.97f, 1), 0.02f);
         ltdescr.setOnComplete(setDropScaleComplete1).setOnCompleteParam(this.gameObject);
     }
@@ -820,8 +815,7 @@ public class Tile : MonoBehaviour
         Tile tile = gameObject.GetComponent(typeof(Tile)) as Tile;
         if (null != tile)
         {
-            LTDescr ltdescr;
-            ltdescr = LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.09f);
+            LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.09f);
         }
     }
 
@@ -843,8 +837,7 @@ public class Tile : MonoBehaviour
         Tile tile = gameObject.GetComponent(typeof(Tile)) as Tile;
         if (null != tile)
         {
-            LTDescr ltdescr;
-            ltdescr = LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.06f);
+            LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.06f);
         }
     }
 
