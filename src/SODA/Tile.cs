@@ -301,9 +301,7 @@ public class Tile : MonoBehaviour
             return false;
         }
 
-        int nRow2 = tile.m_nRow;
-        int nCol2 = tile.m_nCol;
-        int key2 = (int)(SodaUtil.m_tileMapInstance.MapSize.x * nRow2 + nCol2);
+        int key2 = (int)(SodaUtil.m_tileMapInstance.MapSize.x * tile.m_nRow + tile.m_nCol);
         Tile tempTile2 = transLayer.Tiles[key2];
         if (null != tempTile2)
         {
@@ -414,15 +412,13 @@ public class Tile : MonoBehaviour
 
     public bool isGridElem()
     {
-        bool bret = m_strTag.Contains("elem");
-        return bret;
+        return m_strTag.Contains("elem");
     }
 
     public bool isBottleElem()
     {
         string name = this.gameObject.tag;
-        bool bret = name.Contains("_bottle");
-        return bret;
+        return name.Contains("_bottle");
     }
 
     /// <summary>
@@ -680,9 +676,7 @@ public class Tile : MonoBehaviour
 		// searches in the same pass then see this cell as filled and the old cell as empty.
 		if(!bNewFunc)
 		{	
-			TileLayer tempTileLayer = SodaUtil.getLayerByName("elem");
-			int tempKey = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-			tempTileLayer.Tiles[tempKey] = null;
+			elemTileLayer.Tiles[key] = null;
 			//----mName Fresh
 			Vector2 worldpos = m_dropPath[dropPathwidth - 1];
 			// The landing cell comes from the last path point's world position, not from the row
@@ -693,8 +687,8 @@ public class Tile : MonoBehaviour
 			m_nCol = (int)grdindex.x;
 			this.name = "Tile_" + m_nCol + "_" + m_nRow;
 			m_dirTag = SodaUtil.getDirTagByGrid(m_nRow, m_nCol);
-			tempTileLayer.Tiles[nkey] = this;
-			tempTileLayer.Tiles[nkey].m_bStableFlag = false;
+			elemTileLayer.Tiles[nkey] = this;
+			elemTileLayer.Tiles[nkey].m_bStableFlag = false;
 		}
     }
 
