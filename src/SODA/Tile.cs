@@ -178,8 +178,8 @@ public class Tile : MonoBehaviour
     /// </summary>
     public bool isGingerman()
     {
-        string name = this.gameObject.tag;
-        if (name.Contains("elem") && name.Contains("man"))
+        string strTag = this.gameObject.tag;
+        if (strTag.Contains("elem") && strTag.Contains("man"))
             return true;
         return false;
     }
@@ -224,8 +224,8 @@ public class Tile : MonoBehaviour
 
     public bool isWheel()
     {
-        string name = this.gameObject.tag;
-        if (name.Contains("wheel"))
+        string strTag = this.gameObject.tag;
+        if (strTag.Contains("wheel"))
             return true;
         return false;
     }
@@ -350,7 +350,7 @@ public class Tile : MonoBehaviour
         TileLayer elemTileLayer = SodaUtil.getLayerByName("elem");
 
         TileLayer cocTileLayer = SodaUtil.getLayerByName("coc");
-        TileLayer fsTileLayer = SodaUtil.getLayerByName("ice");
+        TileLayer iceTileLayer = SodaUtil.getLayerByName("ice");
         TileLayer netTileLayer = SodaUtil.getLayerByName("net");
         TileLayer netTerrainTileLayer = SodaUtil.getLayerByName("netTerrain");
 		TileLayer transTileLayer = SodaUtil.getLayerByName("trans");
@@ -372,10 +372,10 @@ public class Tile : MonoBehaviour
                 return true;
         }
 
-        Tile fsTile = fsTileLayer.Tiles[key];
-        if (null != fsTile)
+        Tile iceTile = iceTileLayer.Tiles[key];
+        if (null != iceTile)
         {
-            if (fsTile.m_bFishTarget)
+            if (iceTile.m_bFishTarget)
                 return true;
         }
 
@@ -417,8 +417,8 @@ public class Tile : MonoBehaviour
 
     public bool isBottleElem()
     {
-        string name = this.gameObject.tag;
-        return name.Contains("_bottle");
+        string strTag = this.gameObject.tag;
+        return strTag.Contains("_bottle");
     }
 
     /// <summary>
@@ -667,8 +667,8 @@ public class Tile : MonoBehaviour
             pathArray[i * 4 + 2] = new Vector3(p1.x, p1.y, -5.0f);
             pathArray[i * 4 + 3] = new Vector3(p1.x, p1.y, -5.0f);
         }
-        LTBezierPath cardinalSpline = new LTBezierPath(pathArray);
-        LTDescr lt = LeanTween.move(this.gameObject, cardinalSpline.pts, time).setEase(LeanTweenType.easeInQuad).setOrientToPath2d(false);
+        LTBezierPath bezierPath = new LTBezierPath(pathArray);
+        LTDescr lt = LeanTween.move(this.gameObject, bezierPath.pts, time).setEase(LeanTweenType.easeInQuad).setOrientToPath2d(false);
         lt.setOnComplete(setDropPathComplete).setOnCompleteParam(this.gameObject);
         // A quick stretch at the start of the fall, which the landing squash later resets.
         LeanTween.scale(this.gameObject, new Vector3(0.97f, 1.04f, 1), 0.02f);
@@ -721,28 +721,28 @@ public class Tile : MonoBehaviour
         }
 
         Vector2 startPos = new Vector2(this.gameObject.transform.position.x , this.gameObject.transform.position.y);
-        List<Vector2> pathIndex = new List<Vector2>();
+        List<Vector2> bouncePath = new List<Vector2>();
 
         Vector2 tempPos1 = startPos;
         Vector2 tempPos2 = tempPos1 + new Vector2(width,length);
 
-        pathIndex.Add(tempPos1);
-        pathIndex.Add(tempPos2);
-        pathIndex.Add(tempPos1);
-        int count = 4*(pathIndex.Count-1);
+        bouncePath.Add(tempPos1);
+        bouncePath.Add(tempPos2);
+        bouncePath.Add(tempPos1);
+        int count = 4*(bouncePath.Count-1);
         Vector3[] pathArray = new Vector3[count];
-        for (int i = 0; i < pathIndex.Count - 1; i++)
+        for (int i = 0; i < bouncePath.Count - 1; i++)
         {
-            Vector2 p0 = pathIndex[i];
-            Vector2 p1 = pathIndex[i + 1];
+            Vector2 p0 = bouncePath[i];
+            Vector2 p1 = bouncePath[i + 1];
             pathArray[i * 4] = new Vector3(p0.x, p0.y, -5.0f);
             pathArray[i * 4 + 1] = new Vector3(p0.x, p0.y, -5.0f);
             pathArray[i * 4 + 2] = new Vector3(p1.x, p1.y, -5.0f);
             pathArray[i * 4 + 3] = new Vector3(p1.x, p1.y, -5.0f);
         }
 
-        LTBezierPath cardinalSpline = new LTBezierPath(pathArray);
-        LeanTween.move(this.gameObject, cardinalSpline.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
+        LTBezierPath bezierPath = new LTBezierPath(pathArray);
+        LeanTween.move(this.gameObject, bezierPath.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
         LTDescr ltdescr = LeanTween.scale(this.gameObject, new Vector3(1.04f, 0.97f, 1), 0.02f);
         ltdescr.setOnComplete(setDropScaleComplete1).setOnCompleteParam(this.gameObject);
     }
