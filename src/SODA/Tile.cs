@@ -147,13 +147,13 @@ public class Tile : MonoBehaviour
         if (null == m_gingermanEffect)
             return;
 
-        enumGingermanEffectType ret = enumGingermanEffectType.EnumGingermanEffectType_Blink;
+        enumGingermanEffectType blinkType = enumGingermanEffectType.EnumGingermanEffectType_Blink;
         // Each blink variant has an even chance.
-        int t = UnityEngine.Random.Range(0, 100);
-        if (t < 50)
-            ret = enumGingermanEffectType.EnumGingermanEffectType_Blink_1;
+        int nRand = UnityEngine.Random.Range(0, 100);
+        if (nRand < 50)
+            blinkType = enumGingermanEffectType.EnumGingermanEffectType_Blink_1;
 
-        m_gingermanEffect.playGingermanEffect(ret);
+        m_gingermanEffect.playGingermanEffect(blinkType);
     }
     
 
@@ -237,45 +237,45 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void initSameKindSubTag()
     {
-		bool bFlag = false;
+		bool bSubTagSet = false;
 		if( m_strTag == "elem_5")
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 		if(m_strTag.Contains("_T") && m_enumPropType == enumPROPTYPE.PropType_2T)
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 		if( m_strTag.Contains("nut") )
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 
-        int subIndex = m_strTag.IndexOf('_');
-        if (subIndex != -1)
+        int underscoreIndex = m_strTag.IndexOf('_');
+        if (underscoreIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, underscoreIndex);
+            bSubTagSet = true;
         }
 
-        int subIndex2 = m_strTag.IndexOf("bird");
-        if (subIndex2 != -1)
+        int birdIndex = m_strTag.IndexOf("bird");
+        if (birdIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex2);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, birdIndex);
+            bSubTagSet = true;
         }
 
-        int subIndex3 = m_strTag.IndexOf("man");
-        if (subIndex3 != -1)
+        int manIndex = m_strTag.IndexOf("man");
+        if (manIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex3);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, manIndex);
+            bSubTagSet = true;
         }
 
-        if (false == bFlag)
+        if (false == bSubTagSet)
         {
             m_strSamekindSubTag = m_strTag;
         }
@@ -466,21 +466,21 @@ public class Tile : MonoBehaviour
             return string.Empty;
 
         string tempTag = m_strTag;
-        int subIndex = tempTag.IndexOf('_');
-		if (subIndex != -1)
+        int underscoreIndex = tempTag.IndexOf('_');
+		if (underscoreIndex != -1)
 		{
-			tempTag = tempTag.Substring(0, subIndex);
+			tempTag = tempTag.Substring(0, underscoreIndex);
 		}
 		
-        int subIndex2 = tempTag.IndexOf("man");
-        if (subIndex2 != -1)
+        int manIndex = tempTag.IndexOf("man");
+        if (manIndex != -1)
         {
-            tempTag = tempTag.Substring(0, subIndex2);
+            tempTag = tempTag.Substring(0, manIndex);
         }
-        int subIndex3 = tempTag.IndexOf("bird");
-        if (subIndex3 != -1)
+        int birdIndex = tempTag.IndexOf("bird");
+        if (birdIndex != -1)
         {
-            tempTag = tempTag.Substring(0, subIndex3);
+            tempTag = tempTag.Substring(0, birdIndex);
         }
         string tempRet = tempTag;
         switch (m_enumRewardPropType)
@@ -628,9 +628,9 @@ public class Tile : MonoBehaviour
         // counts the same as a straight step of one cell.
         for (int u = 0; u <= dropPathwidth - 2; u++)
         {
-            float dis1 = Mathf.Abs(m_dropPath[u + 1].x - m_dropPath[u].x);
-            float dis2 = Mathf.Abs(m_dropPath[u + 1].y - m_dropPath[u].y);
-            float maxVal = Mathf.Max(dis1, dis2);
+            float disX = Mathf.Abs(m_dropPath[u + 1].x - m_dropPath[u].x);
+            float disY = Mathf.Abs(m_dropPath[u + 1].y - m_dropPath[u].y);
+            float maxVal = Mathf.Max(disX, disY);
             totalSpace += maxVal;
         }
 
@@ -656,8 +656,8 @@ public class Tile : MonoBehaviour
         // Each leg becomes four Bezier points with both control points placed on the endpoints,
         // which makes every leg a straight line. LTBezierPath needs groups of four, so a path of n
         // points gives (n-1)*4 entries.
-        int countz = (dropPathwidth-1)*4;
-        Vector3[] pathArray = new Vector3[countz];
+        int count = (dropPathwidth-1)*4;
+        Vector3[] pathArray = new Vector3[count];
         for (int i = 0; i < dropPathwidth - 1; i++)
         {
             Vector2 p0 = m_dropPath[i];
@@ -877,7 +877,7 @@ public class Tile : MonoBehaviour
             if (key < 0)
                 break;
 
-            enumDropDir daction = SodaUtil.getGridDropDir(tempRow, tempCol);
+            enumDropDir dropDir = SodaUtil.getGridDropDir(tempRow, tempCol);
             bool bBreak = true;
             Tile elemTile = elemTileLayer.Tiles[key];
             // Keys are row-major with width MapSize.x, so key 17 on a 9-wide map is row 1, column
@@ -891,14 +891,14 @@ public class Tile : MonoBehaviour
                 tempCol = nCol;
                 bBreak = false;
             }else{
-                if (daction == enumDropDir.DropDir_None)
+                if (dropDir == enumDropDir.DropDir_None)
                     break;
 
                 // A test key of -1 marks a diagonal that would leave the map on the side edge. The
                 // checks below skip any negative key.
                 int nTestKey = -1;
                 int nTestKey2 = -1;
-                switch (daction)
+                switch (dropDir)
                 {
                     case enumDropDir.DropDir_TB:
                         // When the straight cell is blocked, the tile tries to slide diagonally.
@@ -940,7 +940,7 @@ public class Tile : MonoBehaviour
                         break;
                 }
 
-                switch (daction)
+                switch (dropDir)
                 {
                     case enumDropDir.DropDir_TB:
                         if (nTestKey >= 0 && null == elemTileLayer.Tiles[nTestKey] && SodaUtil.isCanDropGrid(tempRow - 1, tempCol - 1) 
@@ -1112,7 +1112,7 @@ public class Tile : MonoBehaviour
             // it, so the list must be empty before a new search begins.
             if (m_dropPath.Count > 1)
             {
-                if (daction == enumDropDir.DropDir_TB)
+                if (dropDir == enumDropDir.DropDir_TB)
                 {
                     Vector2 lastPos = m_dropPath[m_dropPath.Count - 1];
                     Vector2 lastPos2 = m_dropPath[m_dropPath.Count - 2];
