@@ -89,9 +89,7 @@ public class Tile : MonoBehaviour
         if (true == bTween)
             return;
 
-        Vector3 scaleDefault = new Vector3(1, 1, 1);
         Vector3 scaleVal1 = new Vector3(0.9f, 1.1f, 1);
-        Vector3 scaleVal2 = new Vector3(1.1f, 0.9f, 1);
         LTDescr ltdescr;
         ltdescr = LeanTween.scale(gameObject, scaleVal1, 0.1f);
         ltdescr.setOnComplete(nutAniScale1).setOnCompleteParam(gameObject);
@@ -115,8 +113,7 @@ public class Tile : MonoBehaviour
         if (null == tile)
             return;
         Vector3 scaleDefault = new Vector3(1, 1, 1);
-        LTDescr ltdescr;
-        ltdescr = LeanTween.scale(this.gameObject, scaleDefault, 0.1f);
+        LeanTween.scale(this.gameObject, scaleDefault, 0.1f);
     }
 
     public void playGingermanJump0()
@@ -150,13 +147,13 @@ public class Tile : MonoBehaviour
         if (null == m_gingermanEffect)
             return;
 
-        enumGingermanEffectType ret = enumGingermanEffectType.EnumGingermanEffectType_Blink;
+        enumGingermanEffectType blinkType = enumGingermanEffectType.EnumGingermanEffectType_Blink;
         // Each blink variant has an even chance.
-        int t = UnityEngine.Random.Range(0, 100);
-        if (t < 50)
-            ret = enumGingermanEffectType.EnumGingermanEffectType_Blink_1;
+        int nRand = UnityEngine.Random.Range(0, 100);
+        if (nRand < 50)
+            blinkType = enumGingermanEffectType.EnumGingermanEffectType_Blink_1;
 
-        m_gingermanEffect.playGingermanEffect(ret);
+        m_gingermanEffect.playGingermanEffect(blinkType);
     }
     
 
@@ -181,8 +178,8 @@ public class Tile : MonoBehaviour
     /// </summary>
     public bool isGingerman()
     {
-        string name = this.gameObject.tag;
-        if (name.Contains("elem") && name.Contains("man"))
+        string strTag = this.gameObject.tag;
+        if (strTag.Contains("elem") && strTag.Contains("man"))
             return true;
         return false;
     }
@@ -193,7 +190,7 @@ public class Tile : MonoBehaviour
         // Cell keys are row * MapSize.x + col. Every layer lookup in this class uses this key, so
         // all layers must share the map width.
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
-        Tile tempTile = transLayer.Tiles[key] as Tile;
+        Tile tempTile = transLayer.Tiles[key];
         if(null!=tempTile)
             return true;
         return false;
@@ -227,8 +224,8 @@ public class Tile : MonoBehaviour
 
     public bool isWheel()
     {
-        string name = this.gameObject.tag;
-        if (name.Contains("wheel"))
+        string strTag = this.gameObject.tag;
+        if (strTag.Contains("wheel"))
             return true;
         return false;
     }
@@ -240,45 +237,45 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void initSameKindSubTag()
     {
-		bool bFlag = false;
+		bool bSubTagSet = false;
 		if( m_strTag == "elem_5")
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 		if(m_strTag.Contains("_T") && m_enumPropType == enumPROPTYPE.PropType_2T)
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 		if( m_strTag.Contains("nut") )
 		{
 			m_strSamekindSubTag = string.Empty;
-			bFlag = true;
+			bSubTagSet = true;
 		}
 
-        int subIndex = m_strTag.IndexOf('_');
-        if (subIndex != -1)
+        int underscoreIndex = m_strTag.IndexOf('_');
+        if (underscoreIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, underscoreIndex);
+            bSubTagSet = true;
         }
 
-        int subIndex2 = m_strTag.IndexOf("bird");
-        if (subIndex2 != -1)
+        int birdIndex = m_strTag.IndexOf("bird");
+        if (birdIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex2);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, birdIndex);
+            bSubTagSet = true;
         }
 
-        int subIndex3 = m_strTag.IndexOf("man");
-        if (subIndex3 != -1)
+        int manIndex = m_strTag.IndexOf("man");
+        if (manIndex != -1)
         {
-            m_strSamekindSubTag = m_strTag.Substring(0, subIndex3);
-            bFlag = true;
+            m_strSamekindSubTag = m_strTag.Substring(0, manIndex);
+            bSubTagSet = true;
         }
 
-        if (false == bFlag)
+        if (false == bSubTagSet)
         {
             m_strSamekindSubTag = m_strTag;
         }
@@ -298,16 +295,14 @@ public class Tile : MonoBehaviour
 
         TileLayer transLayer = SodaUtil.getLayerByName("trans");
         int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-        Tile tempTile = transLayer.Tiles[key] as Tile;
+        Tile tempTile = transLayer.Tiles[key];
         if(null!=tempTile)
         {
             return false;
         }
 
-        int nRow2 = tile.m_nRow;
-        int nCol2 = tile.m_nCol;
-        int key2 = (int)(SodaUtil.m_tileMapInstance.MapSize.x * nRow2 + nCol2);
-        Tile tempTile2 = transLayer.Tiles[key2] as Tile;
+        int key2 = (int)(SodaUtil.m_tileMapInstance.MapSize.x * tile.m_nRow + tile.m_nCol);
+        Tile tempTile2 = transLayer.Tiles[key2];
         if (null != tempTile2)
         {
             return false;
@@ -355,7 +350,7 @@ public class Tile : MonoBehaviour
         TileLayer elemTileLayer = SodaUtil.getLayerByName("elem");
 
         TileLayer cocTileLayer = SodaUtil.getLayerByName("coc");
-        TileLayer fsTileLayer = SodaUtil.getLayerByName("ice");
+        TileLayer iceTileLayer = SodaUtil.getLayerByName("ice");
         TileLayer netTileLayer = SodaUtil.getLayerByName("net");
         TileLayer netTerrainTileLayer = SodaUtil.getLayerByName("netTerrain");
 		TileLayer transTileLayer = SodaUtil.getLayerByName("trans");
@@ -363,49 +358,49 @@ public class Tile : MonoBehaviour
 
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
      
-        Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+        Tile elemTile = elemTileLayer.Tiles[key];
         if (null != elemTile)
         {
             if (elemTile.m_bFishTarget)
                 return true;
         }
 
-        Tile cocTile = cocTileLayer.Tiles[key] as Tile;
+        Tile cocTile = cocTileLayer.Tiles[key];
         if (null != cocTile)
         {
             if (cocTile.m_bFishTarget)
                 return true;
         }
 
-        Tile fsTile = fsTileLayer.Tiles[key] as Tile;
-        if (null != fsTile)
+        Tile iceTile = iceTileLayer.Tiles[key];
+        if (null != iceTile)
         {
-            if (fsTile.m_bFishTarget)
+            if (iceTile.m_bFishTarget)
                 return true;
         }
 
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
         if (null != netTile)
         {
             if (netTile.m_bFishTarget)
                 return true;
         }
 
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
         if (null != netTerrainTile)
         {
             if (netTerrainTile.m_bFishTarget)
                 return true;
         }
 
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
+        Tile transTile = transTileLayer.Tiles[key];
         if (null != transTile)
         {
             if (transTile.m_bFishTarget)
                 return true;
         }
 
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
+        Tile cookieTile = cookieTileLayer.Tiles[key];
         if (null != cookieTile)
         {
 			if (cookieTile.m_bFishTarget)
@@ -417,15 +412,13 @@ public class Tile : MonoBehaviour
 
     public bool isGridElem()
     {
-        bool bret = m_strTag.Contains("elem");
-        return bret;
+        return m_strTag.Contains("elem");
     }
 
     public bool isBottleElem()
     {
-        string name = this.gameObject.tag;
-        bool bret = name.Contains("_bottle");
-        return bret;
+        string strTag = this.gameObject.tag;
+        return strTag.Contains("_bottle");
     }
 
     /// <summary>
@@ -439,16 +432,16 @@ public class Tile : MonoBehaviour
         TileLayer cookieTileLayer = SodaUtil.getLayerByName("cookie");
 
         int key = (int)(TileMap.GetInstance().MapSize.x * m_nRow + m_nCol);
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
         if(null!=netTile)
             return false;
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
         if (null != netTerrainTile)
             return false;
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
+        Tile transTile = transTileLayer.Tiles[key];
         if (null != transTile)
             return false;
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
+        Tile cookieTile = cookieTileLayer.Tiles[key];
         if (null != cookieTile)
             return false;
         return true;
@@ -473,21 +466,21 @@ public class Tile : MonoBehaviour
             return string.Empty;
 
         string tempTag = m_strTag;
-        int subIndex = tempTag.IndexOf('_');
-		if (subIndex != -1)
+        int underscoreIndex = tempTag.IndexOf('_');
+		if (underscoreIndex != -1)
 		{
-			tempTag = tempTag.Substring(0, subIndex);
+			tempTag = tempTag.Substring(0, underscoreIndex);
 		}
 		
-        int subIndex2 = tempTag.IndexOf("man");
-        if (subIndex2 != -1)
+        int manIndex = tempTag.IndexOf("man");
+        if (manIndex != -1)
         {
-            tempTag = tempTag.Substring(0, subIndex2);
+            tempTag = tempTag.Substring(0, manIndex);
         }
-        int subIndex3 = tempTag.IndexOf("bird");
-        if (subIndex3 != -1)
+        int birdIndex = tempTag.IndexOf("bird");
+        if (birdIndex != -1)
         {
-            tempTag = tempTag.Substring(0, subIndex3);
+            tempTag = tempTag.Substring(0, birdIndex);
         }
         string tempRet = tempTag;
         switch (m_enumRewardPropType)
@@ -602,11 +595,11 @@ public class Tile : MonoBehaviour
         TileLayer cookieTileLayer = SodaUtil.getLayerByName("cookie");
         TileLayer elemTileLayer = SodaUtil.getLayerByName("elem");
         int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-        Tile netTile = netTileLayer.Tiles[key] as Tile;
-        Tile netTerrainTile = netTerrainTileLayer.Tiles[key] as Tile;
-        Tile transTile = transTileLayer.Tiles[key] as Tile;
-        Tile cookieTile = cookieTileLayer.Tiles[key] as Tile;
-        Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+        Tile netTile = netTileLayer.Tiles[key];
+        Tile netTerrainTile = netTerrainTileLayer.Tiles[key];
+        Tile transTile = transTileLayer.Tiles[key];
+        Tile cookieTile = cookieTileLayer.Tiles[key];
+        Tile elemTile = elemTileLayer.Tiles[key];
 
         // elemTile is read from this tile's own cell and dereferenced without a check, so this
         // tile must be registered in the elem layer at its current row and column before drop is
@@ -635,9 +628,9 @@ public class Tile : MonoBehaviour
         // counts the same as a straight step of one cell.
         for (int u = 0; u <= dropPathwidth - 2; u++)
         {
-            float dis1 = Mathf.Abs(m_dropPath[u + 1].x - m_dropPath[u].x);
-            float dis2 = Mathf.Abs(m_dropPath[u + 1].y - m_dropPath[u].y);
-            float maxVal = Mathf.Max(dis1, dis2);
+            float disX = Mathf.Abs(m_dropPath[u + 1].x - m_dropPath[u].x);
+            float disY = Mathf.Abs(m_dropPath[u + 1].y - m_dropPath[u].y);
+            float maxVal = Mathf.Max(disX, disY);
             totalSpace += maxVal;
         }
 
@@ -663,8 +656,8 @@ public class Tile : MonoBehaviour
         // Each leg becomes four Bezier points with both control points placed on the endpoints,
         // which makes every leg a straight line. LTBezierPath needs groups of four, so a path of n
         // points gives (n-1)*4 entries.
-        int countz = (dropPathwidth-1)*4;
-        Vector3[] pathArray = new Vector3[countz];
+        int count = (dropPathwidth-1)*4;
+        Vector3[] pathArray = new Vector3[count];
         for (int i = 0; i < dropPathwidth - 1; i++)
         {
             Vector2 p0 = m_dropPath[i];
@@ -674,8 +667,8 @@ public class Tile : MonoBehaviour
             pathArray[i * 4 + 2] = new Vector3(p1.x, p1.y, -5.0f);
             pathArray[i * 4 + 3] = new Vector3(p1.x, p1.y, -5.0f);
         }
-        LTBezierPath cardinalSpline = new LTBezierPath(pathArray);
-        LTDescr lt = LeanTween.move(this.gameObject, cardinalSpline.pts, time).setEase(LeanTweenType.easeInQuad).setOrientToPath2d(false);
+        LTBezierPath bezierPath = new LTBezierPath(pathArray);
+        LTDescr lt = LeanTween.move(this.gameObject, bezierPath.pts, time).setEase(LeanTweenType.easeInQuad).setOrientToPath2d(false);
         lt.setOnComplete(setDropPathComplete).setOnCompleteParam(this.gameObject);
         // A quick stretch at the start of the fall, which the landing squash later resets.
         LeanTween.scale(this.gameObject, new Vector3(0.97f, 1.04f, 1), 0.02f);
@@ -683,9 +676,7 @@ public class Tile : MonoBehaviour
 		// searches in the same pass then see this cell as filled and the old cell as empty.
 		if(!bNewFunc)
 		{	
-			TileLayer tempTileLayer = SodaUtil.getLayerByName("elem");
-			int tempKey = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-			tempTileLayer.Tiles[tempKey] = null;
+			elemTileLayer.Tiles[key] = null;
 			//----mName Fresh
 			Vector2 worldpos = m_dropPath[dropPathwidth - 1];
 			// The landing cell comes from the last path point's world position, not from the row
@@ -696,8 +687,8 @@ public class Tile : MonoBehaviour
 			m_nCol = (int)grdindex.x;
 			this.name = "Tile_" + m_nCol + "_" + m_nRow;
 			m_dirTag = SodaUtil.getDirTagByGrid(m_nRow, m_nCol);
-			tempTileLayer.Tiles[nkey] = this;
-			tempTileLayer.Tiles[nkey].m_bStableFlag = false;
+			elemTileLayer.Tiles[nkey] = this;
+			elemTileLayer.Tiles[nkey].m_bStableFlag = false;
 		}
     }
 
@@ -730,30 +721,28 @@ public class Tile : MonoBehaviour
         }
 
         Vector2 startPos = new Vector2(this.gameObject.transform.position.x , this.gameObject.transform.position.y);
-        List<Vector2> pathIndex = new List<Vector2>();
+        List<Vector2> bouncePath = new List<Vector2>();
 
         Vector2 tempPos1 = startPos;
         Vector2 tempPos2 = tempPos1 + new Vector2(width,length);
-        Vector2 tempPos3 = tempPos1 + new Vector2(width/3.0f, length/3.0f);
-        Vector2 tempPos4 = tempPos1;
 
-        pathIndex.Add(tempPos1);
-        pathIndex.Add(tempPos2);
-        pathIndex.Add(tempPos1);
-        int count = 4*(pathIndex.Count-1);
+        bouncePath.Add(tempPos1);
+        bouncePath.Add(tempPos2);
+        bouncePath.Add(tempPos1);
+        int count = 4*(bouncePath.Count-1);
         Vector3[] pathArray = new Vector3[count];
-        for (int i = 0; i < pathIndex.Count - 1; i++)
+        for (int i = 0; i < bouncePath.Count - 1; i++)
         {
-            Vector2 p0 = pathIndex[i];
-            Vector2 p1 = pathIndex[i + 1];
+            Vector2 p0 = bouncePath[i];
+            Vector2 p1 = bouncePath[i + 1];
             pathArray[i * 4] = new Vector3(p0.x, p0.y, -5.0f);
             pathArray[i * 4 + 1] = new Vector3(p0.x, p0.y, -5.0f);
             pathArray[i * 4 + 2] = new Vector3(p1.x, p1.y, -5.0f);
             pathArray[i * 4 + 3] = new Vector3(p1.x, p1.y, -5.0f);
         }
 
-        LTBezierPath cardinalSpline = new LTBezierPath(pathArray);
-        LTDescr lt = LeanTween.move(this.gameObject, cardinalSpline.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
+        LTBezierPath bezierPath = new LTBezierPath(pathArray);
+        LeanTween.move(this.gameObject, bezierPath.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
         LTDescr ltdescr = LeanTween.scale(this.gameObject, new Vector3(1.04f, 0.97f, 1), 0.02f);
         ltdescr.setOnComplete(setDropScaleComplete1).setOnCompleteParam(this.gameObject);
     }
@@ -820,8 +809,7 @@ public class Tile : MonoBehaviour
         Tile tile = gameObject.GetComponent(typeof(Tile)) as Tile;
         if (null != tile)
         {
-            LTDescr ltdescr;
-            ltdescr = LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.09f);
+            LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.09f);
         }
     }
 
@@ -843,8 +831,7 @@ public class Tile : MonoBehaviour
         Tile tile = gameObject.GetComponent(typeof(Tile)) as Tile;
         if (null != tile)
         {
-            LTDescr ltdescr;
-            ltdescr = LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.06f);
+            LeanTween.scale(this.gameObject, new Vector3(1, 1, 1), 0.06f);
         }
     }
 
@@ -890,9 +877,9 @@ public class Tile : MonoBehaviour
             if (key < 0)
                 break;
 
-            enumDropDir daction = SodaUtil.getGridDropDir(tempRow, tempCol);
+            enumDropDir dropDir = SodaUtil.getGridDropDir(tempRow, tempCol);
             bool bBreak = true;
-            Tile elemTile = elemTileLayer.Tiles[key] as Tile;
+            Tile elemTile = elemTileLayer.Tiles[key];
             // Keys are row-major with width MapSize.x, so key 17 on a 9-wide map is row 1, column
             // 8.
             int nRow = key / (int)(SodaUtil.m_tileMapInstance.MapSize.x);
@@ -904,14 +891,14 @@ public class Tile : MonoBehaviour
                 tempCol = nCol;
                 bBreak = false;
             }else{
-                if (daction == enumDropDir.DropDir_None)
+                if (dropDir == enumDropDir.DropDir_None)
                     break;
 
                 // A test key of -1 marks a diagonal that would leave the map on the side edge. The
                 // checks below skip any negative key.
                 int nTestKey = -1;
                 int nTestKey2 = -1;
-                switch (daction)
+                switch (dropDir)
                 {
                     case enumDropDir.DropDir_TB:
                         // When the straight cell is blocked, the tile tries to slide diagonally.
@@ -953,7 +940,7 @@ public class Tile : MonoBehaviour
                         break;
                 }
 
-                switch (daction)
+                switch (dropDir)
                 {
                     case enumDropDir.DropDir_TB:
                         if (nTestKey >= 0 && null == elemTileLayer.Tiles[nTestKey] && SodaUtil.isCanDropGrid(tempRow - 1, tempCol - 1) 
@@ -1125,7 +1112,7 @@ public class Tile : MonoBehaviour
             // it, so the list must be empty before a new search begins.
             if (m_dropPath.Count > 1)
             {
-                if (daction == enumDropDir.DropDir_TB)
+                if (dropDir == enumDropDir.DropDir_TB)
                 {
                     Vector2 lastPos = m_dropPath[m_dropPath.Count - 1];
                     Vector2 lastPos2 = m_dropPath[m_dropPath.Count - 2];
