@@ -44,7 +44,7 @@ public class NoticePanelScript : MonoBehaviour {
 	private void HideAndDestroy () {
 		this.mAnimator.SetBool(mIsShowHash, false);
 		// The one-second delay lets the hide animation play before the object goes away.
-		GameObject.Destroy(this.gameObject, 1.0f);
+		GameObject.Destroy(this.gameObject, Config.PANEL_DESTROY_DELAY);
 	}
 
 	public void OnCloseClicked () {

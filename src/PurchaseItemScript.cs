@@ -44,7 +44,7 @@ public class PurchaseItemScript : MonoBehaviour {
 	
 	private void HideAndDestroy () {
 		this.mAnimator.SetBool(mIsShowHash, false);
-		GameObject.Destroy(this.gameObject, 1.0f);
+		GameObject.Destroy(this.gameObject, Config.PANEL_DESTROY_DELAY);
 	}
 	
 	public void OnCloseClicked () {

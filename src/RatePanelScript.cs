@@ -36,7 +36,7 @@ public class RatePanelScript : MonoBehaviour {
 	
 	private void HideAndDestroy () {
 		this.mAnimator.SetBool(mIsShowHash, false);
-		GameObject.Destroy(this.gameObject, 1.0f);
+		GameObject.Destroy(this.gameObject, Config.PANEL_DESTROY_DELAY);
 	}
 	
 	public void OnCloseClicked () {
