@@ -55,7 +55,6 @@ public class GuidEffectScript : MonoBehaviour {
         }//end for i 
         foreach (string strKey in dictInt.Keys)
         {
-            string strN = strKey;
             List<int> listValue = dictInt[strKey];
             int nLenValue = listValue.Count;
             for (int j = 0; j < nLenValue; j++)
@@ -63,7 +62,7 @@ public class GuidEffectScript : MonoBehaviour {
                 GameObject goTemp = m_goElem[listValue[j]];
                 if (goTemp == null)
                     continue;
-                playEffect(strN, goTemp);
+                playEffect(strKey, goTemp);
             }
         }
     }
