@@ -323,8 +323,8 @@ public class GameSceneUIScript : MonoBehaviour {
         }
         else
         {
-            Text textTransform = rectTransform.Find("TargetCount").GetComponent<Text>();
-            textTransform.text = count.ToString();
+            Text targetCountText = rectTransform.Find("TargetCount").GetComponent<Text>();
+            targetCountText.text = count.ToString();
         }
     }
 
