@@ -189,12 +189,11 @@ public class FBHandler : MonoBehaviour {
 
 	public void Share(string title, string message)
 	{
-		string appName = Config.APP_NAME;
 		FB.Feed(
 			string.Empty,
 			"https://www.facebook.com/games/?app_id=" + FB.AppId,
 			title,
-			appName,
+			Config.APP_NAME,
 			message,
 			"http://cdn.example:4000/cookie/fbShare.jpg",
 			string.Empty,
