@@ -665,7 +665,7 @@ namespace SODA
 			return swapTime;
 		}
 		
-		public static void SuffleSingleTile(ref Tile tile)
+		public static void ShuffleSingleTile(ref Tile tile)
 		{
 			if(tile == null)
 			{
@@ -676,7 +676,7 @@ namespace SODA
 						
 			SpriteRenderer render = tile.GetComponent<SpriteRenderer>();
 			// While moving, the tile draws on the netTerrain layer at order 2000 with the default
-			// material, so it shows above the board. resetSuffleTileFlag puts back the elem layer,
+			// material, so it shows above the board. resetShuffleTileFlag puts back the elem layer,
 			// order 0 and the custom material.
 			render.sortingLayerName = "netTerrain";
 			render.sortingOrder = 2000;
@@ -688,7 +688,7 @@ namespace SODA
 			float fY = Random.Range(-fDelt,fDelt);
 			
 			// The scatter target is a random point within 0.3 of the world origin, not of the
-			// tile, so all shuffled tiles gather near the centre before suffleTileToCenter moves
+			// tile, so all shuffled tiles gather near the centre before shuffleTileToCenter moves
 			// them on.
 			Vector3 pos1 = new Vector3(fX,fY,pos0.z);
 			
@@ -709,10 +709,10 @@ namespace SODA
 			// it was.
 			object[] objs = new object[]{tile,obj1,obj2};
 			
-			InstA.setOnComplete(suffleTileToCenter).setOnCompleteParam(objs);
+			InstA.setOnComplete(shuffleTileToCenter).setOnCompleteParam(objs);
 		}
 		
-		public static void resetSuffleTileFlag(object obj)
+		public static void resetShuffleTileFlag(object obj)
 		{
 			GameObject gameObj = obj as GameObject;
 			Tile gTile = gameObj.GetComponent(typeof(Tile)) as Tile;
@@ -727,13 +727,13 @@ namespace SODA
 			}
 						
 		}
-		public static void suffleTileToCenter(object obj)
+		public static void shuffleTileToCenter(object obj)
 		{
 			m_tileMapInstance.delayShuffle(obj,0.4f);
 			
 		}
 		
-		public static void SuffleSwapTwoTile(ref Tile tile1,ref Tile tile2)
+		public static void ShuffleSwapTwoTile(ref Tile tile1,ref Tile tile2)
 		{
 			if(tile1 == null || tile2 == null)
 			{
@@ -789,7 +789,7 @@ namespace SODA
 			obj2.pos = pos2;
 			
 			object[] objs = new object[]{tile1,obj1,obj2};
-			InstA.setOnComplete(suffleTileToCenter).setOnCompleteParam(objs);
+			InstA.setOnComplete(shuffleTileToCenter).setOnCompleteParam(objs);
 			
 			TILEPOINT obj3 = new TILEPOINT();
 			obj3.pos = NewPos2;
@@ -798,7 +798,7 @@ namespace SODA
 			obj4.pos = pos1;
 			
 			object[] objs2 = new object[]{tile2,obj3,obj4};
-			InstB.setOnComplete(suffleTileToCenter).setOnCompleteParam(objs2);
+			InstB.setOnComplete(shuffleTileToCenter).setOnCompleteParam(objs2);
 			
 		}
 		

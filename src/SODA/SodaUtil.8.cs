@@ -28,10 +28,10 @@ namespace SODA
 				elem.m_bFishTarget = false;
 			}
 			
-			Tile cocoa = cocLayer.Tiles[ nkey ];
-			if( cocoa != null )
+			Tile chocolate = cocLayer.Tiles[ nkey ];
+			if( chocolate != null )
 			{
-				cocoa.m_bFishTarget = false;
+				chocolate.m_bFishTarget = false;
 			}
 			
 			Tile ice = iceLayer.Tiles[ nkey ];

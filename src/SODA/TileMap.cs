@@ -1475,7 +1475,7 @@ namespace SODA
 				yield break;
 			}
 			float fTime = SodaUtil.getShuffleTime1(Vector3.Distance(tile.transform.position, final.pos));
-			LeanTween.move(tile.gameObject, final.pos, fTime).setOnComplete(SodaUtil.resetSuffleTileFlag).setOnCompleteParam(tile.gameObject);
+			LeanTween.move(tile.gameObject, final.pos, fTime).setOnComplete(SodaUtil.resetShuffleTileFlag).setOnCompleteParam(tile.gameObject);
 		}
 
 		/// <summary>
@@ -1527,8 +1527,8 @@ namespace SODA
 
 		/// <summary>
 		/// Pairs the plain elements at random and swaps each pair, until the board has a move and
-		/// no ready line or square; then the pairs fly to their new places (SuffleSwapTwoTile,
-		/// the odd one out SuffleSingleTile). Returns false when no such arrangement was found.
+		/// no ready line or square; then the pairs fly to their new places (ShuffleSwapTwoTile,
+		/// the odd one out ShuffleSingleTile). Returns false when no such arrangement was found.
 		/// </summary>
 		private bool shuffleBoard()
 		{
@@ -1560,12 +1560,12 @@ namespace SODA
 					{
 						Tile tile1 = tiles[i];
 						Tile tile2 = tiles[i + 1];
-						SodaUtil.SuffleSwapTwoTile(ref tile1, ref tile2);
+						SodaUtil.ShuffleSwapTwoTile(ref tile1, ref tile2);
 					}
 					if (tiles.Count % 2 == 1)
 					{
 						Tile tile = tiles[tiles.Count - 1];
-						SodaUtil.SuffleSingleTile(ref tile);
+						SodaUtil.ShuffleSingleTile(ref tile);
 					}
 					m_bGridStableFlag = false;
 					m_fStableTime = 0f;
