@@ -274,8 +274,8 @@ public class SpecialsTests
 	}
 
 	/// <summary>Two bees swapped send three bees (a bonus one) to three other pieces; neither
-	/// swapped bee, which leaves its cell, is a target (SodaUtil.3.cs useFish; with this seed a
-	/// random pick would fall on one).</summary>
+	/// swapped bee, which leaves its cell, is a target (SodaUtil.AutoMatchAndRefill.cs useFish;
+	/// with this seed a random pick would fall on one).</summary>
 	[Fact]
 	public void TwoBeesSwappedSendThreeBeesToThreeOtherPieces()
 	{
